@@ -1,0 +1,50 @@
+using System;
+
+namespace RenmeRix.Evolution
+{
+    // Purpose: this is the error code entity enum.
+    public class ErrorCode : FieldData
+    {
+        // Link to new error code.
+        public ErrorCode()
+        {
+            RawFieldData = NewRawFieldData("_smtblErrorCodes");
+        }
+
+        // Link to existing error code.
+        public ErrorCode(int id)
+        {
+            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblErrorCodes WHERE AutoIdx = '" + id.ToString() + "' ");
+
+            if (empData != null && empData.Rows.Count == 1)
+            {
+                RawFieldData = empData.Rows[0];
+            }
+
+            else
+                throw new Exception("Unable to find error with id '" + id.ToString() + "'");
+        }
+        // Link to existing error code based on code.
+        public ErrorCode(string code)
+        {
+            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblErrorCodes WHERE cCode = '" + EscapeSql(code) + "' ");
+
+            if (empData != null && empData.Rows.Count == 1)
+            {
+                RawFieldData = empData.Rows[0];
+            }
+
+            else
+                throw new Exception("Unable to find error code '" + code + "'");
+        }
+
+        private static string EscapeSql(string value)
+        {
+            return value == null ? null : value.Replace("'", "''");
+        }
+
+        public int Id { get => GetField<int>("AutoIdx"); set => SetField("AutoIdx", value); }
+        public string Code { get => GetField<string>("cCode"); set => SetField("cCode", value); }
+        public string Description { get => GetField<string>("cDescription"); set => SetField("cDescription", value); }
+    }
+}
