@@ -1,3 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Xml.Linq;
+using ClosedXML.Excel;
+using Intacct.SDK;
+using Intacct.SDK.Functions.Common;
 using RenmeRix;
 using Xunit;
 
@@ -5,6 +15,23 @@ namespace Tests
 {
     public class RenmeRixTests
     {
+        private static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rx-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        private static DataTable People()
+        {
+            var table = new DataTable("People");
+            table.Columns.Add("Name");
+            table.Columns.Add("City");
+            table.Rows.Add("Anne, Jr", "Cape Town");
+            table.Rows.Add("O'Brien", "Auckland");
+            return table;
+        }
+
         [Fact]
         public void Maths_TellsNumbersFromText()
         {
@@ -12,6 +39,255 @@ namespace Tests
             Assert.True(Maths.IsInt(" 7 "));
             Assert.False(Maths.IsInt("  "));
             Assert.False(Maths.IsNumeric("abc"));
+        }
+
+        // RX-2: without a License.db beside the program and no connection string the licence has no days.
+        [Fact]
+        public void DaysLeft_WithoutLicenceFile_IsZero()
+        {
+            Assert.False(System.IO.File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "License.db")));
+            Assert.Equal(0, Registration.DaysLeft("RXTEST", "", false));
+        }
+
+        // RX-3: values, typed values with defaults, sections without case, the ignore list.
+        [Fact]
+        public void ConfigFile_ReadsWritesTypedValuesAndIgnoreList()
+        {
+            string path = Path.Combine(TempDir(), "Settings.ini");
+            var config = new ConfigFile(path);
+            Assert.Equal("", config.ReadValue("FTP", "Host"));
+            Assert.Equal(0, config.ReadValue<int>("FTP", "Port"));
+            Assert.False(config.ReadValue<bool>("Excel", "Close"));
+
+            config.WriteValue("FTP", "Host", "127.0.0.1");
+            config.WriteValue("FTP", "Port", "2121");
+            config.WriteValue("Excel", "Close", "True");
+            config.WriteValue("Ftp", "Host", "localhost");
+
+            var other = new ConfigFile(path);
+            Assert.Equal("localhost", other.ReadValue("FTP", "Host"));
+            Assert.Equal(2121m, other.ReadValue<decimal>("ftp", "port"));
+            Assert.True(other.ReadValue<bool>("Excel", "Close"));
+            Assert.Equal(0.0, other.ReadValue<double>("FTP", "Host"));
+
+            other.AddFileToIgnoreList("a=b.csv");
+            other.AddFileToIgnoreList("c.csv");
+            other.AddFileToIgnoreList("a=b.csv");
+            Assert.Equal(new[] { "a=b.csv", "c.csv" }, config.GetFileIgnoreList);
+        }
+
+        // The connection settings read back as a connection string, the password protected in the file.
+        [Fact]
+        public void ConfigFile_SavedConnectionBuildsConnectionString()
+        {
+            string path = Path.Combine(TempDir(), "Settings.ini");
+            var config = new ConfigFile(path);
+            config.SaveConnection(ConfigFile.EvolutionSection, "127.0.0.1,1433", "Co1", "sa", "secret");
+            Assert.DoesNotContain("secret", System.IO.File.ReadAllText(path));
+            var builder = new System.Data.SqlClient.SqlConnectionStringBuilder(config.GetEvolutionConnectionString(""));
+            Assert.Equal("Co1", builder.InitialCatalog);
+            Assert.Equal("secret", builder.Password);
+            Assert.Equal("Co2", new System.Data.SqlClient.SqlConnectionStringBuilder(config.GetEvolutionConnectionString("Co2")).InitialCatalog);
+            Assert.True(new System.Data.SqlClient.SqlConnectionStringBuilder(config.GetCommonConnectionString("")).IntegratedSecurity);
+        }
+
+        [Fact]
+        public void Encryption_ProtectsReversibly()
+        {
+            string protectedText = Encryption.ProtectPassword("p@ss word");
+            Assert.NotEqual("p@ss word", protectedText);
+            Assert.Equal("p@ss word", Encryption.UnprotectPassword(protectedText));
+            Assert.Equal("", Encryption.UnprotectPassword(""));
+        }
+
+        // RX-6: CSV written and read back, file archived and moved to Error, gzip.
+        [Fact]
+        public void File_CsvRoundTripArchiveMoveAndGzip()
+        {
+            string dir = TempDir();
+            string csv = Path.Combine(dir, "people.csv");
+            RenmeRix.File.DataTable2CSV(People(), csv, "|", true, true);
+            DataTable read = RenmeRix.File.ReadCSVAsDataTable(csv, "|", true);
+            Assert.Equal(new[] { "Name", "City" }, read.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal("Anne, Jr", read.Rows[0]["Name"]);
+            Assert.Equal("Auckland", read.Rows[1]["City"]);
+            Assert.Equal(3, RenmeRix.File.ReadCSVAsDataTable(csv, "|", false).Rows.Count);
+
+            RenmeRix.File.CompressToGz(csv);
+            using (var gz = new GZipStream(System.IO.File.OpenRead(csv + ".gz"), CompressionMode.Decompress))
+            using (var reader = new StreamReader(gz))
+                Assert.Equal(System.IO.File.ReadAllText(csv), reader.ReadToEnd());
+
+            new FileInfo(csv).MoveToErrorFolder();
+            Assert.False(System.IO.File.Exists(csv));
+            Assert.Single(Directory.GetFiles(Path.Combine(dir, "Error"), "*people.csv", SearchOption.AllDirectories));
+
+            string archived = Path.Combine(dir, "rx-archive-" + Guid.NewGuid().ToString("N") + ".txt");
+            System.IO.File.WriteAllText(archived, "x");
+            RenmeRix.File.Archive(archived);
+            Assert.False(System.IO.File.Exists(archived));
+            string[] copies = Directory.GetFiles(Path.Combine(System.Windows.Forms.Application.StartupPath, "Archive"), "*" + Path.GetFileName(archived), SearchOption.AllDirectories);
+            Assert.Single(copies);
+            System.IO.File.Delete(copies[0]);
+        }
+
+        // RX-6: a DataTable written as xlsx reads back.
+        [Fact]
+        public void File_DataTableToXlsx_WritesWorkbook()
+        {
+            string xlsx = Path.Combine(TempDir(), "people.xlsx");
+            RenmeRix.File.DataTableToXlsx(People(), xlsx);
+            using (var workbook = new XLWorkbook(xlsx))
+            {
+                Assert.Equal("Name", workbook.Worksheet(1).Cell(1, 1).GetString());
+                Assert.Equal("O'Brien", workbook.Worksheet(1).Cell(3, 1).GetString());
+            }
+        }
+
+        // RX-7: working days skip weekends and public holidays; day suffixes.
+        [Fact]
+        public void Extensions_AddWorkingDaysSkipsHolidays()
+        {
+            var weekend = new List<DayOfWeek> { DayOfWeek.Saturday, DayOfWeek.Sunday };
+            // 25 and 26 December are public holidays in South Africa, 27-28 a weekend.
+            Assert.Equal(new DateTime(2025, 12, 30), new DateTime(2025, 12, 24).AddWorkingDays(2, weekend, "za"));
+            // 6 February (Waitangi Day) is a holiday in New Zealand only.
+            Assert.Equal(new DateTime(2026, 2, 9), new DateTime(2026, 2, 5).AddWorkingDays(1, weekend, "nz"));
+            Assert.Equal(new DateTime(2026, 2, 6), new DateTime(2026, 2, 5).AddWorkingDays(1, weekend, "za"));
+            Assert.Throws<ArgumentException>(() => DateTime.Today.AddWorkingDays(1, weekend, "xx"));
+            Assert.Equal("1st 2nd 3rd 4th 11th 12th 13th 22nd", string.Join(" ", new[] { 1, 2, 3, 4, 11, 12, 13, 22 }.Select(d => d + d.GetDaySuffix())));
+        }
+
+        // RX-7: KillProcess ends the started process and the process it started.
+        [Fact]
+        public void Extensions_KillProcessEndsTheTree()
+        {
+            var psi = new System.Diagnostics.ProcessStartInfo("/bin/sh", "-c \"sleep 60 & echo $!; wait\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var shell = System.Diagnostics.Process.Start(psi))
+            {
+                int child = int.Parse(shell.StandardOutput.ReadLine());
+                Assert.False(RenmeRix.Extensions.HasExited(shell));
+                shell.KillProcess();
+                Assert.True(shell.WaitForExit(5000));
+                for (int i = 0; i < 50 && Directory.Exists("/proc/" + child); i++) System.Threading.Thread.Sleep(100);
+                Assert.False(Directory.Exists("/proc/" + child));
+            }
+        }
+
+        // RX-7: filter, strings, hashes, the AES pair.
+        [Fact]
+        public void Extensions_FilterStringsAndHashes()
+        {
+            DataTable filtered = People().FilterByColumn("Name", "O'Brien");
+            Assert.Empty(filtered.Rows.Cast<DataRow>());
+            Assert.Single(People().FilterByColumn("City", "Auckland").Rows.Cast<DataRow>());
+            Assert.Equal(0, People().FilterByColumn("Missing", "x").Rows.Count);
+
+            Assert.Equal("abc", "abcdef".Left(3));
+            Assert.Equal("def", "abcdef".Right(3));
+            Assert.Equal("Hello World", "hello world".ToTitleCase());
+            Assert.Equal("héllo", "héllo".Base64EncodeUTF8().Base64DecodeUTF8());
+            Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", RenmeRix.Extensions.SHA256Hash("abc"));
+            Assert.Equal("secret", "secret".Encrypt("key").Decrypt("key"));
+        }
+
+        [Fact]
+        public void ThymeRules_FlagRaisesOnEverySetAndTimeFormat()
+        {
+            var seen = new List<bool>();
+            Action<bool> handler = v => seen.Add(v);
+            ThymeBool.ValueChanged += handler;
+            try
+            {
+                ThymeBool.BlnExportRunning = false;
+                ThymeBool.BlnExportRunning = false;
+                ThymeBool.BlnExportRunning = true;
+            }
+            finally { ThymeBool.ValueChanged -= handler; ThymeBool.BlnExportRunning = false; }
+            Assert.Equal(new[] { false, false, true }, seen);
+
+            Assert.True(ThymeDate.IsValidHHmmFormat("07:05"));
+            Assert.True(ThymeDate.IsValidHHmmFormat("23:59"));
+            Assert.False(ThymeDate.IsValidHHmmFormat("7:05"));
+            Assert.False(ThymeDate.IsValidHHmmFormat("24:00"));
+            Assert.False(ThymeDate.IsValidHHmmFormat(null));
+        }
+
+        // RX-8: all pages of a query come back through ReadMore.
+        [Fact]
+        public void Intacct_RunQueryGetAllResults_ReadsEveryPage()
+        {
+            var records = Enumerable.Range(1, 5).Select(i => new XElement("ITEM", new XElement("ITEMID", "I" + i), new XElement("NAME", "Item " + i)));
+            var query = new ReadByQuery();
+            query.Fields.Add("ITEMID, NAME");
+            DataTable table = query.RunQueryGetAllResults(new OnlineClient(records, 2));
+            Assert.Equal(5, table.Rows.Count);
+            Assert.Equal("Item 5", table.Rows[4]["NAME"]);
+        }
+
+        // RX-9: values kept by table, branch and key; a rewrite replaces the value.
+        [Fact]
+        public void SqLiteDb_WritesAndReadsValues()
+        {
+            SqLiteDb.Initialize("rx-tests");
+            try
+            {
+                SqLiteDb.WriteValue("Settings", "Main", "Count", 41);
+                SqLiteDb.WriteValue("Settings", "Main", "Count", 42);
+                SqLiteDb.WriteValue("Settings", "Other", "Count", 7);
+                Assert.Equal(42, SqLiteDb.ReadValue<int>("Settings", "Main", "Count"));
+                Assert.Equal("7", SqLiteDb.ReadValueWithCreated("Settings", "Other", "Count").Value);
+            }
+            finally { SqLiteDb.Close(); }
+        }
+
+        // RX-10: dictionary to CSV and back; a delimited string becomes a sorted column.
+        [Fact]
+        public void ThymeData_ConvertsDictionaryAndDelimitedString()
+        {
+            string csv = Path.Combine(TempDir(), "d.csv");
+            ThymeData.Dictionary2Csv(new Dictionary<string, int> { { "b", 2 }, { "a", 1 } }, csv);
+            Assert.Equal(2, ThymeData.Csv2Dictionary<string, int>(csv)["b"]);
+            DataTable options = ThymeData.DelimitedStringToDataTable("pear; apple ;fig", ';');
+            Assert.Equal(new[] { "apple", "fig", "pear" }, options.Rows.Cast<DataRow>().Select(r => (string)r["Option"]));
+        }
+
+        // RX-11: the rate of the range holding the date, from the local VATRates.json; 15 % otherwise.
+        [Fact]
+        public void Vat_RateAtDate_UsesLocalFile()
+        {
+            string before = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = TempDir();
+            try
+            {
+                System.IO.File.WriteAllText("VATRates.json",
+                    "[{\"FromDate\":\"2018-04-01T00:00:00\",\"ToDate\":\"2030-12-31T00:00:00\",\"Rate\":16.0}]");
+                Assert.Equal(1.16, Vat.RateAtDate(new DateTime(2025, 1, 1)), 6);
+                Assert.Equal(1.15, Vat.RateAtDate(new DateTime(2010, 1, 1)), 6);
+            }
+            finally { Environment.CurrentDirectory = before; }
+        }
+
+        // RX-12: the library version is the date its file was written.
+        [Fact]
+        public void VersionInfo_LibraryVersionIsFileDate()
+        {
+            string dll = typeof(VersionInfo).Assembly.Location;
+            Assert.Equal(System.IO.File.GetLastWriteTime(dll).ToString("yyyy.MM.dd") + ".0", VersionInfo.RenmeRixDLL_Version);
+        }
+
+        // RX-13: the machine-name cipher and the Evolution password pair.
+        [Fact]
+        public void MachineNameCryptoAndEvolutionEncryption()
+        {
+            string code = MachineNameCrypto.Encrypt("OFFICE-PC");
+            Assert.NotEqual("OFFICE-PC", code);
+            Assert.Equal("OFFICE-PC", MachineNameCrypto.Decrypt(code));
+
+            string stored = EvolutionEncryption.Encrypt("Evo pass1");
+            Assert.Equal("Evo pass1", EvolutionEncryption.Decrypt(stored));
+            Assert.True(EvolutionEncryption.ValidatePassword("Evo pass1", stored));
+            Assert.False(EvolutionEncryption.ValidatePassword("evo pass1", stored));
         }
     }
 }

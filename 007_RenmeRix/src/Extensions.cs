@@ -4,7 +4,6 @@ using Intacct.SDK.Functions.Common;
 using Intacct.SDK.Functions.Common.NewQuery;
 using Intacct.SDK.Xml;
 using Newtonsoft.Json;
-using S22.Imap;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +14,6 @@ using System.Dynamic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Management;
 using System.Net;
 using System.Net.Mail;
 using System.Runtime.CompilerServices;
@@ -31,7 +29,7 @@ using static RenmeRix.Extensions;
 
 namespace RenmeRix
 {
-    public static class Extensions
+    public static partial class Extensions
     {
 
         public static DataTable FilterByColumn(this DataTable dataTable, string columnName, string value)
@@ -131,7 +129,7 @@ namespace RenmeRix
                     string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, typeof(T).Name.SanitizeFileName("_"));
                     Directory.CreateDirectory(folder);
                     string filePath = Path.Combine(folder, $"Header {docNo}.xml");
-                    File.WriteAllText(filePath, itemXml);
+                    System.IO.File.WriteAllText(filePath, itemXml);
                     Log.Write($"Saved XML for to file: [{filePath}]", ConsoleColor.Gray);
                 }
                 docNo = ExtractXMLValue(itemXml, "DOCHDRID");
@@ -143,7 +141,7 @@ namespace RenmeRix
                     string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, typeof(T).Name.SanitizeFileName("_"));
                     Directory.CreateDirectory(folder);
                     string filePath = Path.Combine(folder, $"Lines {docNo}.xml");
-                    File.WriteAllText(filePath, itemXml);
+                    System.IO.File.WriteAllText(filePath, itemXml);
                     Log.Write($"Saved XML for to file: [{filePath}]", ConsoleColor.Gray);
                 }
                 try

@@ -43,16 +43,16 @@ namespace RenmeRix
             bool isFirstRow = true;
             // HasHeaderRecord follows the flag, so in header mode the reader takes the first
             // record as field names rather than data.
-            CsvConfiguration cfg = new CsvConfiguration() { Delimiter = separator, IgnoreQuotes = false, HasHeaderRecord = useHeaderAsColumnNames };
+            CsvConfiguration cfg = new CsvConfiguration(System.Globalization.CultureInfo.InvariantCulture) { Delimiter = separator, HasHeaderRecord = useHeaderAsColumnNames };
             // The first pass only measures the widest record in the whole file, so that headerless
             // tables get enough columns even when the first row is short.
             CsvHelper.CsvReader r = new CsvHelper.CsvReader(new StreamReader(fi.FullName), cfg);
             int maxColumnCount = 0;
             while (r.Read())
             {
-                if (r.CurrentRecord.Length > maxColumnCount)
+                if (r.Parser.Record.Length > maxColumnCount)
                 {
-                    maxColumnCount = r.CurrentRecord.Length;
+                    maxColumnCount = r.Parser.Record.Length;
                 }
             }
             // The first reader has reached the end of the file, so a fresh reader is opened below
@@ -61,6 +61,7 @@ namespace RenmeRix
 
             int record = 0;
             r = new CsvHelper.CsvReader(new StreamReader(fi.FullName), cfg);
+            if (useHeaderAsColumnNames && r.Read()) r.ReadHeader();
             while (r.Read())
             {
                 record += 1;
@@ -74,7 +75,7 @@ namespace RenmeRix
                         // Headers that are empty are skipped, so their fields never reach the
                         // table. A header name that appears twice makes Columns.Add throw a
                         // DuplicateNameException.
-                        foreach(var fieldHeader in r.FieldHeaders.Where(h => !String.IsNullOrEmpty(h)))
+                        foreach(var fieldHeader in r.HeaderRecord.Where(h => !String.IsNullOrEmpty(h)))
                         {
                             tb.Columns.Add(fieldHeader, typeof(string));
                         }
@@ -95,9 +96,9 @@ namespace RenmeRix
                 newRow = tb.NewRow();
                 // FieldHeaders is used when headers were read, and values are then looked up by
                 // name. Fields beyond the named headers are not copied.
-                if (r.FieldHeaders != null)
+                if (r.HeaderRecord != null)
                 {
-                    foreach (var fieldHeader in r.FieldHeaders.Where(h => !String.IsNullOrEmpty(h)))
+                    foreach (var fieldHeader in r.HeaderRecord.Where(h => !String.IsNullOrEmpty(h)))
                     {
                         newRow[fieldHeader] = r.GetField<string>(fieldHeader);
                     }
@@ -107,7 +108,7 @@ namespace RenmeRix
                     int col = 0;
                     // Headerless records are copied by position, so a short record leaves its
                     // trailing columns empty.
-                    foreach (string value in r.CurrentRecord)
+                    foreach (string value in r.Parser.Record)
                     {
                         if (col <= maxColumnCount)
                         {
@@ -115,7 +116,7 @@ namespace RenmeRix
                         }
                         else
                         {
-                            Log.Write($"Invalid number of columns on line {record} expected {maxColumnCount + 1} got {r.CurrentRecord.Length + 1}", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                            Log.Write($"Invalid number of columns on line {record} expected {maxColumnCount + 1} got {r.Parser.Record.Length + 1}", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
                         }
                         col++;
                     }

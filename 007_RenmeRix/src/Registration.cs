@@ -108,7 +108,7 @@ namespace RenmeRix
         public static int DaysLeft(string shortProgramCode, string connectionString = "", bool showLogging = true)
         {
             string appDir = AppDomain.CurrentDomain.BaseDirectory;
-            if (connectionString == "" && !File.Exists(Path.Combine(appDir, "License.db")))
+            if (connectionString == "" && !System.IO.File.Exists(Path.Combine(appDir, "License.db")))
                 return 0;
 
             var init = Initialize.Instance;

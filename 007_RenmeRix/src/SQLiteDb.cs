@@ -20,7 +20,7 @@ namespace RenmeRix
         /// The one connection shared by all methods. Null or not open means uninitialized, and
         /// every public read or write rejects that with InvalidOperationException.
         /// </summary>
-        private static System.Data.SQLite.SQLiteConnection _connection;
+        private static Microsoft.Data.Sqlite.SqliteConnection _connection;
         /// <summary>
         /// Full path of the database file, set by Initialize and used in its error messages.
         /// </summary>
@@ -59,7 +59,7 @@ namespace RenmeRix
                 _databasePath = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, fileName);
 
                 // Create connection string with all required options
-                string connectionString = $"Data Source={_databasePath};Version=3;New=True;Compress=True;";
+                string connectionString = $"Data Source={_databasePath};";
 
                 // Native-library failures are caught before the general case so each gets its own
                 // message. Every branch resets _connection to null so later calls see the store as
@@ -67,7 +67,7 @@ namespace RenmeRix
                 // exception.
                 try
                 {
-                    _connection = new System.Data.SQLite.SQLiteConnection(connectionString);
+                    _connection = new Microsoft.Data.Sqlite.SqliteConnection(connectionString);
                     _connection.Open();
                 }
                 catch (System.DllNotFoundException ex)
@@ -131,7 +131,7 @@ namespace RenmeRix
                 $"ErrorMessage TEXT, " +
                 $"PRIMARY KEY (Branch, Key));";
 
-            using (var checkCmd = new System.Data.SQLite.SQLiteCommand(createTableSql, _connection))
+            using (var checkCmd = new Microsoft.Data.Sqlite.SqliteCommand(createTableSql, _connection))
             {
                 try
                 {
@@ -167,7 +167,7 @@ namespace RenmeRix
 
                 // The update runs first so an existing row keeps its Created stamp; a new row is
                 // inserted below only when no row matched.
-                using (var updateCmd = new System.Data.SQLite.SQLiteCommand(updateSql, _connection))
+                using (var updateCmd = new Microsoft.Data.Sqlite.SqliteCommand(updateSql, _connection))
                 {
                     // Values are stored as invariant-culture text, so 1.5 is saved as "1.5"
                     // whatever the machine's locale. Null becomes SQL NULL, which ReadValue later
@@ -188,7 +188,7 @@ namespace RenmeRix
                             string insertSql =
                                 $"INSERT INTO {safeTableName} (Branch, Key, Value, Created, LastUpdated, ErrorMessage) VALUES (@branch, @key, @value, @created, @lastUpdated, @errorMessage);";
 
-                            using (var insertCmd = new System.Data.SQLite.SQLiteCommand(insertSql, _connection))
+                            using (var insertCmd = new Microsoft.Data.Sqlite.SqliteCommand(insertSql, _connection))
                             {
                                 insertCmd.Parameters.AddWithValue("@branch", branch);
                                 insertCmd.Parameters.AddWithValue("@key", valueName);
@@ -225,7 +225,7 @@ namespace RenmeRix
                 string safeTableName = QuoteIdentifier(tableName);
                 string selectSql = $"SELECT Value FROM {safeTableName} WHERE Branch = @branch AND Key = @key;";
 
-                using (var selectCmd = new System.Data.SQLite.SQLiteCommand(selectSql, _connection))
+                using (var selectCmd = new Microsoft.Data.Sqlite.SqliteCommand(selectSql, _connection))
                 {
                     selectCmd.Parameters.AddWithValue("@branch", branch);
                     selectCmd.Parameters.AddWithValue("@key", valueName);
@@ -280,7 +280,7 @@ namespace RenmeRix
                 string safeTableName = QuoteIdentifier(tableName);
                 string selectSql = $"SELECT Value, Created FROM {safeTableName} WHERE Branch = @branch AND Key = @key;";
 
-                using (var selectCmd = new System.Data.SQLite.SQLiteCommand(selectSql, _connection))
+                using (var selectCmd = new Microsoft.Data.Sqlite.SqliteCommand(selectSql, _connection))
                 {
                     selectCmd.Parameters.AddWithValue("@branch", branch);
                     selectCmd.Parameters.AddWithValue("@key", valueName);

@@ -66,7 +66,7 @@ namespace RenmeRix
                         string serializedOutput = JsonConvert.SerializeObject(LatestRatesLocal, Formatting.Indented);
                         if (ReadRate != serializedOutput)
                         {
-                            File.WriteAllText(Environment.CurrentDirectory + @"\VATRates.json", serializedOutput);
+                            System.IO.File.WriteAllText(Environment.CurrentDirectory + @"\VATRates.json", serializedOutput);
                         }
                     }
                     else

@@ -30,7 +30,7 @@ namespace RenmeRix
                 // Built from the local last-write time of the assembly file as yyyy.MM.dd with
                 // ".0" appended, so it changes whenever the file is rewritten, not with the
                 // assembly's declared version.
-                return File.GetLastWriteTime(Assembly.GetExecutingAssembly().Location).ToString("yyyy.MM.dd") + ".0";
+                return System.IO.File.GetLastWriteTime(Assembly.GetExecutingAssembly().Location).ToString("yyyy.MM.dd") + ".0";
             }
         }
 
@@ -66,7 +66,7 @@ namespace RenmeRix
             {
                 // Uses the same date-based scheme as the add-on version, applied to the entry
                 // assembly that started the process.
-                return File.GetLastWriteTime(Assembly.GetEntryAssembly().Location).ToString("yyyy.MM.dd") + ".0";
+                return System.IO.File.GetLastWriteTime(Assembly.GetEntryAssembly().Location).ToString("yyyy.MM.dd") + ".0";
             }
         }
         /// <summary>
@@ -77,7 +77,7 @@ namespace RenmeRix
             get
             {
                 // The unformatted local timestamp behind Exe_Version.
-                return File.GetLastWriteTime(Assembly.GetEntryAssembly().Location);
+                return System.IO.File.GetLastWriteTime(Assembly.GetEntryAssembly().Location);
             }
         }
     }

@@ -369,7 +369,7 @@ namespace RenmeRix.GUI
         /// Detailed logging is on only while a log.txt file sits in the application folder; the
         /// check touches the disk on every read.
         /// </summary>
-        private bool _log { get { return File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log.txt")); } }
+        private bool _log { get { return System.IO.File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log.txt")); } }
 
         /// <summary>
         /// Queries the databases available on a given server.
