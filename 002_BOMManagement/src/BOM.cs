@@ -78,7 +78,6 @@ namespace BOM_Management
             BomComponents.Columns.Add("BomCode");
             BomComponents.Columns.Add("ItemID", typeof(int));
             BomComponents.Columns.Add("Processed", typeof(bool));
-            try { DatabaseContext.ExecuteCommandNonQuery("DROP TABLE WhseStk"); } catch (Exception) { }
 
             this.CostPerWarehouse = DatabaseContext.ExecuteCommandScalar("SELECT CASE WHEN S.bCostPerWarehouse = 1 THEN 1 ELSE 0 END FROM StDfTbl S").ToString() == "1";
             App.Log.Write($"We are using {(this.CostPerWarehouse ? "cost per warehouse" : "cost per item")}", "Initialize");
@@ -234,7 +233,7 @@ namespace BOM_Management
 		
         /// <summary>
         /// transactionCodeId is used for every posting. The stock account of parentId2's item group
-        /// becomes the credit account for the component issues. Errors are not rethrown; callers
+        /// becomes the debit account for the component issues. Errors are not rethrown; callers
         /// must read ErrorMessage.
         /// </summary>
         public void Manufacture(bool validateOnly, int transactionCodeId, int parentId2)
@@ -283,7 +282,7 @@ namespace BOM_Management
 
                     InventoryItem parentItem = new InventoryItem(parentId2);
                     App.Log.Write($"Over-riding Debit account ID to: [{parentItem.Group.StockAccountID}]", "Manufacture");
-                    transaction.OverrideCreditAccount = new GLAccount(parentItem.Group.StockAccountID);
+                    transaction.OverrideDebitAccount = new GLAccount(parentItem.Group.StockAccountID);
 
                     transaction.Reference = refx;
                     transaction.ExtOrderNo = $"Component [{itemCode}] Out of Stock";
@@ -322,7 +321,7 @@ namespace BOM_Management
                             // quantity before this run's increase. Which quantity is used depends
                             // on the costing mode.
                             double qtyBoF = this.CostPerWarehouse ? itemWh.QtyFree : item.QtyFree;
-                            float itemUnitCost = float.Parse(dr["UnitCost"].ToString());
+                            double itemUnitCost = double.Parse(dr["UnitCost"].ToString());
                             // The cost of one unit of this assembly is the sum of child UnitCost *
                             // ProductionQty. For example, 4 at 1.50 plus 2 at 3.00 gives 12.
                             // Sub-assembly children already carry their new average from an
@@ -371,22 +370,22 @@ namespace BOM_Management
 
                             // The invariant culture keeps a decimal point, not a comma, in the SQL
                             // text.
-                            string sqlUnitCost = bomItemUnitCost.ToString(CultureInfo.InvariantCulture);
-                            // The stored AverageCost is the rolled-up cost, while aveUnitCost
-                            // stays only in the in-memory row. In per-warehouse mode only the
+                            string sqlUnitCost = aveUnitCost.ToString(CultureInfo.InvariantCulture);
+                            // The stored AverageCost is aveUnitCost, the value the in-memory
+                            // row keeps. In per-warehouse mode only the
                             // ToWarehouse row is updated; otherwise every warehouse row of the
                             // item is updated.
                             if (this.CostPerWarehouse)
                             {
                                 string sql = $"UPDATE _etblStockCosts SET AverageCost = {sqlUnitCost} WHERE StockID = {item.LongID} AND WhseID = {warehouse.LongID} ";
                                 DatabaseContext.ExecuteCommandNonQuery(sql);
-                                App.Log.Write($"Updated StkItems & Warehouse AverageCost to: {bomItemUnitCost}", "Manufacture");
+                                App.Log.Write($"Updated StkItems & Warehouse AverageCost to: {aveUnitCost}", "Manufacture");
                             }
                             else
                             {
                                 string sql = $"UPDATE _etblStockCosts SET AverageCost = {sqlUnitCost} WHERE StockID = {item.LongID} ";
                                 DatabaseContext.ExecuteCommandNonQuery(sql);
-                                App.Log.Write($"Updated _etblStockCosts AverageCost to: {bomItemUnitCost}", "Manufacture");
+                                App.Log.Write($"Updated _etblStockCosts AverageCost to: {aveUnitCost}", "Manufacture");
                             }
                             // The parent's roll-up reads this value, so parents are costed on the
                             // blended average of their sub-assemblies.
@@ -409,7 +408,7 @@ namespace BOM_Management
                                 transaction.Operation = InventoryOperation.Decrease;
 
                                 App.Log.Write($"Over-riding Debit account ID to: [{item.Group.StockAccountID}]", "Manufacture");
-                                transaction.OverrideCreditAccount = new GLAccount(item.Group.StockAccountID);
+                                transaction.OverrideDebitAccount = new GLAccount(item.Group.StockAccountID);
 
                                 transaction.Reference = refx;
                                 transaction.ExtOrderNo = $"Decrease {itemCode}";

@@ -206,8 +206,8 @@ class Session
             case BackupDatabaseStatement bd:
                 var path = ((string)Eval(bd.Devices[0].PhysicalDevice)).Replace('\\', '/');
                 var dir = Path.GetDirectoryName(Path.GetFullPath(path));
-                Directory.CreateDirectory(dir);
-                File.Delete(path);
+                try { Directory.CreateDirectory(dir); File.Delete(path); }
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { throw new TsqlError(3201, $"Cannot open backup device '{path}'. {e.Message}"); }
                 using (var dest = new SqliteConnection("Data Source=" + path))
                 {
                     dest.Open(); Engine.Open(bd.DatabaseName.Value).C.BackupDatabase(dest);
@@ -280,7 +280,11 @@ class Session
             using var cmd = Command(sql, ps ?? vars, null);
             using var r = cmd.ExecuteReader();
             var res = new Result { Names = new string[r.FieldCount], Decl = new string[r.FieldCount], Rows = new() };
-            for (int i = 0; i < r.FieldCount; i++) res.Names[i] = r.GetName(i);
+            for (int i = 0; i < r.FieldCount; i++)
+            {
+                res.Names[i] = r.GetName(i);
+                try { res.Decl[i] = r.GetDataTypeName(i); } catch (InvalidOperationException) { } // declared type, so an empty result keeps its column types
+            }
             while (r.Read())
             {
                 var row = new object[r.FieldCount];
@@ -338,7 +342,7 @@ static class Types
         if (k == 'd' && scale == 0)
             foreach (var v in vals) try { scale = Math.Max(scale, Math.Min(10, (decimal.GetBits((decimal)Conv('d', v))[3] >> 16) & 0xFF)); } catch (FormatException) { }
         if (k == '?')
-            k = vals.Count == 0 ? 'S' : vals.All(v => v is long l && l >= int.MinValue && l <= int.MaxValue) ? 'i' : vals.All(v => v is long) ? 'b'
+            k = vals.Count == 0 ? (d == "INTEGER" ? 'i' : 'S') : vals.All(v => v is long l && l >= int.MinValue && l <= int.MaxValue) ? 'i' : vals.All(v => v is long) ? 'b'
                 : vals.All(v => v is long || v is double) ? 'f' : vals.All(v => v is byte[]) ? 'B'
                 : vals.All(v => v is string s && DateTime.TryParseExact(s, new[] { Render.DateFormat, "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd" }, CultureInfo.InvariantCulture, 0, out _)) ? 'D' : 'S';
         try { foreach (var v in vals) Conv(k, v); } catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) { k = 'S'; }

@@ -219,7 +219,8 @@ CREATE TEMP VIEW sys_objects AS SELECT name COLLATE NOCASE AS name, name COLLATE
   FROM main.sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\_\_%' ESCAPE '\';
 CREATE TEMP VIEW sys_tables AS SELECT * FROM sys_objects WHERE type = 'U';
 CREATE TEMP VIEW sysobjects AS SELECT name, object_id AS id, type AS xtype, type AS type, 1 AS uid FROM sys_objects;
-CREATE TEMP VIEW sys_columns AS SELECT m.name COLLATE NOCASE AS object_id, p.name COLLATE NOCASE AS name, p.cid + 1 AS column_id
+CREATE TEMP VIEW sys_columns AS SELECT m.name COLLATE NOCASE AS object_id, p.name COLLATE NOCASE AS name, p.cid + 1 AS column_id,
+  p.pk > 0 AND p.type = 'INTEGER' AND m.sql LIKE '%AUTOINCREMENT%' AS is_identity, 0 AS is_computed
   FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view');
 CREATE TEMP TABLE sys_databases (name TEXT COLLATE NOCASE, database_id INTEGER);
 CREATE TEMP VIEW sys_dm_exec_requests AS SELECT 0 AS percent_complete, 0 AS database_id, '' AS command WHERE 0;";

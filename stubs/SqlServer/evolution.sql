@@ -1,4 +1,4 @@
--- Stands in for an empty Evolution company (and common) database: the tables and columns that the first
+-- Stands in for an empty company (and common) database of the accounting system: the tables and columns that the first
 -- commit's code and stubs/Pastel.Evolution touch, in their plainest form, with the rows a new company has.
 CREATE TABLE _etblSystem (idSystem int IDENTITY(1,1) PRIMARY KEY, cIdentity varchar(100) NULL, cValue varchar(100) NULL);
 CREATE TABLE Entities (idEntities int IDENTITY(1,1) PRIMARY KEY, Name varchar(100) NULL);

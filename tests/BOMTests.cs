@@ -1,0 +1,99 @@
+using System;
+using System.Data;
+using System.Linq;
+using BOM_Management;
+using Pastel.Evolution;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("SqlServer")]
+    public class BOMTests
+    {
+        private readonly SqlStandIn server;
+        public BOMTests(SqlStandIn server) => this.server = server;
+
+        /// <summary>
+        /// A new company: MASTER (1) = 2 x SUB (2) + 1 x RAW1 (3, from W2); SUB = 3 x RAW2 (4, from W1).
+        /// Cost per item (per warehouse): MASTER 10 (10), SUB 0 (0), RAW1 4 (5), RAW2 2 (3). On hand: MASTER 5, RAW1 10, RAW2 20.
+        /// GL accounts: 1 raw stock, 2 finished stock, 3 adjustments (transaction code 1).
+        /// </summary>
+        private void NewCompany(bool costPerWarehouse = false)
+        {
+            DatabaseContext.CreateConnection(server.Builder("Bom" + Guid.NewGuid().ToString("N")).ConnectionString);
+            DatabaseContext.ExecuteCommandNonQuery(@"
+                INSERT INTO WhseMst (Code) VALUES ('W1'), ('W2');
+                INSERT INTO Accounts (Master_Sub_Account) VALUES ('RawStock'), ('FinStock'), ('Adjust');
+                INSERT INTO GrpTbl (StGroup, StockAccLink) VALUES ('RAW', 1), ('FIN', 2);
+                INSERT INTO TrCodes (iModule, Code, iGLAccountID) VALUES (0, 'ADJ', 3);
+                INSERT INTO StkItem (Code, ItemGroup, BomCode, WhseItem, Qty_On_Hand) VALUES ('MASTER', 'FIN', 'B', 1, 5), ('SUB', 'FIN', 'B', 1, 0), ('RAW1', 'RAW', NULL, 1, 10), ('RAW2', 'RAW', NULL, 1, 20);
+                INSERT INTO BomMast (BomStockLink, BomStockCode) VALUES (1, 'MASTER'), (2, 'SUB');
+                INSERT INTO BomComp (BomMasterKey, ComponentStockLink, ComponentIndex, ProductionQty, DefaultWhseID) VALUES (1, 2, 1, 2, 1), (1, 3, 2, 1, 2), (2, 4, 1, 3, 1);
+                INSERT INTO _etblStockCosts (StockID, AverageCost) VALUES (1, 10), (2, 0), (3, 4), (4, 2);
+                INSERT INTO WhseStk (WHStockLink, WHWhseID, fAverageCost) VALUES (1, 1, 10), (2, 1, 0), (3, 2, 5), (4, 1, 3);
+                INSERT INTO _etblStockDetails (StockID, WhseID) VALUES (1, 1), (2, 1), (3, 2), (4, 1);
+                INSERT INTO _etblStockQtys (StockID, WhseID, QtyOnHand) VALUES (1, 1, 5), (3, 2, 10), (4, 1, 20);");
+            if (costPerWarehouse) DatabaseContext.ExecuteCommandNonQuery("UPDATE StDfTbl SET bCostPerWarehouse = 1");
+        }
+
+        private static string Rows(string sql) =>
+            string.Join("; ", DatabaseContext.ExecuteCommandDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)));
+
+        /// <summary>Quantity and cost of each item, per warehouse quantities, and the number of stock and GL postings.</summary>
+        private static string State() =>
+            Rows("SELECT Qty_On_Hand, (SELECT AverageCost FROM _etblStockCosts WHERE StockID = StockLink) FROM StkItem ORDER BY StockLink") + " | " +
+            Rows("SELECT StockID, WhseID, QtyOnHand FROM _etblStockQtys WHERE QtyOnHand <> 0 ORDER BY StockID") + " | " +
+            Rows("SELECT (SELECT COUNT(*) FROM PostST), (SELECT COUNT(*) FROM PostGL)");
+
+        private static BOM Run(double qty, bool validateOnly)
+        {
+            var bom = new BOM("MASTER", qty) { TxDate = new DateTime(2026, 3, 2), ToWarehouse = "W1" };
+            bom.Manufacture(validateOnly, 1, 1);
+            return bom;
+        }
+
+        [Fact]
+        public void Expand_TwoLevelBom_ScalesQuantities_InBothCostModes()
+        {
+            foreach (bool perWarehouse in new[] { false, true })
+            {
+                NewCompany(perWarehouse);
+                var bom = new BOM("MASTER", 2);
+                bom.PopulateBomComponents();
+                // item, scaled quantity, warehouse drawn from, manufacturing cost (leaf rows only)
+                Assert.Equal(perWarehouse ? "MASTER 2  ; SUB 4 W1 ; RAW1 2 W2 10; RAW2 12 W1 36" : "MASTER 2  ; SUB 4 W1 ; RAW1 2 W2 8; RAW2 12 W1 24",
+                             string.Join("; ", bom.BomComponents.Rows.Cast<DataRow>().Select(r => $"{r["ItemCode"]} {r["QtyToManufacture"]} {r["DrawFromWarehouse"]} {r["Manuf. Cost"]}")));
+            }
+        }
+
+        [Fact]
+        public void Manufacture_PostsIssuesAndReceipts_AndStoresTheAverageCost()
+        {
+            NewCompany();
+            Assert.Equal("Success", Run(2, false).ErrorMessage);
+            // SUB costs 3 x 2 = 6; MASTER's 5 at 10 plus 2 at 2 x 6 + 4 average to 82 / 7.
+            Assert.Equal($"7 {82.0 / 7}; 0 6; 8 4; 8 2 | 1 1 7; 3 2 8; 4 1 8 | 5 10", State());
+            // The components' value, 2 x 4 + 12 x 2, leaves the raw stock account for the finished stock account.
+            Assert.Equal("32 32", Rows("SELECT SUM(CASE WHEN AccountLink = 1 THEN Credit - Debit END), SUM(CASE WHEN AccountLink = 2 THEN Debit - Credit END) FROM PostGL"));
+        }
+
+        [Fact]
+        public void Manufacture_ValidateOnly_LeavesTheDatabaseAsItWas()
+        {
+            NewCompany();
+            string before = State();
+            Assert.Equal("Success", Run(2, true).ErrorMessage);
+            Assert.Equal(before, State());
+        }
+
+        [Fact]
+        public void Manufacture_TooLittleStock_GivesInsufficientQuantity_AndUndoesTheIssues()
+        {
+            NewCompany();
+            string before = State();
+            // RAW1 (5 of 10) is issued first, then RAW2 needs 3 x 2 x 5 = 30 of 20.
+            Assert.StartsWith("Insufficient quantity on hand of item: RAW2 in warehouse W1", Run(5, false).ErrorMessage);
+            Assert.Equal(before, State());
+        }
+    }
+}
