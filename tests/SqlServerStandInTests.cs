@@ -9,6 +9,9 @@ using RenmeRix;
 using RenmeRix.Evolution;
 using Xunit;
 
+// Log and the DatabaseContexts are static, so test classes run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>
@@ -61,6 +64,7 @@ namespace Tests
 
         public void Dispose()
         {
+            RenmeRix.Evolution.DatabaseContext.DBConnection?.Close(); // later tests log to the box and file only
             try { process.Kill(); process.WaitForExit(5000); } catch (InvalidOperationException) { }
             process.Dispose();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }

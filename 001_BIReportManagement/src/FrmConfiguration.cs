@@ -141,7 +141,7 @@ namespace BI_Report_Management
             {
                 // If the file is missing, the table has no columns at all. CheckMissingColumns
                 // below adds them.
-                dtReports = File.ReadCSVAsDataTable(Application.StartupPath + "\\" + "config.ini", "|", hasHeaderRow: true);
+                dtReports = File.ReadCSVAsDataTable(Application.StartupPath + "\\" + "config.ini", "|", useHeaderAsColumnNames: true);
             }
             catch (System.IO.FileNotFoundException)
             {
@@ -228,9 +228,8 @@ namespace BI_Report_Management
                     , System.AppDomain.CurrentDomain.BaseDirectory + "config.ini"
                     , "|"
                     , true
-                    , printColumnHeader: true
-                    , dontQuoteNumeric: true
-                    , overwriteFile: false
+                    , exportHeader: true
+                    , append: false
                 );
 
                 // Excel Control
@@ -400,11 +399,11 @@ namespace BI_Report_Management
             // test FTP
             try
             {
-                using (FtpClient ftp = new FtpClient(txtFTPServer.Text, int.Parse(txtFTPPort.Text), txtFTPUser.Text, txtFTPPassword.Text))
+                using (FtpClient ftp = new FtpClient(txtFTPServer.Text, txtFTPUser.Text, txtFTPPassword.Text, int.Parse(txtFTPPort.Text)))
                 {
                     // This timeout applies only to the FTP attempt. The SFTP client keeps its own
                     // default.
-                    ftp.ConnectTimeout = 5000; // milli-seconds
+                    ftp.Config.ConnectTimeout = 5000; // milli-seconds
                     ftp.Connect();
                     ftp.Disconnect();
                 }

@@ -42,11 +42,11 @@ namespace BI_Report_Management
                 while (true)
                 {
                     DirectoryInfo di = new(AppDomain.CurrentDomain.BaseDirectory + "Logs");
-                    di.DeleteFilesInFolderOlderThan(180, ["*.txt"]);
+                    di.DeleteFilesInFolderOlderThan(180, ["*.txt"], false, SearchOption.AllDirectories);
                     di.DeleteEmptyDirectories(["Logs"]);
 
                     di = new(AppDomain.CurrentDomain.BaseDirectory + "Archive");
-                    di.DeleteFilesInFolderOlderThan(180, ["*.*"]);
+                    di.DeleteFilesInFolderOlderThan(180, ["*.*"], false, SearchOption.AllDirectories);
                     di.DeleteEmptyDirectories(["Archive"]);
 
                     Thread.Sleep(new TimeSpan(1, 0, 0, 0));
@@ -199,7 +199,7 @@ namespace BI_Report_Management
             {
                 RenmeRix.Extensions.UpdateTextThreadSafe(txtTime, DateTime.Now.ToString("HH:mm"));
                 Thread.Sleep(1000);
-                if (configFile.ReadValue<bool>("Excel", "Close") == false) return;
+                if (configFile.ReadValue<bool>("Excel", "Close") == false) continue;
                 // CloseTime is cut to its first five characters, for example "18:30:00" to
                 // "18:30". The loop runs every second, so the kill repeats on each pass during
                 // that minute.
@@ -210,7 +210,7 @@ namespace BI_Report_Management
                     KillAllExcelProcesses();
                 }
 
-                int daysLeft = Registration.DaysLeft("BI");
+                int daysLeft = Registration.DaysLeft("BI", "", false);
 
                 // Only the scheduler thread is stopped. Manual runs from the menu start their own
                 // threads.
@@ -275,15 +275,14 @@ namespace BI_Report_Management
             workingDaysCountry.Add(DayOfWeek.Saturday);
             workingDaysCountry.Add(DayOfWeek.Sunday);
 
-            // Only the day number changes; year and month are always the current ones. int.Parse
-            // throws on a non-numeric entry such as LastDayOfMonth. The constructor throws for a
-            // day past this month's end, for example 31 in a 30-day month.
-            DateTime date = new DateTime(DateTime.Now.Year, DateTime.Now.Month, int.Parse(day));
-            DateTime newDate = date.AddWorkingDays(daysToAdd, workingDaysCountry, countryCode);
-
-            // Only the day number is returned. A result that falls in the next month is still
-            // compared with today's day in the current month.
-            return newDate.Day.ToString();
+            // The day is shifted from last month and from this month, so a shift past a month end
+            // lands in the next month. An entry that is not a day of that month (LastDayOfMonth,
+            // blank, 31 in a 30-day month) never matches. Today's day number is returned on a match.
+            foreach (DateTime month in new[] { DateTime.Today.AddMonths(-1), DateTime.Today })
+                if (int.TryParse(day, out int d) && d <= DateTime.DaysInMonth(month.Year, month.Month) &&
+                    new DateTime(month.Year, month.Month, d).AddWorkingDays(daysToAdd, workingDaysCountry, countryCode) == DateTime.Today)
+                    return DateTime.Now.Day.ToString();
+            return "";
         }
 
         double MinutesAllowedToRun => configFile.ReadValue<double>("Email", "MinutesAllowedToRun");
@@ -453,6 +452,7 @@ namespace BI_Report_Management
 
                 Log.Write("Running BICore.exe...", "ExportReport");
                 p.Start();
+                p.BeginOutputReadLine(); p.BeginErrorReadLine(); // drain the pipes so a chatty exporter can't block
 
                 Log.Write($"BICore.exe is running with PID: [{p.Id}]", "ExportReport");
 
@@ -484,7 +484,7 @@ namespace BI_Report_Management
                 // Only exit code 0 counts as success; any other code goes to the retry branch.
                 if (Extensions.ExitCode(p) == 0)
                 {
-                    Log.Write($"BICore.exe closed successfully after: [{stopWatch.Elapsed.TotalMinutes}:0] minutes", Color.Green,
+                    Log.Write($"BICore.exe closed successfully after: [{stopWatch.Elapsed.TotalMinutes:0}] minutes", Color.Green,
                         "ExportReport");
                     Log.Write("Resting for 5 seconds for the file [" + fileName + "] to fully generate and close...",
                         "ExportReport");
@@ -563,10 +563,10 @@ namespace BI_Report_Management
                             // both fail, both messages are logged and the export still counts as
                             // done.
                             using (FluentFTP.FtpClient client =
-                                   new FluentFTP.FtpClient(strFTPIp, int.Parse(strFTPPort), strFTPUsername,
-                                       strFTPPassword))
+                                   new FluentFTP.FtpClient(strFTPIp, strFTPUsername,
+                                       strFTPPassword, int.Parse(strFTPPort)))
                             {
-                                client.ConnectTimeout = 5000;
+                                client.Config.ConnectTimeout = 5000;
                                 client.Connect(); // connect to the FTP server
 
                                 Log.Write("Connected to FTP / FTPs...", Color.Green, "ExportReport");
@@ -613,10 +613,10 @@ namespace BI_Report_Management
                             }
                             catch (Exception exception1)
                             {
-                                Log.Write("Failed to upload file to FTP/FTPs: " + exception.Message, ConsoleColor.Red,
+                                Log.Write("Failed to upload file to FTP/FTPs: " + exception.Message, Color.Red,
                                     "ExportReport");
                                 Log.Write("Failed to upload file to sFTP: " + exception1.Message,
-                                    ConsoleColor.Red, "ExportReport");
+                                    Color.Red, "ExportReport");
                             }
                         }
                     }
@@ -639,7 +639,7 @@ namespace BI_Report_Management
                         throw new Exception($"Failed to export report: {htmlTextBox(drCurrent["Report Name"].ToString())} after 3 attempts." +
                                             $"<br><br>Last exit code was: [{p.ExitCode}] it will be manually run shortly.");
 
-                    Log.Write("Failed to generate report got exit code 1, retrying in 5 seconds...", "ExportReport");
+                    Log.Write($"Failed to generate report got exit code {Extensions.ExitCode(p)}, retrying in 5 seconds...", "ExportReport");
 
                     Thread.Sleep(5000);
                     // Each retry is a nested call with its own catch. A failure inside the retry
@@ -658,8 +658,9 @@ namespace BI_Report_Management
                     string emails = testing ? "report.tester@mail.example" : drCurrent.Field<string>("Email Addresses");
                     string strErrors = configFile.ReadValue("Email", "Errors");
                     emails += "," + strErrors;
-                    customEmail.SendMail("Error: [" + drCurrent["Email Subject"] + "] - Report Name: [" + drCurrent["Report Name"] + "]",
-                        exception.Message, emails, null, null, false, "", "", false);
+                    try { customEmail.SendMail("Error: [" + drCurrent["Email Subject"] + "] - Report Name: [" + drCurrent["Report Name"] + "]",
+                        exception.Message, emails, null, null, false, "", "", false); }
+                    catch (Exception ex3) { Log.Write(ex3, "ExportReport"); } // unhandled here it would end the program
                 }
             }
         }
@@ -710,8 +711,8 @@ namespace BI_Report_Management
             {
                 // Export times must match "HH:mm" exactly as text, so "07:05" matches but "7:05"
                 // never does.
-                DataTable tasks = dtConfig.AsEnumerable().Where(c => c.Field<string>("Export Time (HH:mm)") == timeNow).AsDataView()
-                    .ToTable();
+                DataTable tasks = dtConfig.Clone(); // AsDataView throws PlatformNotSupportedException on Mono
+                foreach (DataRow r in dtConfig.AsEnumerable().Where(c => c.Field<string>("Export Time (HH:mm)") == timeNow)) tasks.ImportRow(r);
                 if (tasks.Rows.Count == 0)
                 {
                     Log.Write("No reports are scheduled to run at: [" + timeNow + "]", "Pulse");

@@ -103,7 +103,7 @@ namespace EmailToIncident
 
             if (RenmeRix.Evolution.DatabaseContext.DBConnection?.State != ConnectionState.Open)
                 RenmeRix.Evolution.DatabaseContext.CreateConnection
-                    (configFile.EvolutionConnectionString.ConnectionString, null);
+                    (configFile.EvolutionConnectionString.ConnectionString, (StatusStrip)null);
         }
 
         /// <summary>
@@ -112,6 +112,7 @@ namespace EmailToIncident
         /// </summary>
         private void LoadEmails()
         {
+            dtEmailAddresses.Clear();
             try
             {
                 // A missing count or one that is not a number ends up in the catch below and shows
@@ -334,7 +335,7 @@ namespace EmailToIncident
                             DateTime emailReceivedDate = currentMessageHeader.DateSent;
                             DateTime cutoffDate = DateTime.Now.AddDays(-7);
 
-                            RenmeRix.Log.Write(string.Format("Email [" + i.ToString() + " of " + messageCount.ToString() + "] with UID: [{0}] Date Received" +
+                            RenmeRix.Log.Write(string.Format("Email [" + (i + 1).ToString() + " of " + messageCount.ToString() + "] with UID: [{0}] Date Received" +
                                     " [{1}] Subject [{2}]", UID, emailReceivedDate.ToString("yyyy/MM/dd"), currentMessageHeader.Subject),
                                 Color.Green, "FetchAllMessages", "", false);
                             TimeSpan dateDif = cutoffDate - emailReceivedDate;
@@ -351,7 +352,7 @@ namespace EmailToIncident
 
                             // The full message is only downloaded after the header checks pass.
                             OpenPop.Mime.Message currentMessage = popClient.GetMessage(i + 1);
-                            RenmeRix.Log.Write(string.Format("Receiving email UID: ({0} / {1}): {2} ", i, messageCount, currentMessage.Headers.Subject), Color.Black, "FetchAllMessages", "", false);
+                            RenmeRix.Log.Write(string.Format("Receiving email UID: ({0} / {1}): {2} ", i + 1, messageCount, currentMessage.Headers.Subject), Color.Black, "FetchAllMessages", "", false);
 
                             DataRow drIncidentSettings = Evo.DatabaseContext.ExecuteCommandSingleRow(
                                 "SELECT TOP 1 vIncidentPrefix, iIncidentPadLength FROM _rtblCMDefaults");
@@ -482,6 +483,7 @@ namespace EmailToIncident
                                 catch (Exception err)
                                 {
                                     RenmeRix.Log.Write(err.Message, Color.Red, "FetchAllMessages", "", false);
+                                    if (Evo.DatabaseContext.IsTransactionPending) Evo.DatabaseContext.RollbackTran();
                                 }
                             }
                             else
@@ -637,7 +639,7 @@ namespace EmailToIncident
                                                  FROM _rtblDocCat 
                                                  WHERE cDescription = '{0}' 
 
-                                                 IF NOT EXISTS (SELECT 1 FROM _rtblDocStore WHERE cDocStoreName = '{1}') 
+                                                 IF NOT EXISTS (SELECT 1 FROM _rtblDocStore WHERE cDocStoreName = '{2}_{3}') 
                                                  BEGIN 
                                                     INSERT INTO _rtblDocStore (     cDocStoreName                              ,     cDocName    , iDocCatID,     cDocDescription , dModified, iAgentID, bIsActive) 
                                                     VALUES                    ('{2}_{3}' ,'{4}', @DocCatID,'{5}'    , @date    , 1       , 1        ) 
@@ -674,7 +676,7 @@ namespace EmailToIncident
                                     // braces in the HTML template are left alone. {0} becomes the
                                     // incident reference and {1} becomes the original subject.
                                     string strSubject = drEmailConfig["Subject"].ToString().Replace("{0}", incident.Reference);
-                                    string strBody = strBodyTemplate.Replace("{0}", incident.Reference).Replace("{1}", currentMessage.Headers.Subject);
+                                    strBody = strBodyTemplate.Replace("{0}", incident.Reference).Replace("{1}", currentMessage.Headers.Subject);
 
                                     //Check if we are debugging.
                                     if (Environment.MachineName != "DEVBOX-PC")

@@ -175,8 +175,7 @@ namespace Document_Import
         private void txtFileName_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
         {
             openFileDialog1.Filter = "csv files (*.csv)|*.csv";
-            openFileDialog1.ShowDialog();
-            txtFileName.Text = openFileDialog1.FileName;
+            if (openFileDialog1.ShowDialog() == DialogResult.OK) txtFileName.Text = openFileDialog1.FileName;
         }
 
         private void cmbCancel_Click(object sender, EventArgs e)
@@ -528,8 +527,8 @@ namespace Document_Import
             this.rgServiceItem.Location = new System.Drawing.Point(6, 44);
             this.rgServiceItem.Name = "rgServiceItem";
             this.rgServiceItem.Properties.Items.AddRange(new DevExpress.XtraEditors.Controls.RadioGroupItem[] {
-            new DevExpress.XtraEditors.Controls.RadioGroupItem(null, "Create new items as service Item"),
-            new DevExpress.XtraEditors.Controls.RadioGroupItem(null, "Allow Negative Stock")});
+            new DevExpress.XtraEditors.Controls.RadioGroupItem(0, "Create new items as service Item"),
+            new DevExpress.XtraEditors.Controls.RadioGroupItem(1, "Allow Negative Stock")});
             this.rgServiceItem.Size = new System.Drawing.Size(385, 27);
             this.rgServiceItem.TabIndex = 7;
             this.rgServiceItem.SelectedIndexChanged += new System.EventHandler(this.rgServiceItem_SelectedIndexChanged);

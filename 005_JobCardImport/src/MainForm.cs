@@ -688,6 +688,7 @@ namespace JobCardImport
             }
             catch (Exception)
             {
+                throw; // a file that cannot be read is reported, not taken as empty
             }
 
             // Unregistered copies get zero or negative days left.
@@ -871,11 +872,10 @@ namespace JobCardImport
                                             if (drJob["RecovAccCode"].ToString().Trim() != string.Empty)
                                             {
                                                 // The recovery account is looked up in the same way
-                                                // as the COS account, and its failure message uses
-                                                // the same wording.
+                                                // as the COS account.
                                                 int AccountID = GLAccount.Find("Master_Sub_Account = '" + drJob["RecovAccCode"]?.ToString().Replace("'", "''") + "'");
                                                 if (AccountID == -1)
-                                                    throw new Exception("COS Account with AccountCode = '" + drJob["RecovAccCode"]?.ToString() + "' not found");
+                                                    throw new Exception("Recovery Account with AccountCode = '" + drJob["RecovAccCode"]?.ToString() + "' not found");
                                                 job.UserFields["iAccountsIdRecovery"] = AccountID;
                                             }
 
@@ -1037,7 +1037,7 @@ namespace JobCardImport
                                         {
                                             int AccountID = GLAccount.Find("Master_Sub_Account = '" + drJob["RecovAccCode"]?.ToString().Replace("'", "''") + "'");
                                             if (AccountID == -1)
-                                                throw new Exception("COS Account with AccountCode = '" + drJob["RecovAccCode"]?.ToString() + "' not found");
+                                                throw new Exception("Recovery Account with AccountCode = '" + drJob["RecovAccCode"]?.ToString() + "' not found");
                                             job.UserFields["iAccountsIdRecovery"] = AccountID;
                                         }
 

@@ -262,8 +262,6 @@ namespace Document_Import
             dtSchedules.Columns.Add("IgnoreOnHoldCustomers");
             dtSchedules.Columns.Add("ConfirmMaximumQuantities");
 
-            gridControl1.DataSource = dtSchedules;
-
             strLocalRoot = config.ReadValue("Syncronisation", "Local Root");
 
             // Start a separate thread to check for old files and delete them
@@ -316,8 +314,7 @@ namespace Document_Import
         {
 
             cmdRefreshLogHistory_Click(null, null);
-            // The log history is refreshed before the schedules load, and this method also makes
-            // dtSchedules the grid's data source.
+            // The log history is refreshed before the schedules load.
             LoadSchedulingAndStartIfRequired();
 
         }

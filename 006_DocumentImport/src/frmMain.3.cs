@@ -27,6 +27,7 @@ namespace Document_Import
     {
             // Get a flag that now when we've started a scheduled run
             Boolean blnScheduledImport = (Boolean)objScheduledImport;
+            this.cmdImport.Enabled = false; // enabled again below only when this file checks clean
 
             // Some logging
             if (fiLogFile != null)
@@ -150,7 +151,7 @@ namespace Document_Import
                     if (line == String.Empty)
                         continue;
 
-                    string[] sline = line.Split(',');
+                    string[] sline = line.TrimStart('\uFEFF').Split(','); // LinePeek rewinds, so a byte-order mark comes back as a character
 
                     DataRow row = this.dtMain.NewRow();
 
@@ -261,11 +262,11 @@ namespace Document_Import
                 if (autoCreateInventoryItemsAsServiceItems == "true") {
 
                     // Item and warehouse pairs are gathered only from rows where column 40 is '0',
-                    // joined as "item|warehouse". A bare "|" means both values are empty.
+                    // joined as "item|warehouse|". A bare "||" means both values are empty.
                     var uniqueItemWarehouseCombinations = GetDistinctValuesInColumn(new string[] { "30", "29" }, '|', "[40] = '0'");
 
                     foreach (var uniqueItemWarehouseCombination in uniqueItemWarehouseCombinations) {
-                        if (uniqueItemWarehouseCombination == null || uniqueItemWarehouseCombination == "|")
+                        if (uniqueItemWarehouseCombination == null || uniqueItemWarehouseCombination == "||")
                             continue;
 
                         String inventoryItem = uniqueItemWarehouseCombination.Split('|')[0];
@@ -290,6 +291,7 @@ namespace Document_Import
                                 // The new warehouse is added to the cache so later GetWarehouse
                                 // lookups in this load find it without creating a duplicate.
                                 LoadedWarehouses.Add(newWh);
+                                dtWhseInfo.Rows.Add(newWh.LongID, newWh.Code, "1", "1"); // and the checks of this load
                             }
                         }
 
@@ -318,6 +320,7 @@ namespace Document_Import
                                 DataRow nr = dtStockInfo.NewRow();
                                 nr["Code"] = newItem.Code;
                                 dtStockInfo.Rows.Add(nr);
+                                if (newItem.IsWarehouseTracked) dtWhseStkInfo.Rows.Add(newItem.LongID, GetWarehouse(warehouse).LongID, strServiceItem != "0", 0);
                             }
                             catch (Exception ex) {
                                 Log($"Failed to create new item: [{inventoryItem}] Error: {ex.Message}", Color.Red);

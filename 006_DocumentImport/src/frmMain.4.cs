@@ -137,7 +137,7 @@ namespace Document_Import
                     // skipping the final error check and the "complete" message.
                     if (toolStripBranch.Visible)
                     {
-                        int branchID = Branch.FindByCode(branch);
+                        int branchID = Pastel.Evolution.Branch.FindByCode(branch);
                         if (branchID == -1)
                         {
                             MessageBoxShow("Unable to find branch with code: " + branch + "\r\nImport Aborted.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);
@@ -770,7 +770,7 @@ namespace Document_Import
                     string branch = currentRows[0]["Branch"].ToString();
                     if (toolStripBranch.Visible)
                     {
-                        int branchID = Branch.FindByCode(branch);
+                        int branchID = Pastel.Evolution.Branch.FindByCode(branch);
                         if (branchID == -1)
                         {
                             MessageBoxShow("Unable to find branch with code: " + branch + "\r\nImport Aborted.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);

@@ -56,6 +56,7 @@ namespace Document_Import
         private async void bbiReloadFile_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
             LoadEvoDefaults();
+            Loaded = false; // serial numbers are collected afresh, as on Open File
 
             progressBar1.Minimum = 0;
             progressBar1.Value = 0;
@@ -77,7 +78,7 @@ namespace Document_Import
                 // thread. Any failure, such as one during form disposal, is ignored.
                 this.Invoke(new Action(() =>
                 {
-                    txtLog.ScrollToBottom();
+                    RenmeRix.Log.ScrollToBottom(txtLog);
                 }));
             }
             catch

@@ -255,7 +255,7 @@ namespace Document_Import
             string docNo = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["1"]);
             string itemCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["30"]);
             if (itemCode.Trim() == "") return;
-            InventoryItem item =new InventoryItem(itemCode);
+            InventoryItem item = InventoryItem.GetByCode(itemCode);
             if (item == null) return;
             // A null link becomes 0, so a line with no warehouse looks for stock rows with
             // WHWhseID 0.
@@ -278,13 +278,13 @@ namespace Document_Import
                 //In credit notes and purchase orders negative QOH can be created
                 if (docType == "1" || docType == "5") return;
                 // Warehouses that allow negative stock skip the quantity check.
-                if (dtWhseStk.Rows[0]["bWHAllowNegStock"].ToString()!="0") return;
+                if (dtWhseStk.Rows[0]["bWHAllowNegStock"].ToString()!="0" && dtWhseStk.Rows[0]["bWHAllowNegStock"].ToString()!="False") return;
                 if (docNo == "0") return;
 
                 Double TotalQtyOnHand = Double.Parse(dtWhseStk.Rows[0]["QtyOnHand"].ToString());
                 // The needed quantity is parsed from the displayed text of column "32"; a
-                // non-numeric value throws here.
-                Double Needed = Double.Parse(gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["32"]));
+                // non-numeric value is left to the quantity check of column "32".
+                if (!Double.TryParse(gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["32"]), out Double Needed)) return;
 
                 if (TotalQtyOnHand < Needed)
                 {
@@ -307,10 +307,9 @@ namespace Document_Import
             }
             else
             {
-                // Both sides of this condition test AllowOnPurchasesDocuments, so the sales flag
-                // is never consulted here and the error fires only when the purchases flag is
-                // false.
-                if (!g.AllowOnPurchasesDocuments || !g.AllowOnPurchasesDocuments)
+                // Purchase documents (2, 3, 5) need the purchases flag, all others the sales flag.
+                string docType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["0"]);
+                if (docType == "2" || docType == "3" || docType == "5" ? !g.AllowOnPurchasesDocuments : !g.AllowOnSalesDocuments)
                 {
                     ErrorFunction("GL Item Not Permitted for use on Sales/Purchase Documents; ", e);
                 }
@@ -449,16 +448,17 @@ namespace Document_Import
                     return "ucIDInv";
                 case 1: //Credit
                     return "ucIDCrn";
-                case 2: //Returns
-                    return "ucIDRts";
-                case 3: // Goods or service RCVD
+                case 2: // Goods or service RCVD
                     return "ucIDGrv";
+                case 3: //Returns
+                    return "ucIDRts";
+                case 6: //Quote: a sales order document
                 case 4: //Sales order
                     return "ucIDSOrd";
                 case 5: //Puchase order
                     return "ucIDPOrd";
                 default:
-                    // Only types 0 to 5 are known; the string overload below also throws if the
+                    // Only types 0 to 6 are known; the string overload below also throws if the
                     // text is not an integer.
                     throw new ArgumentOutOfRangeException("docType", "Invalid document type.");
             }
@@ -615,8 +615,8 @@ namespace Document_Import
             string sql = "";
             string dictionaryCode = "Inv";
             if (docType=="1") dictionaryCode = "Crn";
-            if (docType == "2") dictionaryCode = "Rts";
-            if (docType == "3") dictionaryCode = "Grv";
+            if (docType == "2") dictionaryCode = "Grv";
+            if (docType == "3") dictionaryCode = "Rts";
             if (docType == "4") dictionaryCode = "SOrd";
             if (docType == "5") dictionaryCode = "POrd";
             if (taxRateType == "0")dictionaryCode += "TxST";

@@ -572,7 +572,7 @@ namespace RenmeRix
                     // Blank messages get neither time prefix nor scroll.
                     if (message.Trim() == "")
                     {
-                        rtb.AppendText(message + "\r");
+                        rtb.AppendText(message + "\n");
                     }
                     else
                     {
@@ -586,7 +586,7 @@ namespace RenmeRix
                         rtb.AppendText("[" + DateTime.Now.ToString(_dateFormat) + "] ");
 
                         rtb.SelectionColor = color;
-                        rtb.AppendText(message + "\r");
+                        rtb.AppendText(message + "\n");
                         // Dropping the undo history keeps it from growing with every appended
                         // line.
                         rtb.ClearUndo();

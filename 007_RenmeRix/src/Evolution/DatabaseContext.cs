@@ -689,7 +689,7 @@ namespace RenmeRix.Evolution
             }
             else
             {
-                return ExecuteCommandNonQuery(sqlConnection, DBTransaction, cmd);
+                return ExecuteCommandNonQuery(sqlConnection, sqlConnection == DBConnection ? DBTransaction : null, cmd);
             }
         }
 
@@ -735,6 +735,8 @@ namespace RenmeRix.Evolution
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(100);
             }
+            tmpConn.Close();
+            dbExecute.EndExecuteNonQuery(result);
         }
 
         public static void AddColumnToTable(string tableName, string columnName, string columnType)
@@ -807,9 +809,10 @@ namespace RenmeRix.Evolution
         /// <returns>Return single value from query typed to type T</returns>
         public static T ExecuteCommand<T>(string sql)
         {
-            if (ExecuteCommandDataTable(sql).Rows.Count == 0)
+            DataTable result = ExecuteCommandDataTable(sql);
+            if (result.Rows.Count == 0)
                 throw new Exception("Could not find record related to query: [" + sql + "]");
-            return (T)Convert.ChangeType(ExecuteCommandScalar(sql).ToString(), typeof(T));
+            return (T)Convert.ChangeType(result.Rows[0][0].ToString(), typeof(T));
         }
 
         /// <summary>Executes the passed command using the DBConnection without any transaction</summary>
@@ -820,9 +823,7 @@ namespace RenmeRix.Evolution
         {
             if (con == null)
             {
-                if (ExecuteCommandDataTable(sql).Rows.Count == 0)
-                    throw new Exception("Could not find record related to query: [" + sql + "]");
-                return (T)Convert.ChangeType(ExecuteCommandScalar(sql).ToString(), typeof(T));
+                return ExecuteCommand<T>(sql);
             }
             return (T)Convert.ChangeType(ExecuteCommandScalar(con, null, sql).ToString(), typeof(T));
         }

@@ -46,7 +46,7 @@ namespace RenmeRix.Evolution
 
         /// <summary>
         /// Inserts the row when its key is NULL or 0 (its non-NULL columns only), else updates the row with that key.
-        /// Identity and computed columns are never written; after an insert the new identity is written back into RawFieldData.
+        /// Identity and computed columns are never written; after an insert the new identity and the defaults the database filled in are read back into RawFieldData.
         /// </summary>
         protected void SaveToDB(string table, string keyColumn)
         {
@@ -91,6 +91,16 @@ namespace RenmeRix.Evolution
             object newId = DatabaseContext.ExecuteCommandScalar(DatabaseContext.DBConnection, DatabaseContext.DBTransaction, cmd);
             if (insert && identity != null && newId != null && RawFieldData.Table.Columns.Contains(identity))
                 SetField(identity, newId);
+            if (insert && identity != null && newId != null)
+            {
+                // Reads the new row back, so the values the database filled in (defaults) are in RawFieldData too.
+                cmd = new SqlCommand("SELECT * FROM " + Quote(table) + " WHERE " + Quote(identity) + " = @id");
+                cmd.Parameters.AddWithValue("@id", newId);
+                DataRow saved = DatabaseContext.ExecuteCommandDataTable(DatabaseContext.DBConnection, DatabaseContext.DBTransaction, cmd).Rows[0];
+                foreach (DataColumn column in RawFieldData.Table.Columns)
+                    if (RawFieldData[column] is DBNull && saved.Table.Columns.Contains(column.ColumnName))
+                        SetField(column.ColumnName, saved[column.ColumnName]);
+            }
         }
 
         /// <summary>Loads the one row that the query finds, given its @value parameter, into RawFieldData; throws notFound otherwise.</summary>

@@ -413,7 +413,7 @@ namespace RenmeRix.Evolution {
                     serialNumber.Save();
                 }
             }
-            return id;
+            return GetField<int>("idAssetNo");
         }
         /// <summary>
         /// Doubles single quotes so the value can be placed inside a quoted SQL literal. Null

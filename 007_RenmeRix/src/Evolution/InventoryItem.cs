@@ -397,6 +397,7 @@ namespace RenmeRix.Evolution
         public void Save()
         {
             SaveToDB("StkItem", "StockLink");
+            if (IsWarehouseTracked)
             foreach (WarehouseContext whc in WarehouseContexts)
             {
                 whc.Save();

@@ -66,7 +66,7 @@ namespace RenmeRix.Evolution
                 {
                     // Each line is loaded by its own id, so an order with n lines costs n further
                     // queries.
-                    OrderDetail order = new OrderDetail(line.Field<Int64>("idInvoiceLines"));
+                    OrderDetail order = new OrderDetail(Convert.ToInt64(line["idInvoiceLines"]));
                     Detail.Add(order);
                 }
             }
@@ -198,6 +198,7 @@ namespace RenmeRix.Evolution
 
             // AutoIndex 0 means the header has never been stored. Only then are the extra defaults
             // and the automatic number applied, so saving a loaded order again keeps its number.
+            bool autoNumbered = false;
             if (Id == 0)  //new order
             {
                 SetField("GrvSplitFixedCost", 0);
@@ -245,6 +246,7 @@ namespace RenmeRix.Evolution
                 if (this.UseAutoOrderNumbering)
                 {
                     OrderNum = orderDefaults.NextOrderNumber;
+                    autoNumbered = true;
                 }
             }
 
@@ -264,9 +266,8 @@ namespace RenmeRix.Evolution
                 item.Save(null);
             }
 
-            // Runs at the end of every save, for new and existing orders alike, after the header
-            // and lines are written.
-            orderDefaults.UpdateNextOrderNum();
+            // Advances the counter only when this save took an automatic number.
+            if (autoNumbered) orderDefaults.UpdateNextOrderNum();
         }
     }
 }

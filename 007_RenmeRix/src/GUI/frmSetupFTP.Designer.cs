@@ -102,7 +102,6 @@ namespace RenmeRix.GUI
             // 
             // cmbSave
             // 
-            this.cmbSave.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.cmbSave.Location = new System.Drawing.Point(283, 416);
             this.cmbSave.Name = "cmbSave";
             this.cmbSave.Size = new System.Drawing.Size(75, 25);
@@ -333,6 +332,7 @@ namespace RenmeRix.GUI
             // nudPort
             // 
             this.nudPort.Location = new System.Drawing.Point(349, 40);
+            this.nudPort.Maximum = new decimal(new int[] { 65535, 0, 0, 0 });
             this.nudPort.Name = "nudPort";
             this.nudPort.Size = new System.Drawing.Size(61, 20);
             this.nudPort.TabIndex = 5;
