@@ -52,13 +52,13 @@ namespace Tests
             return port;
         }
 
-        /// <summary>A server module of Debian's python3 (python3-pyftpdlib, python3-aiosmtpd) on 127.0.0.1:port, stopped on Dispose.</summary>
+        /// <summary>A server module of Debian's python3 (python3-pyftpdlib, python3-aiosmtpd), or another program (sshd), on 127.0.0.1:port, stopped on Dispose.</summary>
         private sealed class LocalServer : IDisposable
         {
             private readonly Process process;
-            public LocalServer(string args, int port)
+            public LocalServer(string args, int port, string program = "/usr/bin/python3")
             {
-                process = Process.Start(new ProcessStartInfo("/usr/bin/python3", args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+                process = Process.Start(new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
                 process.OutputDataReceived += (s, e) => { };
                 process.ErrorDataReceived += (s, e) => { };
                 process.BeginOutputReadLine();
@@ -159,6 +159,38 @@ namespace Tests
             Assert.Equal(-3, Registration.DaysLeft("ZE", cs, false));
         }
 
+        // RX-2: the registration dialog stores the typed key protected in License.db beside the program, or as the _idife row,
+        // where DaysLeft then reads it.
+        [Fact]
+        public void Register_StoresTheTypedKeyWhereDaysLeftReadsIt()
+        {
+            DateTime end = DateTime.Today.AddDays(30);
+            string key = $"t0-{end.Day}-t2-{end.Year}-t4-{end.Month}-t6-t7", licence = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "License.db");
+            string cs = server.Builder("Lic" + Guid.NewGuid().ToString("N")).ConnectionString;
+            // The click is posted, so the timer is free to close the message box it shows.
+            List<string> Register(string connectionString) => AnsweringMessageBoxes(() => Registration.Register("ZR", connectionString), dialog =>
+            {
+                AllControls(dialog).OfType<TextBox>().Single(t => !t.ReadOnly).Text = key;
+                dialog.BeginInvoke((Action)AllControls(dialog).OfType<Button>().Single(b => b.Text == "Register").PerformClick);
+            });
+            try
+            {
+                Assert.Contains(Register(""), t => t.Contains("expires in 30 days"));
+                string stored = new ConfigFile(licence).ReadValue("ZR", "Key");
+                Assert.Equal((false, key), (stored.Contains(key), Encryption.UnprotectPassword(stored)));
+                Assert.Equal(30, Registration.DaysLeft("ZR", "", false));
+            }
+            finally { System.IO.File.Delete(licence); }
+
+            Assert.Contains(Register(cs), t => t.Contains("expires in 30 days"));
+            using (var con = new SqlConnection(cs))
+            {
+                con.Open();
+                Assert.Equal(key, new SqlCommand("SELECT Serial FROM _idife WHERE ProductName = 'ZR'", con).ExecuteScalar());
+            }
+            Assert.Equal(30, Registration.DaysLeft("ZR", cs, false));
+        }
+
         // RX-4: registered databases that the server really holds are listed, the last pick is reselected, Select opens and saves it.
         [Fact]
         public void SelectEvoDB_ListsRegisteredDatabasesThatExistAndOpensThePick()
@@ -257,6 +289,37 @@ namespace Tests
             Assert.Equal("/data/in", config.ReadValue("FTP", "DefaultLocalDir"));
             Assert.Equal(port.ToString(), config.ReadValue("FTP", "Port"));
             Assert.Equal("pass", Encryption.UnprotectPassword(config.ReadValue("FTP", "Password")));
+        }
+
+        // RX-5: with SFTP and a key file the dialog tests against a local OpenSSH server (openssh-server) and saves.
+        [Fact]
+        public void SetupFTP_TestsAgainstAnSftpServerWithAKeyFileAndSaves()
+        {
+            string dir = TempDir(), remote = Path.Combine(dir, "in"), sshdConfig = Path.Combine(dir, "sshd_config");
+            Directory.CreateDirectory(Path.Combine(remote, "sub"));
+            System.IO.File.WriteAllText(Path.Combine(remote, "a.csv"), "a");
+            foreach (string name in new[] { "host", "user" })
+                Process.Start(new ProcessStartInfo("ssh-keygen", $"-q -t ed25519 -N \"\" -f \"{dir}/{name}\"") { UseShellExecute = false }).WaitForExit();
+            int port = FreePort();
+            System.IO.File.WriteAllLines(sshdConfig, new[] { "ListenAddress 127.0.0.1", "Port " + port, $"HostKey {dir}/host", $"PidFile {dir}/sshd.pid",
+                $"AuthorizedKeysFile {dir}/user.pub", "StrictModes no", "UsePAM no", "PermitRootLogin prohibit-password", "Subsystem sftp internal-sftp" });
+            Directory.CreateDirectory("/run/sshd"); // sshd's privilege separation folder, which only its service start makes
+            var config = new ConfigFile(Path.Combine(dir, "Settings.ini"));
+            foreach (var (key, value) in new[] { ("Protocol", "SFTP - SSH File Transfer Protocol"), ("Host", "127.0.0.1"), ("Port", port.ToString()),
+                         ("LogonType", "Key File"), ("User", Environment.UserName), ("KeyFile", dir + "/user"), ("DefaultRemoteDir", remote) })
+                config.WriteValue("FTP", key, value);
+            using (new LocalServer($"-D -e -f \"{sshdConfig}\"", port, "/usr/sbin/sshd"))
+            using (var form = new frmSetupFTP(config))
+            {
+                form.Show();
+                Assert.True(Find<TextBox>(form, "txtKeyFile").Visible);
+                Assert.Contains(AnsweringMessageBoxes(Find<Button>(form, "btnTest").PerformClick), t => t.Contains("saw 1 files"));
+                Assert.Equal("True", config.ReadValue("FTP", "ConnectionTested"));
+
+                Find<TextBox>(form, "txtDefaultArchiveDir").Text = "/archive";
+                AnsweringMessageBoxes(Find<Button>(form, "cmbSave").PerformClick);
+            }
+            Assert.Equal(("/archive", "Key File"), (config.ReadValue("FTP", "DefaultRemoteArchiveDir"), config.ReadValue("FTP", "LogonType")));
         }
 
         // RX-14: connect with a status strip, one counter number per read, a pending transaction kept off other connections,
