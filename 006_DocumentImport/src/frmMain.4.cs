@@ -82,15 +82,14 @@ namespace Document_Import
 
             // Groups the rows into documents keyed by the upper-cased "column 3 || column 4" pair,
             // which is the document number and the account. The Contains test keeps each key once,
-            // so a document spread over many rows is imported one time. Doc types 0, 1 and 4 are
-            // customer documents and 2, 3 and 5 are supplier documents. Any other type is skipped,
-            // including 6, even though the header code below handles 6 as a quote.
+            // so a document spread over many rows is imported one time. Doc types 0, 1, 4 and 6 (quote)
+            // are customer documents and 2, 3 and 5 are supplier documents. Any other type is skipped.
             foreach (DataRow row in dtMain.Rows)
             {
                 string docType = row[0].ToString();
 
                 if (!linesCustomer.Contains(row[3].ToString().ToUpper() + "||" + row[4].ToString().ToUpper()) &&
-                   ((docType == "0") || (docType == "1") || (docType == "4")))
+                   ((docType == "0") || (docType == "1") || (docType == "4") || (docType == "6")))
                     linesCustomer.Add(row[3].ToString().ToUpper() + "||" + row[4].ToString().ToUpper());
 
                 if (!linesSupplier.Contains(row[3].ToString().ToUpper() + "||" + row[4].ToString().ToUpper()) &&
@@ -133,15 +132,14 @@ namespace Document_Import
                     // Only currentRows[0] is read for them.
                     string branch = currentRows[0]["Branch"].ToString();
                     // The branch context is switched only when the company itself has branch ID 0
-                    // (head office). A missing branch code stops the whole import with return,
-                    // skipping the final error check and the "complete" message.
+                    // (head office). A missing branch code stops the loop and fails the run.
                     if (toolStripBranch.Visible)
                     {
                         int branchID = Pastel.Evolution.Branch.FindByCode(branch);
                         if (branchID == -1)
                         {
                             MessageBoxShow("Unable to find branch with code: " + branch + "\r\nImport Aborted.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);
-                            return;
+                            f++; break; // counted as a failure, so the run is rolled back rather than committed half done
                         }
                         string strSQLBranch = "SELECT cValue FROM _etblSystem WHERE cIdentity = 'CompanyBranchID' ";
                         string currentBranch = DatabaseContext.ExecuteCommandScalar(strSQLBranch).ToString();
@@ -774,7 +772,7 @@ namespace Document_Import
                         if (branchID == -1)
                         {
                             MessageBoxShow("Unable to find branch with code: " + branch + "\r\nImport Aborted.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);
-                            return;
+                            f++; break; // counted as a failure, so the run is rolled back rather than committed half done
                         }
                         string strSQLBranch = "SELECT cValue FROM _etblSystem WHERE cIdentity = 'CompanyBranchID' ";
                         string currentBranch = DatabaseContext.ExecuteCommandScalar(strSQLBranch).ToString();

@@ -132,9 +132,6 @@ namespace Document_Import
             {
                 var di = new DirectoryInfo(strLocalRoot);
                 string strHasHeader = config.ReadValue("Open File", "Has Header");
-                // The flag is set true only when the config value is exactly "false"; any other
-                // value, including a missing one, leaves it false.
-                containsHeaderLine = strHasHeader == "false";
 
                 var fiList = new List<FileInfo>();
                 foreach (var fi in di.GetFiles("*.csv", SearchOption.TopDirectoryOnly))
@@ -164,6 +161,9 @@ namespace Document_Import
                         }));
 
                         file = fi.FullName;
+                        containsHeaderLine = strHasHeader == "true"; // per file: LoadFile sets it when it sees a header line
+                        progressBar1.Minimum = 0; // as the menu handlers do: RunChecks leaves it at 1
+                        Loaded = false;
                         intImportFileFormat = 0; // CSV
                         FromWarehouseCode = string.Empty;
                         await LoadFile(true);
@@ -178,13 +178,26 @@ namespace Document_Import
                             // the file is neither imported nor moved.
                             var blnConfirmMaximumQuantities = bool.Parse(ConfirmMaximumQuantities);
                             var blnImportAsNonStock = bool.Parse(Process);
-                            // Here ImportDocuments runs without the BeginTran/CommitTran wrapper
-                            // used by the manual import button.
-                            ImportDocuments(true, blnConfirmMaximumQuantities, blnImportAsNonStock);
+                            // One transaction per file, as on the manual import: a failed file leaves
+                            // nothing behind and goes to the error folder.
+                            bool blnImported = false;
+                            DatabaseContext.BeginTran();
+                            try
+                            {
+                                ImportDocuments(true, blnConfirmMaximumQuantities, blnImportAsNonStock);
+                                DatabaseContext.CommitTran();
+                                blnImported = true;
+                            }
+                            catch (Exception ex)
+                            {
+                                DatabaseContext.RollbackTran();
+                                Log(ex.Message, Color.Red);
+                            }
 
                             try
                             {
-                                RenmeRix.File.MoveToProcessedFolder(fi);
+                                if (blnImported) RenmeRix.File.MoveToProcessedFolder(fi);
+                                else RenmeRix.File.MoveToErrorFolder(fi);
                             }
                             catch (Exception)
                             {
@@ -194,7 +207,7 @@ namespace Document_Import
                                 config.AddFileToIgnoreList(fi.Name);
                             }
                         }
-                        else
+                        else if (System.IO.File.Exists(fi.FullName)) // LoadFile has already moved a file with errors
                         {
                             try
                             {

@@ -480,6 +480,7 @@ namespace Document_Import
             string docType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["0"]);
             string docNumber = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["3"]);
             string UDFs = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["39"]);
+            if (!int.TryParse(docType, out int knownType) || knownType < 0 || knownType > 6) return; // CheckDocTypes marks an unknown type; UDFPrefix would throw
             string sql = "SELECT cFieldName, " +
                                 "cFieldDescription " +
                          "FROM _rtblUserDict " +
