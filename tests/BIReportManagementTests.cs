@@ -186,6 +186,24 @@ namespace Tests
             System.IO.File.Delete(recent);
         }
 
+        // BI-8: while [Excel] Close is True, an unlicensed copy (no License.db) stops the scheduler thread.
+        [Fact]
+        public void Unlicensed_StopsTheSchedulerWhileExcelCloseIsOn()
+        {
+            frmMain main = NewMain(NewDir(), 25);
+            var config = Field<ConfigFile>(main, "configFile");
+            config.WriteValue("Excel", "Close", "True");
+            config.WriteValue("Excel", "CloseTime", "00:00:00");
+            var scheduler = new Thread(() => Thread.Sleep(Timeout.Infinite)) { IsBackground = true };
+            scheduler.Start();
+            typeof(frmMain).GetField("mainThread", Private).SetValue(main, scheduler);
+
+            var watcher = new Thread(() => Invoke(main, "ExcelAndRegistration")) { IsBackground = true };
+            watcher.Start();
+            Assert.True(watcher.Join(10000));
+            Assert.True(scheduler.Join(5000));
+        }
+
         // Runs ExportReport for a report with the given day settings and an empty command, and tells
         // from its log whether the day rules let it through.
         static bool RunsToday(params string[] settings)

@@ -269,7 +269,8 @@ namespace Tests
             using (frmMain form = Start())
             {
                 string logs = Path.Combine(Application.StartupPath, "Logs");
-                string[] made = { "2001.01.01 10.00.00.log", "2001.01.02 10.00.00.log", "notes.log" };
+                // Dated ahead of every real run log: only the 63 highest-sorting names are listed.
+                string[] made = { "2999.01.01 10.00.00.log", "2999.01.02 10.00.00.log", "notes.log" };
                 foreach (string name in made) System.IO.File.WriteAllText(Path.Combine(logs, name), "");
                 try
                 {
