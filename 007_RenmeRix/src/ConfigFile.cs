@@ -147,19 +147,21 @@ namespace RenmeRix
         /// <summary>The connection string of a section; a non-empty databaseName replaces the saved database.</summary>
         private SqlConnectionStringBuilder BuildConnection(string section, string databaseName)
         {
-            var builder = new SqlConnectionStringBuilder
-            {
-                DataSource = ReadValue(section, "Server"),
-                InitialCatalog = string.IsNullOrEmpty(databaseName) ? ReadValue(section, "Database") : databaseName,
-                TrustServerCertificate = true
-            };
             string user = ReadValue(section, "User");
+            return ConnectionBuilder(ReadValue(section, "Server"), string.IsNullOrEmpty(databaseName) ? ReadValue(section, "Database") : databaseName,
+                user, user == "" ? "" : Encryption.UnprotectPassword(ReadValue(section, "Password")));
+        }
+
+        /// <summary>A connection to the database on the server; an empty user means Windows login.</summary>
+        public static SqlConnectionStringBuilder ConnectionBuilder(string server, string database, string user, string password)
+        {
+            var builder = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = database, TrustServerCertificate = true };
             if (user == "")
                 builder.IntegratedSecurity = true;
             else
             {
                 builder.UserID = user;
-                builder.Password = Encryption.UnprotectPassword(ReadValue(section, "Password"));
+                builder.Password = password;
             }
             return builder;
         }

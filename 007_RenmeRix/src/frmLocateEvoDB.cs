@@ -4,7 +4,6 @@
  * ShowDialog the public configFile holds the chosen connection.
  */
 using System;
-using System.Data.SqlClient;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -68,13 +67,8 @@ namespace RenmeRix
             return boxes;
         }
 
-        private static string ConnectionString(TextBox[] boxes)
-        {
-            var builder = new SqlConnectionStringBuilder { DataSource = boxes[0].Text.Trim(), InitialCatalog = boxes[1].Text.Trim(), TrustServerCertificate = true, ConnectTimeout = 15 };
-            if (boxes[2].Text.Trim() == "") builder.IntegratedSecurity = true;
-            else { builder.UserID = boxes[2].Text.Trim(); builder.Password = boxes[3].Text; }
-            return builder.ConnectionString;
-        }
+        private static string ConnectionString(TextBox[] boxes) =>
+            ConfigFile.ConnectionBuilder(boxes[0].Text.Trim(), boxes[1].Text.Trim(), boxes[2].Text.Trim(), boxes[3].Text).ConnectionString;
 
         /// <summary>"" when both connect, else what failed.</summary>
         private string Failures()

@@ -89,10 +89,10 @@ namespace RenmeRix.Evolution
                 cmd.Parameters.AddWithValue("@key", key);
             }
             object newId = DatabaseContext.ExecuteCommandScalar(DatabaseContext.DBConnection, DatabaseContext.DBTransaction, cmd);
-            if (insert && identity != null && newId != null && RawFieldData.Table.Columns.Contains(identity))
-                SetField(identity, newId);
             if (insert && identity != null && newId != null)
             {
+                if (RawFieldData.Table.Columns.Contains(identity))
+                    SetField(identity, newId);
                 // Reads the new row back, so the values the database filled in (defaults) are in RawFieldData too.
                 cmd = new SqlCommand("SELECT * FROM " + Quote(table) + " WHERE " + Quote(identity) + " = @id");
                 cmd.Parameters.AddWithValue("@id", newId);
