@@ -64,15 +64,17 @@ namespace Tests
         {
             string dir = NewDir(), file = "sales" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".csv";
             Directory.CreateDirectory(Path.Combine(dir, "ftp", "up"));
-            using (var smtp = new Server("-m aiosmtpd -n -l 127.0.0.1:{0} -c aiosmtpd.handlers.Mailbox " + Path.Combine(dir, "mail")))
-            using (var ftp = new Server("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d " + Path.Combine(dir, "ftp") + " -u bi -P secret"))
+            int smtpPort = LocalServer.FreePort();
+            using (new LocalServer("-m aiosmtpd -n -l 127.0.0.1:" + smtpPort + " -c aiosmtpd.handlers.Mailbox " + Path.Combine(dir, "mail"), smtpPort))
             {
-                frmMain main = NewMain(dir, smtp.Port);
+                int ftpPort = LocalServer.FreePort();
+                using var ftp = new LocalServer("-m pyftpdlib -i 127.0.0.1 -p " + ftpPort + " -w -d " + Path.Combine(dir, "ftp") + " -u bi -P secret", ftpPort);
+                frmMain main = NewMain(dir, smtpPort);
                 DataRow report = Report("Sales", "Export Time (HH:mm)", DateTime.Now.ToString("HH:mm"), "Day of Month", DateTime.Today.Day.ToString(),
                     "BIC Execution command", @"C:\BI\BICore.exe " + Path.Combine(dir, "out", file) + " Daily Sales",
                     "Export Folder Name", Path.Combine(dir, "out"), "Export File Name", file, "Zip", "1",
                     "Email Report", "1", "Email Addresses", "boss@example.com", "Email Subject", "Daily",
-                    "Upload To FTP", "1", "FTP Server IP", "127.0.0.1", "FTP Server Port", ftp.Port.ToString(),
+                    "Upload To FTP", "1", "FTP Server IP", "127.0.0.1", "FTP Server Port", ftpPort.ToString(),
                     "FTP Username", "bi", "FTP Password", "secret", "FTP Folder", "up", "FTP Filename", "sales.csv");
                 typeof(frmMain).GetField("dtConfig", Private).SetValue(main, report.Table);
 
@@ -96,9 +98,10 @@ namespace Tests
         public void FailingExporter_IsTriedThreeTimesThenTheErrorIsMailed()
         {
             string dir = NewDir();
-            using (var smtp = new Server("-m aiosmtpd -n -l 127.0.0.1:{0} -c aiosmtpd.handlers.Mailbox " + Path.Combine(dir, "mail")))
+            int smtpPort = LocalServer.FreePort();
+            using (new LocalServer("-m aiosmtpd -n -l 127.0.0.1:" + smtpPort + " -c aiosmtpd.handlers.Mailbox " + Path.Combine(dir, "mail"), smtpPort))
             {
-                frmMain main = NewMain(dir, smtp.Port);
+                frmMain main = NewMain(dir, smtpPort);
                 string log = Export(main, Report("Broken", "Day of Month", DateTime.Today.Day.ToString(),
                     "BIC Execution command", @"C:\BI\missing\BICore.exe out.csv", "Export Folder Name", dir, "Export File Name", "out.csv",
                     "Email Report", "1", "Email Addresses", "boss@example.com", "Email Subject", "Daily"),
@@ -257,29 +260,6 @@ namespace Tests
             for (var sw = Stopwatch.StartNew(); sw.Elapsed.TotalSeconds < seconds; Thread.Sleep(200))
                 if (condition()) return true;
             return condition();
-        }
-
-        // A Debian python3 server on a free 127.0.0.1 port ({0} in the arguments), ended on Dispose.
-        sealed class Server : IDisposable
-        {
-            readonly Process process;
-            public readonly int Port;
-
-            public Server(string arguments)
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                process = Process.Start(new ProcessStartInfo("/usr/bin/python3", string.Format(arguments, Port)) { UseShellExecute = false });
-                WaitFor(() => { try { using (new TcpClient("127.0.0.1", Port)) return true; } catch (SocketException) { return false; } }, 15);
-            }
-
-            public void Dispose()
-            {
-                process.Kill();
-                process.WaitForExit();
-            }
         }
     }
 }

@@ -104,19 +104,13 @@ namespace Tests
             System.IO.File.WriteAllText(Path.Combine(maildir, "new", "2.eml"), Mail("alice@example.test", "Subject: Re: INC000001 still\r\n", "Still broken."));
             System.IO.File.WriteAllText(Path.Combine(maildir, "new", "3.eml"), Mail("bob@example.test", "", "No subject."));
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int smtpPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int smtpPort = LocalServer.FreePort();
             string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "OpenPop", "pop3-server.sh"));
             Run("bash", $"\"{script}\" 995 \"{maildir}\" support@example.test secret \"{Path.Combine(temp, "pop")}\"");
-            var smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m aiosmtpd -n -l 127.0.0.1:{smtpPort} -c aiosmtpd.handlers.Mailbox \"{smtpdir}\"") { UseShellExecute = false });
+            var smtp = new LocalServer($"-m aiosmtpd -n -l 127.0.0.1:{smtpPort} -c aiosmtpd.handlers.Mailbox \"{smtpdir}\"", smtpPort);
             ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) => true;
             try
             {
-                for (int i = 0; ; i++)
-                    try { using (new TcpClient("127.0.0.1", smtpPort)) break; }
-                    catch (SocketException) when (i < 100) { Thread.Sleep(100); }
                 var config = new ConfigFile(Path.Combine(data, "Settings.ini"));
                 config.SaveConnection("Evolution", "127.0.0.1," + server.Port, db, "sa", "sa");
                 config.SaveConnection("Common", "127.0.0.1," + server.Port, db, "sa", "sa");
@@ -158,7 +152,7 @@ namespace Tests
                 Pastel.Evolution.DatabaseContext.DBConnection?.Close();
                 RenmeRix.Evolution.DatabaseContext.DBConnection?.Close();
                 Run("dovecot", $"-c \"{Path.Combine(temp, "pop", "dovecot.conf")}\" stop");
-                try { smtp.Kill(); smtp.WaitForExit(5000); } catch (InvalidOperationException) { }
+                smtp.Dispose();
                 Directory.Delete(data, true);
                 // frmMain files the mails under BaseDirectory + "Data", which lacks the separator in the test host.
                 if (Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "Data")) Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "Data", true);

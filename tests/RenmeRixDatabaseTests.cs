@@ -43,39 +43,6 @@ namespace Tests
             return dir;
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        /// <summary>A server module of Debian's python3 (python3-pyftpdlib, python3-aiosmtpd), or another program (sshd), on 127.0.0.1:port, stopped on Dispose.</summary>
-        private sealed class LocalServer : IDisposable
-        {
-            private readonly Process process;
-            public LocalServer(string args, int port, string program = "/usr/bin/python3")
-            {
-                process = Process.Start(new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-                process.OutputDataReceived += (s, e) => { };
-                process.ErrorDataReceived += (s, e) => { };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                for (int i = 0; ; i++)
-                {
-                    try { using (new TcpClient("127.0.0.1", port)) break; }
-                    catch (SocketException) when (i < 100 && !process.HasExited) { Thread.Sleep(100); }
-                }
-            }
-            public void Dispose()
-            {
-                try { process.Kill(); process.WaitForExit(5000); } catch (InvalidOperationException) { }
-                process.Dispose();
-            }
-        }
-
         private static T Find<T>(Control root, string name) where T : Control => (T)root.Controls.Find(name, true)[0];
 
         private static IEnumerable<Control> AllControls(Control root) =>
@@ -270,7 +237,7 @@ namespace Tests
             string root = TempDir(), remote = Path.Combine(root, "in");
             Directory.CreateDirectory(Path.Combine(remote, "sub"));
             System.IO.File.WriteAllText(Path.Combine(remote, "a.csv"), "a");
-            int port = FreePort();
+            int port = LocalServer.FreePort();
             var config = new ConfigFile(Path.Combine(TempDir(), "Settings.ini"));
             foreach (var (key, value) in new[] { ("Protocol", "FTP - File Transfer Protocol"), ("Host", "127.0.0.1"), ("Port", port.ToString()),
                          ("User", "user"), ("Password", Encryption.ProtectPassword("pass")), ("DefaultRemoteDir", "/in") })
@@ -300,7 +267,7 @@ namespace Tests
             System.IO.File.WriteAllText(Path.Combine(remote, "a.csv"), "a");
             foreach (string name in new[] { "host", "user" })
                 Process.Start(new ProcessStartInfo("ssh-keygen", $"-q -t ed25519 -N \"\" -f \"{dir}/{name}\"") { UseShellExecute = false }).WaitForExit();
-            int port = FreePort();
+            int port = LocalServer.FreePort();
             System.IO.File.WriteAllLines(sshdConfig, new[] { "ListenAddress 127.0.0.1", "Port " + port, $"HostKey {dir}/host", $"PidFile {dir}/sshd.pid",
                 $"AuthorizedKeysFile {dir}/user.pub", "StrictModes no", "UsePAM no", "PermitRootLogin prohibit-password", "Subsystem sftp internal-sftp" });
             Directory.CreateDirectory("/run/sshd"); // sshd's privilege separation folder, which only its service start makes
@@ -515,7 +482,7 @@ namespace Tests
         [Fact]
         public void Email_SetupSendThymeMailAndCustomEmailReachTheSmtpServer()
         {
-            int port = FreePort();
+            int port = LocalServer.FreePort();
             string maildir = Path.Combine(TempDir(), "mail"), data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
             using (new LocalServer($"-m aiosmtpd -n -l 127.0.0.1:{port} -c aiosmtpd.handlers.Mailbox \"{maildir}\"", port))
             {

@@ -31,10 +31,7 @@ namespace Tests
             string dll = Path.GetFullPath(Path.Combine(baseDir, "..", "..", "..", "..", "stubs", "SqlServer", "bin", config, "net10.0", "SqlServer.dll"));
             if (!System.IO.File.Exists(dll))
                 throw new FileNotFoundException("Build stubs/SqlServer first (the solution builds it).", dll);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            Port = LocalServer.FreePort();
             DataDir = Path.Combine(Path.GetTempPath(), "sqlstandin-" + Guid.NewGuid().ToString("N"));
             process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --port {Port} --data \"{DataDir}\"")
             {
