@@ -189,13 +189,15 @@ namespace Tests
             System.IO.File.Delete(recent);
         }
 
-        // BI-8: while [Excel] Close is True, an unlicensed copy (no License.db) stops the scheduler thread.
-        [Fact]
-        public void Unlicensed_StopsTheSchedulerWhileExcelCloseIsOn()
+        // BI-8: an unlicensed copy (no License.db) stops the scheduler thread, whether [Excel] Close is on or off.
+        [Theory]
+        [InlineData("True")]
+        [InlineData("False")]
+        public void Unlicensed_StopsTheSchedulerWhateverExcelCloseSays(string close)
         {
             frmMain main = NewMain(NewDir(), 25);
             var config = Field<ConfigFile>(main, "configFile");
-            config.WriteValue("Excel", "Close", "True");
+            config.WriteValue("Excel", "Close", close);
             config.WriteValue("Excel", "CloseTime", "00:00:00");
             var scheduler = new Thread(() => Thread.Sleep(Timeout.Infinite)) { IsBackground = true };
             scheduler.Start();

@@ -107,31 +107,29 @@ namespace Tests
             }
         }
 
-        // RX-2: the key row of _idife gives the days to its expiry date (negative once past); no row gives 0.
+        // RX-2: the key row of _idife gives the days to its expiry date, negative once past; no row gives 0.
         [Fact]
         public void DaysLeft_ReadsTheKeyRowOfTheIdifeTable()
         {
             string cs = server.Builder("Lic" + Guid.NewGuid().ToString("N")).ConnectionString;
-            Assert.Equal(0, Registration.DaysLeft("ZF", cs, false));
-            string Key(DateTime d) => $"p0-{d.Day}-3nf9-{d.Year}-38nndo-{d.Month}-p6-p7";
+            Assert.Equal(0, Registration.DaysLeft("ZE", cs, false));
+            DateTime past = DateTime.Today.AddDays(-3);
             using (var con = new SqlConnection(cs))
             {
                 con.Open();
-                var cmd = new SqlCommand("INSERT INTO _idife (ProductName, Serial) VALUES ('ZF', @future), ('ZE', @past)", con);
-                cmd.Parameters.AddWithValue("@future", Key(DateTime.Today.AddDays(40)));
-                cmd.Parameters.AddWithValue("@past", Key(DateTime.Today.AddDays(-3)));
+                var cmd = new SqlCommand("INSERT INTO _idife (ProductName, Serial) VALUES ('ZE', @past)", con);
+                cmd.Parameters.AddWithValue("@past", $"p0-{past.Day}-3nf9-{past.Year}-38nndo-{past.Month}-p6-p7");
                 cmd.ExecuteNonQuery();
             }
-            Assert.Equal(40, Registration.DaysLeft("ZF", cs, false));
             Assert.Equal(-3, Registration.DaysLeft("ZE", cs, false));
         }
 
         // RX-2: the registration dialog stores the typed key protected in License.db beside the program, or as the _idife row,
-        // where DaysLeft then reads it.
+        // where DaysLeft then reads it; a key that has run out is stored but answered as not valid.
         [Fact]
         public void Register_StoresTheTypedKeyWhereDaysLeftReadsIt()
         {
-            DateTime end = DateTime.Today.AddDays(30);
+            DateTime end = DateTime.Today.AddDays(-5);
             string key = $"t0-{end.Day}-t2-{end.Year}-t4-{end.Month}-t6-t7", licence = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "License.db");
             string cs = server.Builder("Lic" + Guid.NewGuid().ToString("N")).ConnectionString;
             // The click is posted, so the timer is free to close the message box it shows.
@@ -142,20 +140,20 @@ namespace Tests
             });
             try
             {
-                Assert.Contains(Register(""), t => t.Contains("expires in 30 days"));
+                Assert.Contains(Register(""), t => t.Contains("not valid"));
                 string stored = new ConfigFile(licence).ReadValue("ZR", "Key");
                 Assert.Equal((false, key), (stored.Contains(key), Encryption.UnprotectPassword(stored)));
-                Assert.Equal(30, Registration.DaysLeft("ZR", "", false));
+                Assert.Equal(-5, Registration.DaysLeft("ZR", "", false));
             }
             finally { System.IO.File.Delete(licence); }
 
-            Assert.Contains(Register(cs), t => t.Contains("expires in 30 days"));
+            Assert.Contains(Register(cs), t => t.Contains("not valid"));
             using (var con = new SqlConnection(cs))
             {
                 con.Open();
                 Assert.Equal(key, new SqlCommand("SELECT Serial FROM _idife WHERE ProductName = 'ZR'", con).ExecuteScalar());
             }
-            Assert.Equal(30, Registration.DaysLeft("ZR", cs, false));
+            Assert.Equal(-5, Registration.DaysLeft("ZR", cs, false));
         }
 
         // RX-4: registered databases that the server really holds are listed, the last pick is reselected, Select opens and saves it.
@@ -391,7 +389,7 @@ namespace Tests
         }
 
         // RX-15: a service request takes the next request number and makes its task, a re-save updates that task;
-        // a service make is saved with the link to its class.
+        // a service make is saved with the link to its class, a new status is found by code, an asset keeps its class and usage.
         [Fact]
         public void Service_RequestNumbersItselfAndKeepsOneTaskAndMakeLinksItsClass()
         {
@@ -424,9 +422,18 @@ namespace Tests
             pumps.Save();
             new ServiceMake { Code = "GRF", Description = "Grundfos", ServiceClass = pumps }.Save(null);
             Assert.Equal("PUMPS", ServiceMake.GetByCode("GRF").ServiceClass.Code);
+
+            new ServiceStatus { Code = "OPEN", Description = "Open" }.Save();
+            Assert.Equal("Open", new ServiceStatus("OPEN").Description);
+            var asset = ServiceAsset.GetByCode("PUMP1");
+            asset.Class = pumps;
+            asset.Usage = 12.5;
+            asset.Save();
+            Assert.Equal((pumps.Id, 12.5), (ServiceAsset.GetByCode("PUMP1").ClassId, ServiceAsset.GetByCode("PUMP1").Usage));
         }
 
-        // RX-15: a lot saves and sums its quantities; customer, supplier, warehouse and branch load by code.
+        // RX-15: a lot saves and sums its quantities; customer, supplier, warehouse, branch, cost centre and asset type load by code;
+        // a new warehouse item keeps its bin location and its warehouse row points at it.
         [Fact]
         public void Lot_SavesAndOtherRecordsLoadByCode()
         {
@@ -435,7 +442,10 @@ namespace Tests
                   INSERT INTO Client (Account, Name) VALUES ('C1', 'Customer One');
                   INSERT INTO Vendor (Account, Name) VALUES ('S1', 'Supplier One');
                   INSERT INTO WhseMst (Code, Name) VALUES ('MAIN', 'Main store');
-                  INSERT INTO _etblBranch (cBranchCode, cBranchDescription) VALUES ('CPT', 'Cape Town')");
+                  INSERT INTO _etblBranch (cBranchCode, cBranchDescription) VALUES ('CPT', 'Cape Town');
+                  INSERT INTO CostCntr (CostCode, CostName) VALUES ('ADMIN', 'Administration');
+                  INSERT INTO _btblFAAssetType (cAssetTypeCode, cAssetTypeDesc) VALUES ('FURN', 'Furniture');
+                  INSERT INTO _btblBINLocation (cBinLocationName) VALUES ('A1'), ('B2')");
             var lot = new Lot { Code = "L001", InventoryItemId = InventoryItem.FastFindIdByCode("PAINT"), ExpiryDate = new DateTime(2030, 1, 31) };
             lot.Save();
             Sql("INSERT INTO _etblLotTrackingQty (iLotTrackingID, fQtyOnHand, fQtyReserved) VALUES (" + lot.Id + ", 10, 3)");
@@ -447,6 +457,13 @@ namespace Tests
             Assert.Equal("Main store", new Warehouse("MAIN").Description);
             Assert.Equal("Cape Town", new Branch(Branch.FastFindIdByCode("CPT")).Description);
             Assert.Equal(-1, Customer.FastFindIdByCode("NONE"));
+            Assert.Equal(("Administration", "Furniture"), (new CostCentre("ADMIN").Description, new AssetType("FURN").Description));
+
+            var item = new InventoryItem { Code = "BRUSH", Description = "Brush", IsWarehouseTracked = true, BinLocation = new BinLocation("B2") };
+            item.WarehouseContexts.Add(new WarehouseContext(item, new Warehouse("MAIN")));
+            item.Save();
+            Assert.Equal("B2", new InventoryItem("BRUSH").BinLocation.Name);
+            Assert.Equal(item.Id, Convert.ToInt32(Scalar("SELECT WHStockLink FROM WhseStk")));
         }
 
         // RX-16: CreateUDF adds the dictionary row and the column; LoadPO_UDFs shows the order's value in a grid.

@@ -191,6 +191,32 @@ namespace Tests
             Assert.Equal("secret", "secret".Encrypt("key").Decrypt("key"));
         }
 
+        // RX-7: rounding up leaves a rounded total as it is; down and nearest go to the denominator below or closest.
+        [Fact]
+        public void Extensions_CalculateEvoRounding()
+        {
+            Assert.Equal((0m, 0.03m), (10.20m.CalculateEvoRounding(0.05m, 0), 10.22m.CalculateEvoRounding(0.05m, 0)));
+            Assert.Equal((-0.02m, -0.02m, 0.02m), (10.22m.CalculateEvoRounding(0.05m, 1), 10.22m.CalculateEvoRounding(0.05m, 2), 10.23m.CalculateEvoRounding(0.05m, 2)));
+        }
+
+        // RX-7: a reply written to an HttpListener context reaches the client with its status and body.
+        [Fact]
+        public void Extensions_SendJSONResponseReachesTheClient()
+        {
+            string prefix = "http://127.0.0.1:" + LocalServer.FreePort() + "/";
+            using (var listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add(prefix);
+                listener.Start();
+                var reply = System.Threading.Tasks.Task.Run(() => listener.GetContext().SendJSONResponse(new { Total = 5 }));
+                var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(prefix);
+                request.Timeout = request.ReadWriteTimeout = 10000;
+                using (var response = request.GetResponse())
+                    Assert.Equal("{\"Total\":5}", new StreamReader(response.GetResponseStream()).ReadToEnd());
+                reply.Wait();
+            }
+        }
+
         [Fact]
         public void ThymeRules_FlagRaisesOnEverySetAndTimeFormat()
         {

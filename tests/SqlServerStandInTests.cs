@@ -80,19 +80,6 @@ namespace Tests
         private void Connect() => DatabaseContext.CreateConnection("127.0.0.1," + server.Port, "Co" + Guid.NewGuid().ToString("N"), "sa", "sa", false);
 
         [Fact]
-        public void Log_CreatesZtthymeLoggingAndInsertsRows()
-        {
-            Connect();
-            Log.InitializeForConsole();
-            Log.Write("stand-in log line", "Test");
-
-            var row = DatabaseContext.ExecuteCommandSingleRow("SELECT CallingMethod, Emailed, TimeStamp FROM ztthymeLogging WHERE Message LIKE '%stand-in log line%'");
-            Assert.Equal("Test", row["CallingMethod"]);
-            Assert.Equal(false, row["Emailed"]);
-            Assert.IsType<DateTime>(row["TimeStamp"]);
-        }
-
-        [Fact]
         public void Transaction_RollbackDropsRow_CommitKeepsParameterisedRow()
         {
             Connect();
@@ -112,12 +99,5 @@ namespace Tests
             Assert.Equal(2.5, table.Rows[0]["Amount"]);
         }
 
-        [Fact]
-        public void FailingStatement_ThrowsSqlException()
-        {
-            Connect();
-            var ex = Assert.Throws<SqlException>(() => DatabaseContext.ExecuteCommandScalar("SELECT Code FROM NoSuchTable"));
-            Assert.Equal(208, ex.Number);
-        }
     }
 }

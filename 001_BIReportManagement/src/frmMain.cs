@@ -199,11 +199,11 @@ namespace BI_Report_Management
             {
                 RenmeRix.Extensions.UpdateTextThreadSafe(txtTime, DateTime.Now.ToString("HH:mm"));
                 Thread.Sleep(1000);
-                if (configFile.ReadValue<bool>("Excel", "Close") == false) continue;
+                // Only the Excel kill depends on [Excel] Close; the licence check below runs on every pass.
                 // CloseTime is cut to its first five characters, for example "18:30:00" to
                 // "18:30". The loop runs every second, so the kill repeats on each pass during
                 // that minute.
-                if (DateTime.Now.ToString("HH:mm") == configFile.ReadValue("Excel", "CloseTime").Substring(0, 5))
+                if (configFile.ReadValue<bool>("Excel", "Close") && DateTime.Now.ToString("HH:mm") == configFile.ReadValue("Excel", "CloseTime").Substring(0, 5))
                 {
                     Log.Write("Cleaning excess Excel processes at [" + configFile.ReadValue("Excel", "CloseTime") +
                               "], this occurs daily", "ExcelAndRegistration");

@@ -58,7 +58,7 @@ namespace RenmeRix
             decimal integerPart = Math.Floor(documentTotal);
             decimal fractionPart = documentTotal - integerPart;
             decimal floorAdjusted = Math.Floor(fractionPart / denominator) * denominator;
-            decimal ceilAdjusted = floorAdjusted + denominator;
+            decimal ceilAdjusted = Math.Ceiling(fractionPart / denominator) * denominator;
 
             // Determine rounding option
             switch (roundingOption)
@@ -775,8 +775,8 @@ namespace RenmeRix
         public static void Write(this HttpListenerContext context, string html)
         {
             var buffer = Encoding.ASCII.GetBytes(html);
-            context.Response.OutputStream.Write(buffer, 0, buffer.Length);
             context.Response.StatusCode = 200;
+            context.Response.OutputStream.Write(buffer, 0, buffer.Length);
             context.Response.OutputStream.Flush();
             context.Response.OutputStream.Close();
         }

@@ -1,6 +1,6 @@
 /*
- * A status entry in the code master. Lookups by code match cType "STA", and lookup by id loads the
- * row whatever its type. ServiceRequest reads its status through the id constructor.
+ * A status entry in the code master. New instances are stamped with cType "STA" and code lookups
+ * match it; lookup by id loads the row whatever its type. ServiceRequest reads its status through the id constructor.
  */
 namespace RenmeRix.Evolution
 {
@@ -11,7 +11,10 @@ namespace RenmeRix.Evolution
         /// <summary>
         /// Used when creating a new instance
         /// </summary> 
-        public ServiceStatus() { }
+        public ServiceStatus()
+        {
+            SetField("cType", "STA");
+        }
 
         /// <summary>
         /// Used when loading an existing instance from the database

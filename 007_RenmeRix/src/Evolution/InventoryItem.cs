@@ -118,7 +118,7 @@ namespace RenmeRix.Evolution
 
         public BinLocation BinLocation
         {
-            get => new BinLocation(GetField<string>("iBinLocationID"));
+            get => new BinLocation(GetField<int>("iBinLocationID"));
             set => SetField("iBinLocationID", value.Id);
         }
 
@@ -400,6 +400,7 @@ namespace RenmeRix.Evolution
             if (IsWarehouseTracked)
             foreach (WarehouseContext whc in WarehouseContexts)
             {
+                whc.InventoryItem = this; // a link added before the item's first save still holds id 0
                 whc.Save();
             }
         }

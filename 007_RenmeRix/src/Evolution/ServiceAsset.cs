@@ -68,7 +68,7 @@ namespace RenmeRix.Evolution
         public string Serial { get => GetField<string>("cSerialNo"); set => SetField("cSerialNo", value); }
 
         // Asset class id.
-        public int ClassId { get => GetField<int>("iClassID"); set => SetField("iClassID", value); }
+        public int ClassId { get => GetField<int>("cClassID"); set => SetField("cClassID", value); }
 
         // Asset class.
         public ServiceClass Class
@@ -134,7 +134,7 @@ namespace RenmeRix.Evolution
         }
 
         // Usage of the asset.
-        public double Usage { get => GetField<int>("fUsageUnits"); set => SetField("fUsageUnits", value); }
+        public double Usage { get => GetField<double>("fUsageUnits"); set => SetField("fUsageUnits", value); }
 
         // Asset usage units id
         public int UsageUnitsId
