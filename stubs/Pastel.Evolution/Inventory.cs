@@ -26,8 +26,10 @@ namespace Pastel.Evolution
 
         /// <summary>Quantity on hand less reserved, over all warehouses, as stored now.</summary>
         public double QtyFree => Convert.ToDouble(Db.Scalar("SELECT Qty_On_Hand - ReservedQty FROM StkItem WHERE StockLink = @p0", LongID) ?? 0.0);
-        /// <summary>The item's average cost.</summary>
-        public double UnitCost => Stock.Cost(LongID, 0) ?? 0;
+        /// <summary>The item's average cost; with cost per warehouse, its stock's value over its quantity in the warehouses (while it has stock).</summary>
+        public double UnitCost => (Stock.CostPerWarehouse ? Db.Scalar(@"SELECT SUM(Q.QtyOnHand * C.AverageCost) / SUM(Q.QtyOnHand) FROM _etblStockQtys Q
+            INNER JOIN _etblStockCosts C ON C.StockID = Q.StockID AND C.WhseID = Q.WhseID WHERE Q.StockID = @p0 AND Q.QtyOnHand > 0", LongID) : null) is object c
+            ? Convert.ToDouble(c) : Stock.Cost(LongID, 0) ?? 0;
         /// <summary>The item's excl. price on the default price list.</summary>
         public double DefaultSellingPrice => Convert.ToDouble(Db.Scalar(
             "SELECT P.fExclPrice FROM _etblPriceListPrices P INNER JOIN _etblPriceListName N ON P.iPriceListNameID = N.IDPriceListName WHERE N.bDefault = 1 AND P.iStockID = @p0 AND P.iWarehouseID = 0",
@@ -165,9 +167,13 @@ namespace Pastel.Evolution
         internal static double? Cost(long stockId, int whseId) =>
             Db.Scalar("SELECT AverageCost FROM _etblStockCosts WHERE StockID = @p0 AND WhseID = @p1", stockId, whseId) is object c ? Convert.ToDouble(c) : (double?)null;
 
+        /// <summary>StDfTbl.bCostPerWarehouse: warehouse items keep a cost row per warehouse, else each item one with WhseID 0.</summary>
+        internal static bool CostPerWarehouse => Convert.ToBoolean(Db.Scalar("SELECT bCostPerWarehouse FROM StDfTbl") ?? false);
+
         /// <summary>
         /// Adds the signed quantity to the item in the warehouse (refusing negative stock unless allowed), averages an incoming
-        /// unit cost into the item's cost, writes the PostST row and returns the unit cost the movement was valued at.
+        /// unit cost into the item's cost (with cost per warehouse, the warehouse's), writes the PostST row and returns the unit
+        /// cost the movement was valued at.
         /// </summary>
         internal static double Move(InventoryItem item, Warehouse warehouse, double qty, double? incomingCost, DateTime date, string id, int trCodeId,
                                     string reference, string orderNo, string description, long invNumKey, int projectId)
@@ -180,7 +186,10 @@ namespace Pastel.Evolution
                 if (new WarehouseContext(item, warehouse).LongID == -1)
                     throw new Exception($"Item '{item.Code}' does not exist in warehouse '{warehouse.Code}'");
             }
-            double cost = Cost(item.LongID, 0) ?? 0;
+            // With cost per warehouse a warehouse item is costed in the warehouse, which until it has a cost row has the item's own cost.
+            int costWhseId = whseId != 0 && CostPerWarehouse ? whseId : 0;
+            double? whseCost = Cost(item.LongID, costWhseId);
+            double cost = whseCost ?? Cost(item.LongID, 0) ?? 0;
             if (!item.IsServiceItem)
             {
                 double onHand = Convert.ToDouble(Db.Scalar("SELECT QtyOnHand FROM _etblStockQtys WHERE StockID = @p0 AND WhseID = @p1", item.LongID, whseId) ?? 0.0);
@@ -194,11 +203,14 @@ namespace Pastel.Evolution
                 Db.Exec("UPDATE StkItem SET Qty_On_Hand = Qty_On_Hand + @p1 WHERE StockLink = @p0", item.LongID, qty);
                 if (incomingCost is double unitCost && qty > 0)
                 {
-                    cost = itemQty + qty > 0 && itemQty > 0 ? (itemQty * cost + qty * unitCost) / (itemQty + qty) : unitCost;
-                    if (Db.Exec("UPDATE _etblStockCosts SET AverageCost = @p1, LatestCost = @p2 WHERE StockID = @p0 AND WhseID = 0", item.LongID, cost, unitCost) == 0)
-                        Db.Exec("INSERT INTO _etblStockCosts (StockID, WhseID, AverageCost, LatestCost) VALUES (@p0, 0, @p1, @p2)", item.LongID, cost, unitCost);
+                    double held = costWhseId == 0 ? itemQty : onHand;
+                    cost = held + qty > 0 && held > 0 ? (held * cost + qty * unitCost) / (held + qty) : unitCost;
+                    if (Db.Exec("UPDATE _etblStockCosts SET AverageCost = @p1, LatestCost = @p2 WHERE StockID = @p0 AND WhseID = @p3", item.LongID, cost, unitCost, costWhseId) == 0)
+                        Db.Exec("INSERT INTO _etblStockCosts (StockID, WhseID, AverageCost, LatestCost) VALUES (@p0, @p3, @p1, @p2)", item.LongID, cost, unitCost, costWhseId);
                     cost = unitCost;
                 }
+                else if (whseCost == null && costWhseId != 0 && qty > 0)
+                    Db.Exec("INSERT INTO _etblStockCosts (StockID, WhseID, AverageCost) VALUES (@p0, @p1, @p2)", item.LongID, costWhseId, cost);
             }
             Db.Exec(@"INSERT INTO PostST (AccountLink, WarehouseID, TxDate, Id, TrCodeID, Reference, Order_No, Description, Quantity, Cost, Debit, Credit, InvNumKey, ProjectID)
                       VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13)",

@@ -196,6 +196,16 @@ class Session
                 Exec("CREATE TABLE IF NOT EXISTS __procs (name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT)", null);
                 Exec("INSERT OR REPLACE INTO __procs VALUES (@n, @b)", new() { ["@n"] = cp.ProcedureReference.Name.BaseIdentifier.Value, ["@b"] = Render.Text(cp) });
                 break;
+            case CreateTriggerStatement tr:
+                // An AFTER trigger; SQLite runs it once per row, so the body's `inserted` is that row (NEW) as a one-row table.
+                var on = tr.TriggerObject.Name.BaseIdentifier.Value;
+                var row = "(SELECT " + string.Join(", ", Query($"SELECT name FROM pragma_table_info('{on}')").Rows.Select(x => $"NEW.[{x[0]}] AS [{x[0]}]")) + ")";
+                for (int t = tr.FirstTokenIndex; t <= tr.LastTokenIndex; t++)
+                    if (tr.ScriptTokenStream[t].Text.Equals("inserted", StringComparison.OrdinalIgnoreCase)) tr.ScriptTokenStream[t].Text = row;
+                var body = string.Concat(tr.StatementList.Statements.Select(s => Render.Of(s).Trim().TrimEnd(';') + "; "));
+                foreach (var a in tr.TriggerActions)
+                    Exec($"CREATE TRIGGER [{tr.Name.BaseIdentifier.Value}_{a.TriggerActionType}] AFTER {a.TriggerActionType} ON [{on}] BEGIN {body}END", null);
+                break;
             case CreateDatabaseStatement cd:
                 Engine.Open(cd.DatabaseName.Value);
                 break;

@@ -76,3 +76,13 @@ INSERT INTO OrdersDf (iModule, OrderPrefix, NextCustNo, CNoPadLgth, AutoCustNo) 
 INSERT INTO _rtblCMDefaults (vIncidentPrefix, iIncidentPadLength) VALUES ('INC', 6);
 INSERT INTO _smtblDefaults (NextServiceReqChar, iServiceRequestNoPad) VALUES ('SR', 6);
 INSERT INTO _etblPeriod (dPeriodStart, dPeriodEnd) VALUES ('2020-01-01', '2020-12-31 23:59:59'), ('2021-01-01', '2021-12-31 23:59:59'), ('2022-01-01', '2022-12-31 23:59:59'), ('2023-01-01', '2023-12-31 23:59:59'), ('2024-01-01', '2024-12-31 23:59:59'), ('2025-01-01', '2025-12-31 23:59:59'), ('2026-01-01', '2026-12-31 23:59:59'), ('2027-01-01', '2027-12-31 23:59:59'), ('2028-01-01', '2028-12-31 23:59:59'), ('2029-01-01', '2029-12-31 23:59:59'), ('2030-01-01', '2030-12-31 23:59:59'), ('2031-01-01', '2031-12-31 23:59:59'), ('2032-01-01', '2032-12-31 23:59:59'), ('2033-01-01', '2033-12-31 23:59:59'), ('2034-01-01', '2034-12-31 23:59:59'), ('2035-01-01', '2035-12-31 23:59:59');
+-- WhseStk has a row for each item placed in a warehouse, showing its quantity there and, with cost per warehouse, its average cost there.
+GO
+CREATE TRIGGER _etblStockDetails_WhseStk ON _etblStockDetails AFTER INSERT AS
+  INSERT INTO WhseStk (WHStockLink, WHWhseID) SELECT StockID, WhseID FROM inserted I WHERE NOT EXISTS (SELECT 1 FROM WhseStk WHERE WHStockLink = I.StockID AND WHWhseID = I.WhseID);
+GO
+CREATE TRIGGER _etblStockQtys_WhseStk ON _etblStockQtys AFTER INSERT, UPDATE AS
+  UPDATE WhseStk SET WHQtyOnHand = I.QtyOnHand FROM inserted I WHERE WHStockLink = I.StockID AND WHWhseID = I.WhseID;
+GO
+CREATE TRIGGER _etblStockCosts_WhseStk ON _etblStockCosts AFTER INSERT, UPDATE AS
+  UPDATE WhseStk SET fAverageCost = I.AverageCost FROM inserted I WHERE WHStockLink = I.StockID AND WHWhseID = I.WhseID;
