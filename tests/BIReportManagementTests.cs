@@ -115,6 +115,25 @@ namespace Tests
             }
         }
 
+        // A command that quotes the exporter's path keeps all its arguments; an exporter that writes much output still ends.
+        [Fact]
+        public void QuotedCommand_TalkativeExporter_ExportsOnTheFirstRun()
+        {
+            string dir = NewDir(), file = Path.Combine(dir, "out", "stock.csv");
+            frmMain main = NewMain(dir, 25);
+            Field<ConfigFile>(main, "configFile").WriteValue("Email", "MinutesAllowedToRun", "0.25");
+            Environment.SetEnvironmentVariable("BICORE_CHATTER", "20000");
+            try
+            {
+                string log = Export(main, Report("Stock", "Day of Month", DateTime.Today.Day.ToString(), "BIC Execution command",
+                    @"""C:\BI\BICore.exe"" " + file + " Daily Stock", "Export Folder Name", Path.Combine(dir, "out"), "Export File Name", "stock.csv"), null);
+                Assert.Contains("Args: [" + file + " Daily Stock]", log);
+                Assert.Equal(1, log.Split('\n').Count(l => l.Contains("is running with PID")));
+                Assert.Contains("closed successfully", log);
+            }
+            finally { Environment.SetEnvironmentVariable("BICORE_CHATTER", null); }
+        }
+
         [Fact]
         public void ReportAddedAndSavedInConfiguration_IsLoadedByTheMainWindow()
         {

@@ -84,6 +84,23 @@ namespace Tests
             Assert.Equal("<p>{0}</p>", System.IO.File.ReadAllText(Path.Combine(Path.GetDirectoryName(config.FilePath), "two@example.test", "EmailTemplate.htm")));
         }
 
+        // A run whose enabled account has no reply template logs the failure and enables Receive again.
+        [Fact]
+        public void ProcessEmails_AccountWithoutTemplate_EndsWithReceiveEnabled()
+        {
+            var config = new ConfigFile(Path.Combine(TempDir(), "Settings.ini"));
+            foreach (string db in new[] { "Evolution", "Common" })
+                config.SaveConnection(db, "127.0.0.1," + server.Port, "Ei" + Guid.NewGuid().ToString("N"), "sa", "sa");
+            config.WriteValue("Emailing", "Number Of Accounts", "1");
+            config.WriteValue("Emailing", "Account0", "127.0.0.1|none@example.test|pw|Email|desk|True|False|Ref {0}|False|||desk@example.test");
+            config.LoadConfigInformation(ConfigFile.DBtype.Evolution, null);
+            frmMain form = Started(config);
+            Call(form, "LoadEmails");
+            try { Call(form, "ProcessEmails"); }
+            finally { Pastel.Evolution.DatabaseContext.DBConnection?.Close(); RenmeRix.Evolution.DatabaseContext.DBConnection?.Close(); }
+            Assert.True(((DevExpress.XtraBars.BarButtonItem)Get(form, "bbiEmails")).Enabled);
+        }
+
         // EI-2: a new mail becomes an incident with its documents and a reply; a reply mail becomes an action;
         // a mail without subject is only recorded; a second run adds nothing.
         [Fact]
@@ -130,6 +147,8 @@ namespace Tests
                 DataRow account = ((DataTable)Get(form, "dtEmailAddresses")).Rows[0];
                 for (int run = 0; run < 2; run++)
                     Call(form, "FetchAllMessages", "127.0.0.1", 995, true, "support@example.test", "secret", "<p>{0}: {1}</p>", account, "desk@example.test");
+                // The last mail (no subject) is skipped with its transaction closed.
+                Assert.False(Pastel.Evolution.DatabaseContext.IsTransactionPending);
 
                 DataTable Query(string sql) => Pastel.Evolution.DatabaseContext.ExecuteCommandDataTable(sql);
                 DataRow incident = Query("SELECT idIncident, cReference, cOutline, iPersonID, iDebtorID FROM Incidents").Rows.Cast<DataRow>().Single();

@@ -395,11 +395,11 @@ namespace BI_Report_Management
                 }
 
                 // With an unquoted command the first slice is not found in the original text, so
-                // args starts as the whole command.
+                // args starts as the whole command. A quoted one is already cut after the exe.
                 string args = command.Replace(cmd, "");
-                // Skips past the exe name plus one character. For the unquoted example this leaves
-                // /r x.
-                args = args.Substring(args.IndexOf(exeName, StringComparison.Ordinal) + exeName.Length + 1).Trim();
+                // Skips past the exe name plus one character when args still holds it. For the
+                // unquoted example this leaves /r x.
+                args = (args.Contains(exeName) ? args.Substring(args.IndexOf(exeName, StringComparison.Ordinal) + exeName.Length + 1) : args).Trim();
 
                 // cmd.exe treats <, > and & as redirection and command separators. The caret
                 // escape passes them to the exporter as literal text.

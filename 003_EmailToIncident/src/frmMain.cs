@@ -320,8 +320,10 @@ namespace EmailToIncident
                             {
                                 RenmeRix.Log.Write("Email has no sender (from address) and is being ignored",
                                     Color.Black, "FetchAllMessages", "", false);
-                                // Recorded so the message is not examined again on later passes.
+                                // Recorded so the message is not examined again on later passes. The
+                                // transaction begun above is closed, as on every skip below.
                                 receivedGUIDs.WriteValue(emailAddress, UID, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
+                                Evo.DatabaseContext.RollbackTran();
                                 continue;
                             }
                             if (currentMessageHeader.Subject == null || currentMessageHeader.Subject.Trim() == "")
@@ -329,6 +331,7 @@ namespace EmailToIncident
                                 RenmeRix.Log.Write("Email has no subject and is being ignored",
                                     Color.Black, "FetchAllMessages", "", false);
                                 receivedGUIDs.WriteValue(emailAddress, UID, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
+                                Evo.DatabaseContext.RollbackTran();
                                 continue;
                             }
                             RenmeRix.Log.Write("Reading date sent...", Color.Gray, "FetchAllMessages", "", false);
@@ -347,6 +350,7 @@ namespace EmailToIncident
                             {
                                 RenmeRix.Log.Write("Email was sent [" + dateDif.Days.ToString() + "] days before " + cutoffDate.ToString("yyyy/MM/dd") + " and is being ignored", Color.Black, "FetchAllMessages", "", false);
                                 receivedGUIDs.WriteValue(emailAddress, UID, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
+                                Evo.DatabaseContext.RollbackTran();
                                 continue;
                             }
 
@@ -474,9 +478,9 @@ namespace EmailToIncident
                                     RenmeRix.Log.Write("Successfully linked chain email to message as attachment",
                                         Color.Green, "FetchAllMessages", "", false);
                                     // Commit comes before the UID is recorded. If anything in this
-                                    // block fails, the error is only logged and the UID stays
-                                    // unrecorded, so the message is fetched again on the next
-                                    // pass.
+                                    // block fails, the error is logged, the posted action is rolled
+                                    // back and the UID stays unrecorded, so the message is fetched
+                                    // again on the next pass.
                                     Evo.DatabaseContext.CommitTran();
                                     receivedGUIDs.WriteValue(emailAddress, UID, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"));
                                 }
@@ -790,20 +794,36 @@ namespace EmailToIncident
         {
             bbiEmails.Enabled = false;
             RenmeRix.Log.Clear();
-            ConnectIfNotConnected();
-
-            // Only accounts whose Enabled field is "True" are polled, in the order they were
-            // loaded.
-            foreach (DataRow drEmail in dtEmailAddresses.Select("Enabled = 'True'"))
+            // Failures are logged here: unhandled on this thread they would end the program and
+            // leave Receive disabled.
+            try
             {
-                // The reply template must exist at Data\{Username}\EmailTemplate.htm for every
-                // enabled account, even one with auto reply off.
-                StreamReader configWriter = new StreamReader($@"{Application.StartupPath}\Data\{drEmail["Username"]}\EmailTemplate.htm");
-                string strBodyTemplate = configWriter.ReadToEnd();
-                configWriter.Close();
-                // Every account is fetched on port 995 with SSL. The reply-from address is the
-                // account's ReplyToAddress field.
-                FetchAllMessages(drEmail["ServerIP"].ToString(), 995, true, drEmail["Username"].ToString(), drEmail["Password"].ToString(), strBodyTemplate, drEmail, drEmail["ReplyToAddress"].ToString());
+                ConnectIfNotConnected();
+
+                // Only accounts whose Enabled field is "True" are polled, in the order they were
+                // loaded.
+                foreach (DataRow drEmail in dtEmailAddresses.Select("Enabled = 'True'"))
+                {
+                    try
+                    {
+                        // The reply template must exist at Data\{Username}\EmailTemplate.htm for every
+                        // enabled account, even one with auto reply off; without it only this account is skipped.
+                        StreamReader configWriter = new StreamReader($@"{Application.StartupPath}\Data\{drEmail["Username"]}\EmailTemplate.htm");
+                        string strBodyTemplate = configWriter.ReadToEnd();
+                        configWriter.Close();
+                        // Every account is fetched on port 995 with SSL. The reply-from address is the
+                        // account's ReplyToAddress field.
+                        FetchAllMessages(drEmail["ServerIP"].ToString(), 995, true, drEmail["Username"].ToString(), drEmail["Password"].ToString(), strBodyTemplate, drEmail, drEmail["ReplyToAddress"].ToString());
+                    }
+                    catch (Exception ex)
+                    {
+                        RenmeRix.Log.Write(ex.Message, Color.Red, "ProcessEmails", "", false);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                RenmeRix.Log.Write(ex.Message, Color.Red, "ProcessEmails", "", false);
             }
 
             bbiEmails.Enabled = true;

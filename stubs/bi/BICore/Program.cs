@@ -3,7 +3,8 @@
 //   BICore.exe <export file> [report name ...]
 // It writes <export file> (the report row's Export Folder Name + Export File Name) as a small CSV
 // with a header and one row naming the report (default: the file name without extension), and
-// exits 0; without arguments it prints the usage and exits 1.
+// exits 0; without arguments it prints the usage and exits 1. With BICORE_CHATTER=n in its
+// environment it first writes n progress lines to standard output, as a talkative exporter does.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,6 +18,8 @@ static class Program
             Console.Error.WriteLine("usage: BICore.exe <export file> [report name ...]");
             return 1;
         }
+        int.TryParse(Environment.GetEnvironmentVariable("BICORE_CHATTER"), out int lines);
+        for (int i = 1; i <= lines; i++) Console.WriteLine($"Exported row {i}");
         string file = args[0];
         string report = args.Length > 1 ? string.Join(" ", args.Skip(1)) : Path.GetFileNameWithoutExtension(file);
         string folder = Path.GetDirectoryName(Path.GetFullPath(file));
