@@ -150,8 +150,41 @@ namespace Tests
                 var log = (RichTextBox)Field("richTextBox_RTCevents").GetValue(form);
                 log.Select(log.Find("Customer with Account 'NOBODY' not found"), 10);
                 Assert.Equal(Color.Red, log.SelectionColor);
+
+                // A row that cannot be loaded, or a file with no data rows, ends the run rolled back and says so.
+                foreach (string file in new[] { Csv(Row("x", "J5", "C1", "2026/03/01", "1", "JP", "", "1")), Csv() })
+                {
+                    Import(form, file);
+                    Assert.False(Pastel.Evolution.DatabaseContext.IsTransactionPending);
+                    Assert.Contains("No jobs have been imported", log.Text);
+                }
             }
             typeof(RenmeRix.Log).GetField("_parent", Any).SetValue(null, null); // the log box went with the form
+        }
+
+        // The Import button stays disabled while its import runs, so a second click cannot start another, and comes back when it ends.
+        [Fact]
+        public void ImportButton_IsDisabledWhileTheImportRuns()
+        {
+            string db = NewCompany();
+            Field("evoCon").SetValue(null, server.Builder(db).ConnectionString);
+            Field("commonCon").SetValue(null, server.Builder(db + "Common").ConnectionString);
+            using (var form = new MainForm())
+            {
+                _ = form.Handle;
+                var button = (Control)Field("btnImport").GetValue(form);
+                ((Control)Field("txtFileName").GetValue(form)).Text = Csv(Row("1", "J1", "C1", "2026/03/01", "1", "JP", "", "1"));
+                Answering(() =>
+                {
+                    typeof(MainForm).GetMethod("btnImport_Click", Any).Invoke(form, new object[] { button, EventArgs.Empty });
+                    Assert.False(button.Enabled);
+                    for (DateTime end = DateTime.Now.AddSeconds(30); !button.Enabled && DateTime.Now < end; Thread.Sleep(20))
+                        Application.DoEvents();
+                });
+                Assert.True(button.Enabled);
+                Assert.Equal("J1", Rows("SELECT cJobCode FROM JobCards"));
+            }
+            typeof(RenmeRix.Log).GetField("_parent", Any).SetValue(null, null);
         }
 
         // The loader skips header and blank lines, keeps the first five data rows while unregistered, and fails the whole file on a non-numeric number field.
@@ -180,6 +213,9 @@ namespace Tests
             Assert.Equal(date, Of("01/03/2026", "").GetDate("A"));
             Assert.Equal(date, Of("2026-03-01", "").GetDate("A"));
             Assert.Equal(date, Of(" ", "01-03-2026").GetDate("A", "B"));
+            Assert.Equal(date, Of(" 01/03/2026 ", "").GetDate("A"));
+            Assert.Equal(date.AddHours(9.5), Of("2026-03-01 09:30:00", "").GetDate("A"));
+            Assert.Equal(date, Of("01/03/2026 00:00", "").GetDate("A"));
             Assert.Throws<Exception>(() => Of("1 March 2026", "01/03/2026").GetDate("A", "B"));
         }
     }

@@ -9,17 +9,19 @@ namespace JobCardImport
         public static System.DateTime GetDate(this System.Data.DataRow dr, string columnName, string columnNameIfBlankOrNull = null)
         {
             string value = dr[columnName].ToString();
-            // Dashes become slashes so one pattern pair covers both separators.
-            string formattedValue = value.Replace("-", "/");
-            // Regex is unanchored, so a 4-digit year also contains a dd/dd/dddd-shaped run; the
-            // day-first check must stay first, and extra text still makes ParseExact throw.
-            if (System.Text.RegularExpressions.Regex.IsMatch(formattedValue, @"\d\d\/\d\d\/\d\d\d\d"))
+            // Dashes become slashes so one pattern pair covers both separators. Surrounding spaces
+            // are dropped.
+            string formattedValue = value.Trim().Replace("-", "/");
+            // Each pattern is anchored at the start and lets the date be followed only by a space
+            // (a time part, e.g. "01/03/2026 10:30:00"); other extra text still makes ParseExact
+            // throw.
+            if (System.Text.RegularExpressions.Regex.IsMatch(formattedValue, @"^\d\d\/\d\d\/\d\d\d\d( |$)"))
             {
-                return System.DateTime.ParseExact(formattedValue, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                return System.DateTime.ParseExact(formattedValue, new[] { "dd/MM/yyyy", "dd/MM/yyyy H:mm", "dd/MM/yyyy H:mm:ss.FFFFFFF" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
             }
-            else if (System.Text.RegularExpressions.Regex.IsMatch(formattedValue, @"\d\d\d\d\/\d\d\/\d\d"))
+            else if (System.Text.RegularExpressions.Regex.IsMatch(formattedValue, @"^\d\d\d\d\/\d\d\/\d\d( |$)"))
             {
-                return System.DateTime.ParseExact(formattedValue, "yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+                return System.DateTime.ParseExact(formattedValue, new[] { "yyyy/MM/dd", "yyyy/MM/dd H:mm", "yyyy/MM/dd H:mm:ss.FFFFFFF" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
             }
             else if (columnNameIfBlankOrNull == null)
             {

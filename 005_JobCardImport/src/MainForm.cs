@@ -768,13 +768,15 @@ namespace JobCardImport
 
                             FileInfo f = new FileInfo(txtFileName.Text);
                             DataTable InvDT = dtLoadJobCardInfo(f);
+                            // Both early stops go through the catch below, so the transaction is
+                            // rolled back and the log says nothing was imported.
                             if (InvDT == null)
-                                return;
+                                throw new Exception("The selected file has lines that could not be loaded");
 
                             if (InvDT.Rows.Count == 0)
                             {
                                 System.Windows.Forms.MessageBox.Show("The selected file is empty", this.Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                                return;
+                                throw new Exception("The selected file is empty");
                             }
 
                             // The first row seen for each job code supplies that job's header
@@ -1316,11 +1318,13 @@ namespace JobCardImport
         /// <summary>
         /// The import runs on a background thread so that the form stays responsive during a long
         /// import. Marking it as background means closing the form ends the import without waiting
-        /// for it.
+        /// for it. The button stays disabled until the import ends, so only one import runs at a
+        /// time on the shared database context and transaction.
         /// </summary>
         private void btnImport_Click(object sender, EventArgs e)
         {
-            Thread t = new Thread(ImportJobCards);
+            btnImport.Enabled = false;
+            Thread t = new Thread(() => { try { ImportJobCards(); } finally { btnImport.EnableThreadSafe(true); } });
             t.IsBackground = true;
             t.Start();
         }
