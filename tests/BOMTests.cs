@@ -77,6 +77,33 @@ namespace Tests
         }
 
         [Fact]
+        public void Expand_PerWarehouse_LineWithoutDefaultWarehouse_CostsZero()
+        {
+            NewCompany(true);
+            // RAW1's line draws from no default warehouse, so it has no warehouse cost row.
+            DatabaseContext.ExecuteCommandNonQuery("UPDATE BomComp SET DefaultWhseID = -1 WHERE ComponentStockLink = 3");
+            Assert.Equal("MASTER 10; SUB 0; RAW1 0; RAW2 3", Expand(1, r => $"{r["ItemCode"]} {r["UnitCost"]}"));
+        }
+
+        [Fact]
+        public void Manufacture_SubAssemblyUnderTwoParents_IsCountedOncePerBomLine()
+        {
+            NewCompany();
+            // MASTER also takes 1 x SUB2 (5), and SUB2 = 1 x SUB.
+            DatabaseContext.ExecuteCommandNonQuery(@"
+                INSERT INTO StkItem (Code, ItemGroup, BomCode, WhseItem) VALUES ('SUB2', 'FIN', 'B', 1);
+                INSERT INTO BomMast (BomStockLink, BomStockCode) VALUES (5, 'SUB2');
+                INSERT INTO BomComp (BomMasterKey, ComponentStockLink, ComponentIndex, ProductionQty, DefaultWhseID) VALUES (3, 2, 1, 1, 1), (1, 5, 3, 1, 1);
+                INSERT INTO _etblStockCosts (StockID) VALUES (5);
+                INSERT INTO _etblStockDetails (StockID, WhseID) VALUES (5, 1);");
+            // RAW2: 3 x (2 x 2 SUB under MASTER + 2 SUB under SUB2).
+            Assert.Equal("MASTER 2; SUB 4; RAW1 2; SUB2 2; RAW2 18; SUB 2", Expand(2, r => $"{r["ItemCode"]} {r["QtyToManufacture"]}"));
+            Assert.Equal("Success", Run(2, false).ErrorMessage);
+            // SUB and SUB2 cost 3 x RAW2; MASTER's 5 at 10 plus 2 at 2 x SUB + RAW1 + SUB2 average to 94 / 7.
+            Assert.Equal($"MASTER {94.0 / 7}; SUB 6; RAW1 4; SUB2 6; RAW2 2; SUB 6", Expand(1, r => $"{r["ItemCode"]} {r["UnitCost"]}"));
+        }
+
+        [Fact]
         public void Manufacture_PostsIssuesAndReceipts_AndStoresTheAverageCost()
         {
             foreach (bool perWarehouse in new[] { false, true })

@@ -161,7 +161,7 @@ namespace BOM_Management
 	                                  JOIN cte X ON X.ComponentStockLink = M.BomStockLink
                          )
                          SELECT M.BomStockCode AS [ComponentCode], '' AS [ParentCode], S.Description_1 AS [ComponentDescription], '' AS [Default Warehouse], 
-	                             (SELECT K.fAverageCost FROM WhseStk K INNER JOIN BomComp C ON M.BomID = C.BomMasterKey WHERE K.WHStockLink = S.StockLink AND K.WHWhseID = C.DefaultWhseID) AS UnitCost,
+	                             (SELECT DISTINCT K.fAverageCost FROM WhseStk K INNER JOIN BomComp C ON M.BomID = C.BomMasterKey WHERE K.WHStockLink = S.StockLink AND K.WHWhseID = C.DefaultWhseID) AS UnitCost,
 		                         S.BomCode, 1 AS ProductionQty, M.BomStockLink AS [ComponentStockLink], 0 AS [ParentStockLink], 0 AS ComponentIndex,  0 as [Level]
                          FROM BomMast M INNER JOIN StkItem S
 					                            ON M.BomStockLink = S.StockLink			       
@@ -178,8 +178,11 @@ namespace BOM_Management
             // "Success".
             if (componentData.Rows.Count == 0) return;
 
+            // A sub-assembly under several parents is expanded once per parent; its own lines are kept once.
+            var bomLines = new System.Collections.Generic.HashSet<string>();
             foreach (DataRow dr in componentData.Rows)
             {
+                if (!bomLines.Add($"{dr["ParentStockLink"]} {dr["ComponentIndex"]}")) continue;
                 DataRow nDr = BomComponents.NewRow();
                 nDr["BomCode"] = dr["BomCode"].ToString();
                 nDr["Processed"] = false;
@@ -190,8 +193,8 @@ namespace BOM_Management
                 nDr["ItemId"] = int.Parse(dr["ComponentStockLink"].ToString());
                 nDr["ItemCode"] = dr["ComponentCode"].ToString();
                 nDr["DrawFromWarehouse"] = dr["Default Warehouse"].ToString();
-                // A NULL UnitCost arrives as an empty string, and double.Parse throws on it.
-                double unitCost = double.Parse(dr["UnitCost"].ToString());
+                // A NULL UnitCost (no cost row) counts as 0, as the first level's IsNull does.
+                double unitCost = dr.IsNull("UnitCost") ? 0 : double.Parse(dr["UnitCost"].ToString());
                 nDr["UnitCost"] = unitCost;
                 nDr["ProductionQty"] = productionQty;
                 nDr["ParentId"] = ParentStockLink;
@@ -222,13 +225,15 @@ namespace BOM_Management
             if (parentId == 0) return total;
 
             string filter = $"ComponentStockLink = {parentId} AND BomCode IN ('C', 'B') ";
-            // If a stock item appears as an assembly in more than one place, only the first
-            // matching row is followed. If no assembly row matches, result is null and the next
-            // line throws.
-            var result = dt.Select(filter).FirstOrDefault();
-            parentId = result.Field<int>("ParentStockLink");
-            var multiplier = (parentId == 0) ? QtyToManufacture : result.Field<double>("ProductionQty");
-            return ProductionQty(dt, parentId, bomQty, multiplier * total);
+            // If a stock item appears as an assembly in more than one place, the chains of its
+            // distinct BOM lines are added up. If no assembly row matches, result is null and the
+            // next line throws.
+            return dt.Select(filter).GroupBy(r => $"{r["ParentStockLink"]} {r["ComponentIndex"]}").Select(g => g.First()).DefaultIfEmpty().Sum(result =>
+            {
+                int grandParentId = result.Field<int>("ParentStockLink");
+                var multiplier = (grandParentId == 0) ? QtyToManufacture : result.Field<double>("ProductionQty");
+                return ProductionQty(dt, grandParentId, bomQty, multiplier * total);
+            });
         }
 		
         /// <summary>
