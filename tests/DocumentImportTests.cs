@@ -157,6 +157,38 @@ namespace Tests
             }
         }
 
+        // A foreign customer's line without a foreign price, the rate worked out from the prices: the blank price counts as 0
+        // (rate 1), as its check takes it, instead of stopping the load.
+        [Fact]
+        public void OpenFile_ForeignLineWithoutForeignPrice_LoadsWithRateOne()
+        {
+            DatabaseContext.ExecuteCommandNonQuery("UPDATE Client SET bForCurAcc = 1");
+            new ConfigFile(Ini).WriteValue("Open File", "Use Exchange Rate", "False");
+            using (frmMain form = Start())
+            {
+                Load(form, Csv(null, null, Row("0", "INV1", "C1", "02/03/2026", "I1", "1")));
+                Assert.Equal("1.000000", ((DataTable)Get(form, "dtMain")).Rows[0]["45"]);
+                Assert.True(ImportEnabled(form));
+            }
+        }
+
+        // On a sorted grid the type and the error colour drawn on a row are those of the row shown there.
+        [Fact]
+        public void Grid_DrawsTheTypeAndColourOfTheRowShown_WhenSorted()
+        {
+            using (frmMain form = Start())
+            {
+                Load(form, Csv(null, null, Row("0", "INV2", "NOBODY", "02/03/2026", "I1", "1"), Row("5", "PO1", "S1", "02/03/2026", "I1", "1")));
+                ((DataTable)Get(form, "dtMain")).DefaultView.Sort = "[0] DESC";
+                var grid = (DevExpress.XtraGrid.Views.Grid.GridView)Get(form, "gridView1");
+                var draw = new DevExpress.XtraGrid.Views.Base.RowCellCustomDrawEventArgs(0, grid.Columns["DocTypeDesc"], "");
+                var style = new DevExpress.XtraGrid.Views.Grid.RowCellStyleEventArgs(0, grid.Columns["4"], default, new DevExpress.Utils.AppearanceObject());
+                Call(form, "gridView1_CustomDrawCell", grid, draw);
+                Call(form, "RowCellColor", grid, style);
+                Assert.Equal(("Purchase Order", true), (draw.DisplayText, style.Appearance.BackColor.IsEmpty));
+            }
+        }
+
         // Check rules the import rests on: an unknown document type is marked (not thrown), a serial used twice, a lot of another item
         // and a header UDF value of the wrong type are marked on their cells.
         [Fact]
@@ -209,6 +241,25 @@ namespace Tests
             }
         }
 
+        // A document whose processing fails (more than is on hand, the stock check skipped by state 0) fails the run: an invoice of a
+        // customer on hold, who stays on hold, and a sales order are rolled back instead of committed unprocessed.
+        [Fact]
+        public void Import_FailedProcessingFailsTheRun_AndKeepsTheCustomerOnHold()
+        {
+            DatabaseContext.ExecuteCommandNonQuery("UPDATE Client SET On_Hold = 1");
+            using (frmMain form = Start())
+                foreach (string type in new[] { "0", "4" })
+                {
+                    string[] f = Row(type, "D" + type, "C1", "02/03/2026", "I1", "11").Split(',');
+                    f[1] = "0";
+                    Load(form, Csv(null, null, string.Join(",", f)));
+                    Assert.True(ImportEnabled(form));
+                    Answering(() => Call(form, "bbiImportDocuments", null, null));
+                    Assert.Equal("0 True", Rows("SELECT (SELECT COUNT(*) FROM InvNum), On_Hold FROM Client"));
+                }
+            Assert.Equal("10", Stock());
+        }
+
         // DI-5: a scheduled run imports the good file of the folder (headerless, as set) and moves it to Processed; a file that fails its checks goes
         // to Error once and is not ignored; a file whose purchase order fails on import (no tax code, no item default) is rolled back whole and goes to Error.
         [Fact]
@@ -236,6 +287,36 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
+        // A scheduled run shows no dialog: an empty file (it cannot be read), a line short of fields and a line with too many go to Error
+        // instead of a box, silence or an import without that line; a missing folder ends the run.
+        [Fact]
+        public void ScheduledRun_ShowsNoDialog_AndMovesUnreadableFilesToError()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "di-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (frmMain form = Start())
+            {
+                string good = Row("0", "INV1", "C1", "02/03/2026", "I1", "1");
+                Csv(folder, "empty.csv");
+                Csv(folder, "short.csv", string.Join(",", good.Split(',').Take(51)));
+                Csv(folder, "long.csv", good, good + ",,,,,,");
+                FieldInfo root = typeof(frmMain).GetField("strLocalRoot", Any);
+                root.SetValue(form, folder);
+                int dialogs = 0;
+                Answering(() => Call(form, "Run", "Import - CSV (Default)", "True", "False"), d => { dialogs++; d.Close(); });
+                Assert.Equal(0, dialogs);
+                Assert.Empty(Directory.GetFiles(folder));
+                Assert.Equal(3, Directory.GetFiles(Path.Combine(folder, "Error", DateTime.Now.ToString("yyyy-MMM"))).Length);
+                Assert.Equal("0", Rows("SELECT COUNT(*) FROM InvNum"));
+
+                root.SetValue(form, Path.Combine(folder, "gone"));
+                Call(form, "Run", "Import - CSV (Default)", "True", "False");
+                Application.DoEvents();
+                Assert.False((bool)Get(form, "blnRunning"));
+            }
+            Directory.Delete(folder, true);
+        }
+
         // DI-6: the schedule dialog refuses a row without a valid interval, saves the folder and the schedules, and the main window reads them back and starts its timer.
         [Fact]
         public void ScheduleDialog_SavesSchedules_ThatTheWindowLoads()
@@ -259,6 +340,25 @@ namespace Tests
                 Assert.Equal("Import - CSV (Default) True 23:59 00:00 15 False True", string.Join(" ", schedules.Rows.Cast<DataRow>().Single().ItemArray));
                 Assert.Equal("/tmp/in", Get(form, "strLocalRoot"));
                 Assert.True(((System.Windows.Forms.Timer)Get(form, "timer1")).Enabled);
+            }
+        }
+
+        // A schedule row that cannot run (interval 0) does not stop the rows after it: at the top of a minute the next row's task runs.
+        // Waits for the next full minute (up to 60 s).
+        [Fact]
+        public void Timer_RunsTheNextSchedule_WhenOneCannotRun()
+        {
+            using (frmMain form = Start())
+            {
+                Call(form, "LoadSchedulingAndStartIfRequired");
+                var schedules = (DataTable)Get(form, "dtSchedules");
+                schedules.Rows.Add("none", "True", "00:00", "23:59:59", "0", "False", "False");
+                schedules.Rows.Add("none", "True", "00:00", "23:59:59", "1", "False", "False");
+                var grid = (Control)Get(form, "gridControl1");
+                grid.Visible = true;
+                while (DateTime.Now.Second != 0) Thread.Sleep(20);
+                Call(form, "timer1_Tick", null, null);
+                Assert.False(grid.Visible); // hidden by the clean-up at the end of Run
             }
         }
 

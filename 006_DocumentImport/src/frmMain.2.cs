@@ -235,14 +235,15 @@ namespace Document_Import
                 if (e.RowHandle >= 0)
                 {
                     if (dtColors == null) return;
-                    // Colours are read by the same row and column index as the grid, so a colour
+                    // Colours are read by the data row behind the grid row (which differs once the
+                    // grid is sorted or filtered) and by the grid's column index, so a colour
                     // table whose shape differs from dtMain (for example one left over from a
                     // previous file) is ignored instead of colouring the wrong cells or indexing
                     // past its end.
                     if (dtColors.Rows.Count != dtMain.Rows.Count) return;
                     if (dtColors.Columns.Count != dtMain.Columns.Count) return;
 
-                    if (dtColors.Rows[e.RowHandle][e.Column.ColumnHandle].ToString() == "Red")
+                    if (dtColors.Rows[gridView1.GetDataSourceRowIndex(e.RowHandle)][e.Column.ColumnHandle].ToString() == "Red")
                     {
                         e.Appearance.BackColor = Color1;
                         e.Appearance.BackColor2 = Color2;
@@ -281,9 +282,9 @@ namespace Document_Import
 
                     string task = config.ReadValue("Syncronisation", "Schedule" + i.ToString());
                     // Each schedule is stored as seven '|'-separated fields; a value with fewer
-                    // fields throws here, and the catch below drops that schedule and every one
-                    // after it.
+                    // fields is reported and skipped.
                     string[] s = task.Split('|');
+                    if (s.Length < 7) { Log($"Schedule{i} [{task}] is incomplete and is skipped", System.Drawing.Color.Red); continue; }
 
                     DataRow NewRow = dtSchedules.NewRow();
                     NewRow["Task"] = s[0];
@@ -327,15 +328,15 @@ namespace Document_Import
 
             if (e.Column.Name == "Generate")
             {
-                // This indexes dtMain by row handle, which only matches the visible row while the
-                // grid is unsorted and unfiltered.
-                string x = dtMain.Rows[e.RowHandle]["2"].ToString();
+                // The value is read through the grid, so it is the shown row's also when the grid
+                // is sorted or filtered.
+                string x = gridView1.GetRowCellDisplayText(e.RowHandle, "2");
                 e.DisplayText = x;
             }
 
             if (e.Column.Name == "DocTypeDesc")
             {
-                string FActualValue = dtMain.Rows[e.RowHandle]["0"].ToString();
+                string FActualValue = gridView1.GetRowCellDisplayText(e.RowHandle, "0");
                 string FDisplayValue;
 
                 switch (FActualValue)
@@ -387,9 +388,8 @@ namespace Document_Import
             Loaded = false;
 
 
-            Form frm = new frmSelectCSVFile(this, config);
-
-            frm.ShowDialog();
+            using (Form frm = new frmSelectCSVFile(this, config))
+                frm.ShowDialog();
 
 
             // The error count is reset only after the file dialog closes and before the load, so

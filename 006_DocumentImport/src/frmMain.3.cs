@@ -157,14 +157,17 @@ namespace Document_Import
 
                     try {
                         // Assigning the ItemArray throws when a line has more fields than dtMain
-                        // has columns (61), so that line is reported and skipped. Commas inside a
-                        // field are not handled as quotes and shift the later columns.
+                        // has columns (61), so that line is reported and skipped (a scheduled run
+                        // stops there, see the catch). Commas inside a field are not handled as
+                        // quotes and shift the later columns.
                         row.ItemArray = sline;
 
                         // A row with fewer than 52 fields stops the whole load after showing the
-                        // layout dialog. Rows already read stay in dtMain, and the checks further
-                        // down are never reached.
+                        // layout dialog (only logged on a scheduled run, which then moves the file
+                        // to the error folder). Rows already read stay in dtMain, and the checks
+                        // further down are never reached.
                         if (sline.Length < 52) {
+                            if (blnScheduledImport) { this.Log($"A line has {sline.Length} fields, at least 52 are needed: {line}", Color.Red); return; }
                             Form f = new frmLayout(sline.Length);
                             f.ShowDialog();
                             return;
@@ -173,6 +176,9 @@ namespace Document_Import
                         this.dtMain.Rows.Add(row);
                     }
                     catch (Exception ex) {
+                        // A scheduled run logs it and stops, so the file goes to the error folder
+                        // instead of being imported without this line.
+                        if (blnScheduledImport) { this.Log(ex.Message, Color.Red); return; }
                         MessageBox.Show(ex.Message);
                     }
                 }
@@ -514,7 +520,8 @@ namespace Document_Import
                             if (DocType == "4")
                                 unitCost = double.Parse(dr["33"].ToString());
 
-                            double foreignUnitCost = double.Parse(dr["46"].ToString());
+                            // A blank foreign price counts as 0, as the check of column 46 takes it.
+                            double foreignUnitCost = dr["46"].ToString().Trim() == "" ? 0 : double.Parse(dr["46"].ToString());
                             dr["46"] = foreignUnitCost.ToString("#0.000000");
 
                             // When the foreign cost is zero, unitCost / foreignUnitCost would be

@@ -458,8 +458,10 @@ namespace Document_Import
                             {
                                 // A failure to add the line is shown in a message box, even though
                                 // the rest of the import writes to the log. The GL line is then
-                                // still filled in below but is never attached to the document.
+                                // still filled in below but is never attached to the document, so
+                                // the document counts as failed.
                                 MessageBoxShow(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);
+                                f++;
                             }
                             line1.GLAccount = GLAccount.GetByCode(productCode);
                             if (description2.Trim() == string.Empty) description2 = line1.GLAccount.Description;
@@ -587,12 +589,13 @@ namespace Document_Import
                     if (process && doctype != "6")
                     {
                         Log("Processing Document...", Color.Gray);
+                        bool blnOnHold = so.Customer.IsOnHold; // put back by the catches below when processing fails
                         switch (doctype)
                         {
                             case "0":
                                 // A customer on hold cannot be processed. The hold is lifted, the
                                 // document is processed, and the hold is put back. If Process
-                                // throws, the catch only logs, and the customer stays off hold.
+                                // throws, the catch puts the hold back and counts the failure.
                                 so.Save();
                                 try
                                 {
@@ -626,12 +629,15 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
+                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    if (blnOnHold) { so.Customer.IsOnHold = true; so.Customer.Save(); }
                                 }
 
                                 // After processing, the rows are retagged as an invoice ('Inv') in
                                 // InvNum, PostST, PostAR and PostGL. The PostGL update matches on
                                 // the order-style 'OInv' ID and the document's InvNumber. These
-                                // updates run even if processing failed.
+                                // updates run even if processing failed; the counted failure then
+                                // rolls them back with the run.
                                 string strSQl = "update InvNum set DocType = 0 where AutoIndex = " + so.LongID.ToString();
                                 DatabaseContext.ExecuteCommandScalar(strSQl);
                                 strSQl = "update PostST set [Id] = 'Inv' WHERE InvNumKey = " + so.LongID.ToString();
@@ -679,6 +685,8 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
+                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    if (blnOnHold) { so.Customer.IsOnHold = true; so.Customer.Save(); }
                                 }
 
                                 break;
@@ -710,6 +718,8 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
+                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    if (blnOnHold) { so.Customer.IsOnHold = true; so.Customer.Save(); }
                                 }
 
                                 break;
@@ -1174,6 +1184,7 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
+                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                 }
 
                                 break;
@@ -1195,6 +1206,7 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
+                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                 }
 
                                 break;
@@ -1218,6 +1230,7 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
+                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                 }
 
                                 break;

@@ -134,11 +134,20 @@ namespace Document_Import
                 string strHasHeader = config.ReadValue("Open File", "Has Header");
 
                 var fiList = new List<FileInfo>();
-                foreach (var fi in di.GetFiles("*.csv", SearchOption.TopDirectoryOnly))
+                try
                 {
-                    // The ignore list holds files that could not be moved earlier, so a locked
-                    // file is not imported again on every run.
-                    if (!config.GetFileIgnoreList.Contains(fi.Name)) fiList.Add(fi);
+                    foreach (var fi in di.GetFiles("*.csv", SearchOption.TopDirectoryOnly))
+                    {
+                        // The ignore list holds files that could not be moved earlier, so a locked
+                        // file is not imported again on every run.
+                        if (!config.GetFileIgnoreList.Contains(fi.Name)) fiList.Add(fi);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A missing or unreachable folder leaves nothing to import this run; the run
+                    // still ends below, so the next one can start.
+                    Log(ex.Message, Color.Red);
                 }
 
                 int intCnt = 0;
@@ -174,8 +183,8 @@ namespace Document_Import
                         if (txtLog.Text.Contains("No errors found while validating documents, you may now import them by clicking import documents"))
                         {
                             // bool.Parse throws on anything other than "True" or "False"
-                            // (case-insensitive). The outer catch then swallows the exception, and
-                            // the file is neither imported nor moved.
+                            // (case-insensitive). The outer catch then logs the exception and moves
+                            // the file to the error folder unimported.
                             var blnConfirmMaximumQuantities = bool.Parse(ConfirmMaximumQuantities);
                             var blnImportAsNonStock = bool.Parse(Process);
                             // One transaction per file, as on the manual import: a failed file leaves
@@ -220,9 +229,20 @@ namespace Document_Import
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        // ignore
+                        // The file could not be read or checked: it is logged and moved to the
+                        // error folder, so it is not picked up again on every run.
+                        Log(ex.Message, Color.Red);
+                        try
+                        {
+                            if (System.IO.File.Exists(fi.FullName)) RenmeRix.File.MoveToErrorFolder(fi);
+                        }
+                        catch (Exception)
+                        {
+                            Log("We failed to move the file [" + fi.Name + "], most likely because it was in use, it will be ignored going forward...", Color.Red);
+                            config.AddFileToIgnoreList(fi.Name);
+                        }
                     }
                 }
             }
@@ -242,9 +262,9 @@ namespace Document_Import
         private void timer1_Tick(object sender, EventArgs e)
         {
             txtTime.Text = DateTime.Now.ToString("HH:mm:ss");
-            try
+            foreach (DataRow dr in dtSchedules.Rows)
             {
-                foreach (DataRow dr in dtSchedules.Rows)
+                try
                 {
                     string strTask = dr["Task"].ToString();
                     string strWhereToSaveConvertedFile = dr["Process"].ToString();
@@ -260,7 +280,7 @@ namespace Document_Import
                         // This is the whole minutes elapsed since the start time, rounded. For
                         // example, start 08:00, now 08:30:00 and an interval of 15 give 30, and 30
                         // % 15 is 0, so the task runs. An interval of 0 throws, and the empty
-                        // catch silently skips that tick.
+                        // catch silently skips that schedule on this tick; the others still run.
                         int intTotalTimeDiff = int.Parse((DateTime.Now.TimeOfDay.TotalMinutes - DateTime.Parse(strStartTime).TimeOfDay.TotalMinutes).ToString("0"));
                         // The Second == 0 check means a run only fires on a tick that falls in the
                         // first second of the minute. This relies on the timer ticking at least
@@ -269,10 +289,10 @@ namespace Document_Import
                             Run(strTask, strWhereToSaveConvertedFile, strConfirmMaximumQuantities);
                     }
                 }
-            }
-            catch
-            {
-                // ignore
+                catch
+                {
+                    // ignore
+                }
             }
         }
 

@@ -507,9 +507,8 @@ namespace Document_Import
                 foreach (DataRow row in dt.Rows)
                 {
                     string udfFieldName = row["cFieldName"].ToString();
-                    // This is a substring test on the whole cell, so a forced name counts as
-                    // supplied if it appears anywhere, even inside another name or inside a value.
-                    if (!UDFs.Contains(udfFieldName))
+                    // A forced name counts as supplied only as the name of one "name=value" entry.
+                    if (!Array.Exists(UDFs.Split(';'), u => u.Split('=')[0] == udfFieldName))
                     {
                         ErrorFunction("The Header UDF [" + udfFieldName + "] is forced and must be supplied, [" + docNumber + "] ", e);
                     }
@@ -647,7 +646,7 @@ namespace Document_Import
                     foreach (DataRow item in dt.Rows)
                     {
                         string udfFieldName = item["cFieldName"].ToString();
-                        if(!UDFs.Contains(udfFieldName))
+                        if (!Array.Exists(UDFs.Split(';'), u => u.Split('=')[0] == udfFieldName))
                         {
                             ErrorFunction("Line UDF field name [" + udfFieldName + "] is forced, but not supplied; ", e);
                         }

@@ -170,6 +170,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public string GetRowCellDisplayText(int rowHandle, string fieldName) => GetRowCellDisplayText(rowHandle, Columns[fieldName]);
 
+        /// <summary>The index in the data table of the row shown at the handle (they differ once the view is sorted), or -1.</summary>
+        public int GetDataSourceRowIndex(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount ? rows.Table.Rows.IndexOf(rows[rowHandle].Row) : -1;
+
         public void RefreshEditor(bool updateEditorValue) => GridControl?.Grid.Invalidate();
 
         public void BestFitColumns()
