@@ -348,7 +348,8 @@ namespace Tests
             Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _btblInvoiceLines")));
         }
 
-        // RX-15: a non-warehouse item saves, and its default price list is inserted once, then updated, with VAT.
+        // RX-15: a non-warehouse item saves, and its default price list is inserted once, then updated, with VAT,
+        // beside its one warehouse price, which neither touches.
         [Fact]
         public void InventoryItem_SavesAndKeepsOnePriceListRow()
         {
@@ -360,14 +361,18 @@ namespace Tests
             item.Save();
             Assert.True(item.Id > 0);
 
+            Sql("INSERT INTO WhseMst (Code) VALUES ('MAIN')");
+            item.UpdatePriceListWhse("Retail", 70, "MAIN");
+            item.UpdatePriceListWhse("Retail", 80, "MAIN");
             item.DefaultPriceListExcl = 100;
             item.DefaultPriceListExcl = 50;
             Assert.Equal(50, new InventoryItem("MUG").PriceList("Retail"));
-            Assert.Equal(58.0, (double)Scalar("SELECT fInclPrice FROM _etblPriceListPrices"), 6);
-            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _etblPriceListPrices")));
+            Assert.Equal(58.0, (double)Scalar("SELECT fInclPrice FROM _etblPriceListPrices WHERE iWarehouseID = 0"), 6);
+            Assert.Equal(80.0, (double)Scalar("SELECT fExclPrice FROM _etblPriceListPrices WHERE iWarehouseID <> 0"), 6);
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _etblPriceListPrices")));
         }
 
-        // RX-15: new assets get the next automatic code and their id, and keep their serial numbers.
+        // RX-15: new assets get the next automatic code and their id, and keep their serial numbers; a counter too long for the code fails the save.
         [Fact]
         public void FixedAsset_TakesTheNextAutoCodeAndSavesSerials()
         {
@@ -386,10 +391,15 @@ namespace Tests
             var second = new FixedAsset(ids[1]);
             Assert.Equal(("OFFI0001", "OFFI0002"), (new FixedAsset(ids[0]).AssetCode, second.AssetCode));
             Assert.Equal("SN-2", Assert.Single(second.SerialNumbers).SerialNo);
+
+            Sql("UPDATE _btblFADefaults SET iAutoNumberLength = 5; INSERT INTO _btblFAAsset (cAssetCode) VALUES ('OFFI9')");
+            Assert.ThrowsAny<Exception>(() => new FixedAsset { Description = "Office Desk", AssetTypeId = 1, CostCentreId = 1, LocationId = 1 }.Save());
+            Assert.Equal(3, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _btblFAAsset")));
         }
 
-        // RX-15: a service request takes the next request number and makes its task, a re-save updates that task;
-        // a service make is saved with the link to its class, a new status is found by code, an asset keeps its class and usage.
+        // RX-15: a service request takes the next request number and makes its task, a re-save updates that task (and fails,
+        // making no second task, when the update is refused); a service make is saved with the link to its class and gives
+        // the class it was linked to last; a model needs a class; a new status is found by code, an asset keeps its class and usage.
         [Fact]
         public void Service_RequestNumbersItselfAndKeepsOneTaskAndMakeLinksItsClass()
         {
@@ -417,11 +427,19 @@ namespace Tests
             var next = new ServiceRequest { Customer = request.Customer, Technician = request.Technician, ServiceAsset = request.ServiceAsset, RequestTypeId = 1 };
             next.Save(0);
             Assert.Equal("SR000002", next.RequestNo);
+            Sql("CREATE TRIGGER ClosedTasks ON _smtblServiceTask AFTER UPDATE AS RAISERROR('Closed tasks cannot change', 16, 1)");
+            Assert.Contains("Closed tasks", Assert.ThrowsAny<Exception>(() => request.Save(0)).Message);
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _smtblServiceTask")));
 
             var pumps = new ServiceClass { Code = "PUMPS", Description = "Pumps" };
             pumps.Save();
             new ServiceMake { Code = "GRF", Description = "Grundfos", ServiceClass = pumps }.Save(null);
             Assert.Equal("PUMPS", ServiceMake.GetByCode("GRF").ServiceClass.Code);
+            var motors = new ServiceClass { Code = "MOTORS", Description = "Motors" };
+            motors.Save();
+            new ServiceMake(ServiceMake.GetByCode("GRF").Id) { ServiceClass = motors }.Save(null);
+            Assert.Equal("MOTORS", ServiceMake.GetByCode("GRF").ServiceClass.Code);
+            Assert.Contains("valid Service Class", Assert.ThrowsAny<Exception>(() => new ServiceModel { Code = "M1", ServiceMake = ServiceMake.GetByCode("GRF") }.Save()).Message);
 
             new ServiceStatus { Code = "OPEN", Description = "Open" }.Save();
             Assert.Equal("Open", new ServiceStatus("OPEN").Description);
@@ -466,19 +484,21 @@ namespace Tests
             Assert.Equal(item.Id, Convert.ToInt32(Scalar("SELECT WHStockLink FROM WhseStk")));
         }
 
-        // RX-16: CreateUDF adds the dictionary row and the column; LoadPO_UDFs shows the order's value in a grid.
+        // RX-16: CreateUDF adds the dictionary row and the column; LoadPO_UDFs shows the order's values in a grid, an empty tick box unticked.
         [Fact]
         public void UDF_CreatesDefinitionAndColumnAndFillsPoGrid()
         {
             Connect();
             UDF.CreateUDF("InvNum", "ucIDPOrdNote", "Note", "", false, "string", 50, DatabaseContext.DBConnection);
+            UDF.CreateUDF("InvNum", "ubIDPOrdPaid", "Paid", "", false, "bool", 0, DatabaseContext.DBConnection);
             Assert.Equal(("InvNum", 0), ((string)Scalar("SELECT cTableName FROM _rtblUserDict WHERE cFieldName = 'ucIDPOrdNote'"),
                 Convert.ToInt32(Scalar("SELECT iModuleOptions FROM _rtblUserDict WHERE cFieldName = 'ucIDPOrdNote'"))));
             Sql("INSERT INTO InvNum (DocType, ucIDPOrdNote) VALUES (5, 'deliver to gate 2')");
 
             var grid = new DataGridView();
-            UDF.LoadPO_UDFs(grid, 1);
+            Assert.Empty(AnsweringMessageBoxes(() => UDF.LoadPO_UDFs(grid, 1)));
             Assert.Equal(("Note", "deliver to gate 2"), ((string)grid.Rows[0].Cells[1].Value, (string)grid.Rows[0].Cells[2].Value));
+            Assert.Equal(("Paid", (object)false), ((string)grid.Rows[1].Cells[1].Value, grid.Rows[1].Cells[2].Value));
         }
 
         // RX-17: the registration row of the common database is read into RegistrationUtil.

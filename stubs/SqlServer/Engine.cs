@@ -183,6 +183,7 @@ class Session
                 else vars["@__fetch_status"] = -1L;
                 break;
             case CloseCursorStatement: case DeallocateCursorStatement: case PrintStatement: case SetOnOffStatement:
+            case BeginTransactionStatement: case CommitTransactionStatement: // a batch runs whole under the database's lock
                 break;
             case ReturnStatement rs:
                 throw new ReturnSignal { Value = rs.Expression != null ? Eval(rs.Expression) : null };
@@ -202,7 +203,7 @@ class Session
                 var row = "(SELECT " + string.Join(", ", Query($"SELECT name FROM pragma_table_info('{on}')").Rows.Select(x => $"NEW.[{x[0]}] AS [{x[0]}]")) + ")";
                 for (int t = tr.FirstTokenIndex; t <= tr.LastTokenIndex; t++)
                     if (tr.ScriptTokenStream[t].Text.Equals("inserted", StringComparison.OrdinalIgnoreCase)) tr.ScriptTokenStream[t].Text = row;
-                var body = string.Concat(tr.StatementList.Statements.Select(s => Render.Of(s).Trim().TrimEnd(';') + "; "));
+                var body = string.Concat(tr.StatementList.Statements.Select(s => (s is RaiseErrorStatement re ? $"SELECT RAISE(ABORT, {Render.Of(re.FirstParameter)})" : Render.Of(s)).Trim().TrimEnd(';') + "; "));
                 foreach (var a in tr.TriggerActions)
                     Exec($"CREATE TRIGGER [{tr.Name.BaseIdentifier.Value}_{a.TriggerActionType}] AFTER {a.TriggerActionType} ON [{on}] BEGIN {body}END", null);
                 break;

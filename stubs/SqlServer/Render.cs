@@ -118,7 +118,7 @@ class Render
                 };
             case SelectSetVariable ssv: return R(ssv.Expression);
             case SelectScalarExpression sse: return R(sse.Expression) + " AS \"\"";
-            case BinaryExpression be: return $"t_add({R(be.FirstExpression)}, {R(be.SecondExpression)})";
+            case BinaryExpression { BinaryExpressionType: BinaryExpressionType.Add } be: return $"t_add({R(be.FirstExpression)}, {R(be.SecondExpression)})";
             case QuerySpecification qs:
                 return Tok(qs.FirstTokenIndex, qs.LastTokenIndex, qs, qs.TopRowFilter.FirstTokenIndex, qs.TopRowFilter.LastTokenIndex) + " LIMIT " + R(qs.TopRowFilter.Expression);
             case AssignmentSetClause a when a.Column != null:

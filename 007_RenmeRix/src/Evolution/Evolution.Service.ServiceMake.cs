@@ -45,9 +45,9 @@ namespace RenmeRix.Evolution
             get
             {
                 // Reads the link table, not _serviceClassId, so a class that was just set is not
-                // seen here until it is saved. No link gives 0, which ServiceCode turns into a
-                // blank class.
-                string sql = @"SELECT IsNull((SELECT iClassId FROM _smtblMakeClass WHERE iMakeId = " + Id + "), 0) AS iClassId ";
+                // seen here until it is saved. A make linked to several classes gives the class it
+                // was linked to last. No link gives 0, which ServiceCode turns into a blank class.
+                string sql = @"SELECT IsNull((SELECT TOP 1 iClassId FROM _smtblMakeClass WHERE iMakeId = " + Id + " ORDER BY AutoIdx DESC), 0) AS iClassId ";
                 return new ServiceClass(DatabaseContext.ExecuteCommand<int>(sql));
             }
             set { _serviceClassId = value.Id; }

@@ -111,23 +111,25 @@ namespace RenmeRix.Evolution
         {
             try
             {
-                // The property is read only for its lookup. The message compared below is the one
-                // ServiceCode words with ParentClassName, for example "Service Class" for this
-                // type. Only that exact text becomes the friendlier error; any other exception
-                // here is swallowed and the save goes on.
-                ServiceClass serviceClass = this.ServiceClass;
+                // The property is read only for its lookup. ServiceCode gives a blank record for
+                // id 0, so that case is turned into the message compared below, the one ServiceCode
+                // words with ParentClassName, for example "Service Class" for this type. Only that
+                // text becomes the friendlier error; any other exception stops the save as it is.
+                if (this.ServiceClass.Id == 0) throw new Exception("Unable to find Service Class with id '0'");
             }
             catch (Exception ex)
             {
                 if (ex.Message == "Unable to find Service Class with id '0'") throw new Exception("Please specify a valid Service Class to link this Service Model to");
+                throw;
             }
             try
             {
-                ServiceMake serviceMake = this.ServiceMake;
+                if (this.ServiceMake.Id == 0) throw new Exception("Unable to find Service Make with id '0'");
             }
             catch (Exception ex)
             {
                 if (ex.Message == "Unable to find Service Make with id '0'") throw new Exception("Please specify a valid Service Make to link this Service Model to");
+                throw;
             }
 
             // The stamp and user id 1 are set on every save. Unlike ServiceCode.Save, this does

@@ -306,27 +306,28 @@ namespace RenmeRix.Evolution
             {
                 // Builds the prefix followed by the counter, zero-padded to iServiceRequestNoPad
                 // digits. For example, prefix "SR", counter 42 and pad 6 give "SR000042".
-                string sql = @"SELECT NextServiceReqChar + RIGHT('0000000000' + CAST(NextServiceReqNo AS varchar(10)), iServiceRequestNoPad)
-                                FROM _smtblDefaults ";
+                // The counter is raised first and the number it held is read back in the same
+                // transaction, whose lock keeps a concurrent save from taking the same number.
+                // A null counter is treated as 0 when it is raised.
+                string sql = @"BEGIN TRAN
+                               UPDATE _smtblDefaults SET NextServiceReqNo = IsNull(NextServiceReqNo, 0) + 1
+                               SELECT NextServiceReqChar + RIGHT('0000000000' + CAST(NextServiceReqNo - 1 AS varchar(10)), iServiceRequestNoPad)
+                                FROM _smtblDefaults
+                               COMMIT TRAN ";
                 RequestNo = DatabaseContext.ExecuteCommand<string>(sql);
-
-                // The counter is raised after its value is read, so the number just used is not
-                // handed out again. A null counter is treated as 0 when it is raised.
-                sql = @"UPDATE _smtblDefaults SET NextServiceReqNo = IsNull(NextServiceReqNo, 0) + 1 ";
-                DatabaseContext.ExecuteCommandNonQuery(sql);
             }
 
             // The row is written before the task is built, because the task copies this request's
             // Id.
             SaveToDB("_smtblServiceRequest", "AutoIdx");
 
+            ServiceTask serviceTask = null;
             try
             {
-                // Any exception in this block leads to the catch, not only a missing task, and the
-                // catch builds a new task with the same code. The catch repeats the Customer,
-                // Technician and ServiceAsset lookups, so a failure in one of those throws again
-                // from there.
-                ServiceTask serviceTask = ServiceTask.GetByCode(RequestNo + "-1"); //This may fail if the service request no longer has its related task record, ignore failure and insert
+                // Only a failed lookup, meaning no task with this code, leads to the catch, which
+                // builds a new task with the same code. A failure after the task is found is
+                // thrown as it is, so no second task is made.
+                serviceTask = ServiceTask.GetByCode(RequestNo + "-1"); //This may fail if the service request no longer has its related task record, ignore failure and insert
                 serviceTask.Description = Description;
                 serviceTask.CustomerId = this.Customer.Id;
                 serviceTask.RequestTypeId = RequestTypeId;
@@ -335,11 +336,11 @@ namespace RenmeRix.Evolution
                 serviceTask.SOLineProjectCode = this.ServiceAsset.Code;
                 serviceTask.Save(TemplateServiceTaskId);
             }
-            catch
+            catch when (serviceTask == null)
             {
                 // Same fields as the update path, plus the task code, which is set only when
                 // creating.
-                ServiceTask serviceTask = new ServiceTask();
+                serviceTask = new ServiceTask();
                 serviceTask.Code = RequestNo + "-1";
                 serviceTask.Description = Description;
                 serviceTask.CustomerId = this.Customer.Id;

@@ -381,22 +381,24 @@ namespace RenmeRix.Evolution {
                     newAutoNumber = newAutoNumber.ToUpper();
                 }
                 try {
-                    // For existing codes that start with the prefix, this removes the prefix and
-                    // casts the remainder to int, then takes the largest value. IsNull turns "no
-                    // match" into 0. Example: the codes OFFI0003 and OFFI0007 give 7.
+                    // For existing codes that start with the prefix and go on with digits only, this
+                    // removes the prefix and casts the remainder to int, then takes the largest
+                    // value. IsNull turns "no match" into 0. Example: the codes OFFI0003, OFFI0007
+                    // and OFFICE give 7.
                     _sql = @"SELECT IsNull((SELECT MAX(CAST(REPLACE(cAssetCode, '" + EscapeSql(newAutoNumber) + @"', '') AS int)) 
                                             FROM _btblFAAsset 
-                                            WHERE cAssetCode LIKE '" + EscapeSql(newAutoNumber) + @"%'), 0) ";
+                                            WHERE cAssetCode LIKE '" + EscapeSql(newAutoNumber) + @"%'
+                                              AND REPLACE(cAssetCode, '" + EscapeSql(newAutoNumber) + @"', '') NOT LIKE '%[^0-9]%'), 0) ";
                     int lastAutoNumber = DatabaseContext.ExecuteCommand<int>(_sql) + 1;
                     // The counter is left-padded with zeros to fill Length minus AlphaLength
                     // characters. Example: Length 8, AlphaLength 4, counter 8 gives 8-4-1 = 3
                     // zeros, so the code is "OFFI0008".
                     newAutoNumber = newAutoNumber + new String('0', Defaults.FixedAsset.AutoNumber.Length - Defaults.FixedAsset.AutoNumber.AlphaLength - lastAutoNumber.ToString().Length) + lastAutoNumber.ToString();
-                } catch {
-                    // Reached if the query throws, for instance when a matching code has a
-                    // non-numeric remainder, or if the zero count above is negative, because the
-                    // String constructor then throws.
-                    newAutoNumber = newAutoNumber.PadRight((Defaults.FixedAsset.AutoNumber.Length - Defaults.FixedAsset.AutoNumber.AlphaLength), '0');
+                } catch (Exception ex) {
+                    // Reached if the query throws, or if the zero count above is negative (the
+                    // counter has outgrown the code length), because the String constructor then
+                    // throws. The asset is not saved, so no code is handed out twice.
+                    throw new Exception("Unable to generate the next asset code for prefix '" + newAutoNumber + "': " + ex.Message, ex);
                 }
                 // The generated code is written to the record before SaveToDB, so the inserted row
                 // carries it.

@@ -251,7 +251,8 @@ namespace RenmeRix.Evolution
                                           						INNER JOIN StkItem S
                                           								ON P.iStockID = S.StockLink
                                         WHERE N.cName = '{0}'
-                                        AND S.Code = '{1}'), 
+                                        AND S.Code = '{1}'
+                                        AND P.iWarehouseID = 0), 
                                         0)", EscapeSql(name), EscapeSql(Code)));
         }
 
@@ -309,7 +310,7 @@ namespace RenmeRix.Evolution
                 throw new Exception("Unable to find price list with name = '" + priceListName + "'");
             }
 
-            DatabaseContext.ExecuteCommandNonQuery(string.Format(@"IF NOT EXISTS (SELECT 1 FROM _etblPriceListPrices WHERE iPriceListNameID = {0} AND iStockID = {1})
+            DatabaseContext.ExecuteCommandNonQuery(string.Format(@"IF NOT EXISTS (SELECT 1 FROM _etblPriceListPrices WHERE iPriceListNameID = {0} AND iStockID = {1} AND iWarehouseID = {2})
                     BEGIN
                         INSERT INTO _etblPriceListPrices (iPriceListNameID, iStockID, iWarehouseID, bUseMarkup, fMarkupRate, fExclPrice, fInclPrice, dPLPricesTimeStamp, iMarkupOnCost, _etblPriceListPrices_iBranchID) 
                         VALUES                           ({0}             , {1}     , {2}         , {3}       , {4}        , {5}       , {6}       , GETDATE()         , 0            , 0                             ) 
@@ -321,6 +322,7 @@ namespace RenmeRix.Evolution
                             fInclPrice = {6}
                         WHERE iPriceListNameID = {0}
                           AND iStockID = {1}
+                          AND iWarehouseID = {2}
                     END ",
                     priceListData.Rows[0].Field<int>("IdPriceListName"),
                     this.Id,
@@ -347,12 +349,15 @@ namespace RenmeRix.Evolution
                         FROM WhseMst 
                         WHERE Code = '{0}' ";
             sqlcmd = string.Format(sqlcmd, EscapeSql(strWhseCode));
-            int iWhseLink = int.Parse(DatabaseContext.ExecuteCommandScalar(sqlcmd).ToString());
+            int iWhseLink = int.Parse((DatabaseContext.ExecuteCommandScalar(sqlcmd) ?? throw new Exception("Unable to find warehouse with code '" + strWhseCode + "'")).ToString());
 
-            sqlcmd = @"BEGIN
+            sqlcmd = @"IF NOT EXISTS (SELECT 1 FROM _etblPriceListPrices WHERE iPriceListNameID = {0} AND iStockID = {1} AND iWarehouseID = {2})
+                    BEGIN
                         INSERT INTO _etblPriceListPrices (iPriceListNameID, iStockID, iWarehouseID, bUseMarkup, fMarkupRate, fExclPrice, fInclPrice, dPLPricesTimeStamp, iMarkupOnCost, _etblPriceListPrices_iBranchID) 
                         VALUES                           ({0}             , {1}     , {2}         , {3}       , {4}        , {5}       , {6}       , GETDATE()         , 0            , 0                             ) 
-                    END ";
+                    END
+                    ELSE
+                        UPDATE _etblPriceListPrices SET fExclPrice = {5}, fInclPrice = {6} WHERE iPriceListNameID = {0} AND iStockID = {1} AND iWarehouseID = {2} ";
             sqlcmd = string.Format(sqlcmd, priceListData.Rows[0].Field<int>("IdPriceListName"),
                        this.Id,iWhseLink, 0, 0, priceExcl, priceExcl * Vat.Rate);
             try

@@ -99,13 +99,14 @@ namespace RenmeRix.Evolution
                 try
                 {
                     // The project code is compared with leading and trailing spaces removed on
-                    // both sides, and quotes are doubled. Any failure, including a null value, is
-                    // swallowed, and iLineProjectID then keeps its earlier value.
+                    // both sides, and quotes are doubled. Any failure, including a null value or a
+                    // code no project has, is thrown naming the code; iLineProjectID is left as it was.
                     int projectId = DatabaseContext.ExecuteCommand<int>("SELECT ProjectLink FROM Project WHERE LTRIM(RTRIM(ProjectCode)) = '" + value.Trim().Replace("'", "''") + "'");
                     this.SetField("iLineProjectID", projectId);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    throw new Exception("Unable to find project with code '" + value + "'", ex);
                 }
             }
         }

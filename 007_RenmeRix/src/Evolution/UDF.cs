@@ -230,7 +230,7 @@ namespace RenmeRix.Evolution
         /// Registers a field in _rtblUserDict and adds it to TableName. When exactly one dictionary
         /// row exists and the column is already there, it refreshes description, force flag and
         /// page. For marker fields it also ensures the PostST/PostGL columns and sets
-        /// iModuleOptions 3, then returns. Otherwise it runs the full create path. logDetails only
+        /// iModuleOptions 3 (2 for IDPOrdTx), then returns. Otherwise it runs the full create path. logDetails only
         /// adds progress messages.
         /// </summary>
         public static void CreateUDF(string TableName, string FieldName, string FieldDescription, string LookupOptions, bool ForceValue, string FieldType, int FieldSize, SqlConnection sqlConnection, string PageName = null, bool logDetails = false)
@@ -296,9 +296,9 @@ namespace RenmeRix.Evolution
                          WHERE T.name = '" + TableName + @"'
                            AND C.name = '" + FieldName + @"' ";
                 DataTable dtD = DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
-                // On this early-return path iModuleOptions is only ever set to 3. The IDPOrdTx
-                // value 2, the IDPOrd value 0 and the branch id reset are applied only when the
-                // create path runs.
+                // On this early-return path iModuleOptions is set to 3, or 2 for IDPOrdTx as the
+                // create path leaves it. The IDPOrd value 0 and the branch id reset are applied
+                // only when the create path runs.
                 if (dtD.Rows.Count == 1)
                 {
                     if ((FieldName.Contains("IDSOrdTx")) || (FieldName.Contains("IDInvTx")) ||
@@ -324,9 +324,9 @@ namespace RenmeRix.Evolution
                         if ((FieldName.Contains("IDSOrdTx")) || (FieldName.Contains("IDInvTx")) ||
                             (FieldName.Contains("IDCrnTx")) || (FieldName.Contains("IDPOrdTx")))
                         {
-                            if (logDetails) { Log.Write("Updating iModuleOptions to 3 in _rtblUserDict", "CreateUDF", ""); }
+                            if (logDetails) { Log.Write("Updating iModuleOptions in _rtblUserDict", "CreateUDF", ""); }
                             table = @"UPDATE _rtblUserDict
-                                     SET iModuleOptions = 3
+                                     SET iModuleOptions = " + (FieldName.Contains("IDPOrdTx") ? 2 : 3) + @"
                                      WHERE cFieldName IN ('" + FieldName + @"') ";
                             DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
                         }
@@ -682,9 +682,8 @@ namespace RenmeRix.Evolution
                     SQL = "SELECT TOP 1 " + sqlSelect + " FROM " + number + " WHERE AutoIndex = " + documentId;
                     DataRow dr2 = DatabaseContext.ExecuteCommandSingleRow(SQL);
                     // Grid row i, dt row i and dr2 column i stay aligned only because each type
-                    // branch adds exactly one row. A type code outside 0 to 5, or a bool cast that
-                    // throws before adding, leaves the grid one row short, so later cell writes
-                    // fail into the message box.
+                    // branch adds exactly one row. A type code outside 0 to 5 leaves the grid one
+                    // row short, so later cell writes fail into the message box.
                     for (int i = 0; i < dr2.ItemArray.Length; i++)
                     {
                         SQL = "SELECT iFieldType FROM _rtblUserDict WHERE cFieldName = '" + dt.Rows[i][0] + "'";
@@ -745,9 +744,9 @@ namespace RenmeRix.Evolution
                             }
                             if (fieldType == 4) // BOOL
                             {
-                                // A NULL bit value makes this cast throw before any row is added,
-                                // and the per-field catch reports it.
-                                gridUDFs.Rows.Add(GetCheckBoxRow((bool)dr2[i]));
+                                // A NULL bit value shows as an unticked box, so the row is still
+                                // added and later rows stay aligned.
+                                gridUDFs.Rows.Add(GetCheckBoxRow(dr2[i] is bool ticked && ticked));
                             }
                             if (fieldType == 5) // LOOKUP
                             {
