@@ -183,6 +183,11 @@ namespace Tests
                     Assert.Equal(new[] { db }, tree.Nodes.Cast<TreeNode>().Single(n => n.Text == Server).Nodes.Cast<TreeNode>().Select(n => n.Text));
                     Assert.Equal(db, tree.SelectedNode.Text);
                     settings.WriteValue("LastSelectedDatabase", "Database", "");
+                    var pick = Find<TextBox>(form, "txtSQLDatabase");
+                    pick.Text = "";
+                    Assert.NotEmpty(AnsweringMessageBoxes(Find<Button>(form, "cmdStep3_Next").PerformClick));
+                    Assert.Equal(DialogResult.None, form.DialogResult);
+                    pick.Text = db;
 
                     Assert.Empty(AnsweringMessageBoxes(Find<Button>(form, "cmdStep3_Next").PerformClick));
                     Assert.Equal(ConnectionState.Open, form.SqlCon.State);
@@ -319,6 +324,19 @@ namespace Tests
             Sql("INSERT INTO _etblBranch (cBranchCode, cBranchDescription) VALUES ('JHB', 'Johannesburg')");
             DatabaseContext.SetBranchContext(Branch.FastFindIdByCode("JHB"));
             Assert.Equal("Johannesburg", DatabaseContext._ContextBranch.Description);
+        }
+
+        // A statement that fails through Extensions.ExecuteNonQuery leaves its connection free for the next one.
+        [Fact]
+        public void Extensions_ExecuteNonQueryAfterAFailedStatement()
+        {
+            using (var con = new SqlConnection(server.Builder("Rx" + Guid.NewGuid().ToString("N")).ConnectionString))
+            {
+                con.Open();
+                Assert.ThrowsAny<SqlException>(() => RenmeRix.Extensions.ExecuteNonQuery(con, "SELECT * FROM NoSuchTable"));
+                RenmeRix.Extensions.ExecuteNonQuery(con, "CREATE TABLE Made (a int)");
+                Assert.Equal(0, new SqlCommand("SELECT COUNT(*) FROM Made", con).ExecuteScalar());
+            }
         }
 
         // RX-15: a sales order saves its header and numbered lines, loads back, and only new orders take a number.

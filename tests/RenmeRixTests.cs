@@ -112,6 +112,12 @@ namespace Tests
             Assert.Equal("Anne, Jr", read.Rows[0]["Name"]);
             Assert.Equal("Auckland", read.Rows[1]["City"]);
             Assert.Equal(3, RenmeRix.File.ReadCSVAsDataTable(csv, "|", false).Rows.Count);
+            var quoted = new DataTable();
+            quoted.Columns.Add("Text");
+            quoted.Rows.Add("say \"hi\"|now");
+            RenmeRix.File.DataTable2CSV(quoted, Path.Combine(dir, "quoted.csv"), "|");
+            Assert.Equal("say \"hi\"|now", RenmeRix.File.ReadCSVAsDataTable(Path.Combine(dir, "quoted.csv"), "|", true).Rows[0][0]);
+            Assert.ThrowsAny<Exception>(() => RenmeRix.File.DataTable2CSV(quoted, Path.Combine(dir, "missing", "x.csv"), "|"));
 
             RenmeRix.File.CompressToGz(csv);
             using (var gz = new GZipStream(System.IO.File.OpenRead(csv + ".gz"), CompressionMode.Decompress))
@@ -129,6 +135,19 @@ namespace Tests
             string[] copies = Directory.GetFiles(Path.Combine(System.Windows.Forms.Application.StartupPath, "Archive"), "*" + Path.GetFileName(archived), SearchOption.AllDirectories);
             Assert.Single(copies);
             System.IO.File.Delete(copies[0]);
+        }
+
+        // RX-6: a file moved to Error while its stamped name is taken is still kept there.
+        [Fact]
+        public void File_MoveToErrorFolder_KeepsTheFileWhenItsStampedNameIsTaken()
+        {
+            string dir = TempDir(), month = Path.Combine(dir, "Error", DateTime.Now.ToString("yyyy-MMM")), csv = Path.Combine(dir, "a.csv");
+            Directory.CreateDirectory(month);
+            for (int s = 0; s < 3; s++)
+                System.IO.File.WriteAllText(Path.Combine(month, "[" + DateTime.Now.AddSeconds(s).ToString("yyyy.MM.dd HH.mm.ss") + "] - a.csv"), "old");
+            System.IO.File.WriteAllText(csv, "new");
+            new FileInfo(csv).MoveToErrorFolder();
+            Assert.Contains("new", Directory.GetFiles(month).Select(f => System.IO.File.ReadAllText(f)));
         }
 
         // RX-6: a DataTable written as xlsx reads back.
@@ -179,7 +198,7 @@ namespace Tests
         public void Extensions_FilterStringsAndHashes()
         {
             DataTable filtered = People().FilterByColumn("Name", "O'Brien");
-            Assert.Empty(filtered.Rows.Cast<DataRow>());
+            Assert.Equal("Auckland", filtered.Rows.Cast<DataRow>().Single()["City"]);
             Assert.Single(People().FilterByColumn("City", "Auckland").Rows.Cast<DataRow>());
             Assert.Equal(0, People().FilterByColumn("Missing", "x").Rows.Count);
 
@@ -199,6 +218,14 @@ namespace Tests
             Assert.Equal((-0.02m, -0.02m, 0.02m), (10.22m.CalculateEvoRounding(0.05m, 1), 10.22m.CalculateEvoRounding(0.05m, 2), 10.23m.CalculateEvoRounding(0.05m, 2)));
         }
 
+        // Currency rounding takes a negative midpoint away from zero, as it does a positive one.
+        [Fact]
+        public void Utils_CurrencyRoundTakesMidpointsAwayFromZero()
+        {
+            var round = typeof(RenmeRix.Evolution.Defaults).Assembly.GetType("RenmeRix.Evolution.Utils").GetMethod("CurrencyRound", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Assert.Equal((2.68, -2.68), ((double)round.Invoke(null, new object[] { 2.675 }), (double)round.Invoke(null, new object[] { -2.675 })));
+        }
+
         // RX-7: a reply written to an HttpListener context reaches the client with its status and body.
         [Fact]
         public void Extensions_SendJSONResponseReachesTheClient()
@@ -213,6 +240,12 @@ namespace Tests
                 request.Timeout = request.ReadWriteTimeout = 10000;
                 using (var response = request.GetResponse())
                     Assert.Equal("{\"Total\":5}", new StreamReader(response.GetResponseStream()).ReadToEnd());
+                reply.Wait();
+
+                // The encrypted reply opens with the shared key, which it does not carry itself.
+                reply = System.Threading.Tasks.Task.Run(() => listener.GetContext().SendEncryptedJSONResponse(new { Total = 5 }, "shared"));
+                using (var response = System.Net.WebRequest.Create(prefix).GetResponse())
+                    Assert.Equal(((string)null, "{\"Total\":5}"), (response.Headers["SecretKey"], new StreamReader(response.GetResponseStream()).ReadToEnd().Decrypt("shared")));
                 reply.Wait();
             }
         }

@@ -37,7 +37,7 @@ namespace RenmeRix
             if (dataTable == null || !dataTable.Columns.Contains(columnName))
                 return dataTable?.Clone() ?? new DataTable();
 
-            var rows = dataTable.Select($"{columnName} = '{value.Replace("'", "")}'");
+            var rows = dataTable.Select($"{columnName} = '{value.Replace("'", "''")}'");
 
             if (rows.Length > 0)
             {
@@ -826,7 +826,6 @@ namespace RenmeRix
                 context.Response.AddHeader("Access-Control-Allow-Origin", "*");
                 context.Response.AddHeader("Content-Type", "application/json");
                 context.Response.AddHeader("Accept", "application/json");
-                context.Response.AddHeader("SecretKey", secretKey);
 
                 string response = JsonConvert.SerializeObject(json);
                 context.Write(response.Encrypt(secretKey));
@@ -1059,10 +1058,12 @@ namespace RenmeRix
         {
             if (sqlConnection.State == ConnectionState.Open)
             {
-                SqlTransaction transaction = sqlConnection.BeginTransaction();
-                SqlCommand command = new SqlCommand(sqlCommand, sqlConnection, transaction);
-                command.ExecuteNonQuery();
-                transaction.Commit();
+                using (SqlTransaction transaction = sqlConnection.BeginTransaction())
+                using (SqlCommand command = new SqlCommand(sqlCommand, sqlConnection, transaction))
+                {
+                    command.ExecuteNonQuery();
+                    transaction.Commit();
+                }
             }
             else
             {

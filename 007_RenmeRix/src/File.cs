@@ -5,7 +5,7 @@
  * Archive and MoveTo methods share one pattern: stamp the name with the current time, make sure a
  * month folder exists, copy the file there, then delete the source. The directory, peek,
  * compression and parent-path helpers stand alone. Problems are reported through Log.Write, and
- * only the compression methods rethrow.
+ * only DataTable2CSV and the compression methods rethrow.
  */
 using CsvHelper;
 using CsvHelper.Configuration;
@@ -180,9 +180,8 @@ namespace RenmeRix
         /// <param name="append">if set to <c>true</c> [append or overwrite existing data]</param>
         public static void DataTable2CSV(DataTable table, string filename, string seperateChar, bool useQuotes = true, bool exportHeader = true, bool showErrorMessages = false, bool append = false)
         {
-            // The outer try catches only what escapes the inner one, in practice failures while
-            // closing the writer. Nothing is rethrown, so a failed export is visible only in the
-            // log.
+            // The outer try catches what escapes the inner one, including failures while closing
+            // the writer. Failures are logged and rethrown, so the caller sees a failed export.
             try
             {
                 StreamWriter sw = null;
@@ -222,10 +221,10 @@ namespace RenmeRix
                         {
                             // Each value is converted with ToString and trimmed, so DBNull becomes
                             // an empty field. With quotes, " x " is written as "x" between double
-                            // quotes, and the inner text is not changed.
+                            // quotes, and an inner double quote is doubled.
                             if (useQuotes)
                             {
-                                builder.Append(sep).Append("\"" + row[col.ColumnName].ToString().Trim() + "\"");
+                                builder.Append(sep).Append("\"" + row[col.ColumnName].ToString().Trim().Replace("\"", "\"\"") + "\"");
                             }
                             else
                             {
@@ -236,15 +235,11 @@ namespace RenmeRix
                         sw.WriteLine(builder.ToString());
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    // Inner failures are logged only when showErrorMessages is set; otherwise they
-                    // stop the export without any message, and whatever was already written stays
-                    // in the file.
-                    if (showErrorMessages)
-                    {
-                        Log.Write(ex.Message, System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
-                    }
+                    // Inner failures stop the export, and whatever was already written stays in
+                    // the file. They are passed on to the outer catch, which logs them once.
+                    throw;
                 }
                 finally
                 {
@@ -266,6 +261,7 @@ namespace RenmeRix
                 {
                     Log.Write(ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
+                throw;
             }
         }
 
@@ -404,7 +400,7 @@ namespace RenmeRix
             }
 
             // A second file with the same name archived within the same second finds its target
-            // taken. It is then only logged and not copied.
+            // taken. It is then logged and copied under the stamp followed by a unique id.
             if (!System.IO.File.Exists(Application.StartupPath + "\\Archive\\" + DateTime.Now.ToString("yyyy-MMM") + "\\" + strArchiveFileName))
             {
                 System.IO.File.Copy(strFileName, Application.StartupPath + "\\Archive\\" + DateTime.Now.ToString("yyyy-MMM") + "\\" + strArchiveFileName);
@@ -412,11 +408,11 @@ namespace RenmeRix
             else
             {
                 Log.Write($"File [{Path.GetFileName(strArchiveFileName)}] already exists in the archive", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                System.IO.File.Copy(strFileName, Application.StartupPath + "\\Archive\\" + DateTime.Now.ToString("yyyy-MMM") + "\\[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] " + Guid.NewGuid().ToString("N") + " - " + Path.GetFileName(strFileName));
             }
 
-            // The source is deleted whether or not the copy above was made, so in the
-            // name-collision case the file ends up nowhere. If File.Copy throws, execution never
-            // gets here and the source stays.
+            // The source is deleted only after one of the copies above was made. If File.Copy
+            // throws, execution never gets here and the source stays.
             if (System.IO.File.Exists(strFileName))
             {
                 System.IO.File.Delete(strFileName);
@@ -451,6 +447,7 @@ namespace RenmeRix
             else
             {
                 Log.Write($"File [{Path.GetFileName(strArchiveFileName)}] already exists in the archive", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                System.IO.File.Copy(fi.FullName, Application.StartupPath + "\\Archive\\" + DateTime.Now.ToString("yyyy-MMM") + "\\[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] " + Guid.NewGuid().ToString("N") + " - " + fi.Name);
             }
 
             if (System.IO.File.Exists(fi.FullName))
@@ -478,8 +475,8 @@ namespace RenmeRix
                 Directory.CreateDirectory($@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}");
             }
 
-            // A name collision within the same second is logged and the copy is skipped, but the
-            // source is still deleted below.
+            // A name collision within the same second is logged and the copy gets a unique id
+            // after the stamp, so the file is kept before the source is deleted below.
             if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
             {
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
@@ -487,6 +484,7 @@ namespace RenmeRix
             else
             {
                 Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the processed folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
             // The copy is followed by a delete rather than a move, so the source remains if the
@@ -518,8 +516,8 @@ namespace RenmeRix
                 Directory.CreateDirectory($@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}");
             }
 
-            // The log names the stamped file when the target already exists; the source is still
-            // removed below.
+            // The log names the stamped file when the target already exists, and the copy then gets
+            // a unique id after the stamp before the source is removed below.
             if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
             {
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
@@ -527,6 +525,7 @@ namespace RenmeRix
             else
             {
                 Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the already_processed folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
             if (System.IO.File.Exists(fi.FullName))
@@ -556,8 +555,8 @@ namespace RenmeRix
                 Directory.CreateDirectory($@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}");
             }
 
-            // A collision is logged in red and no copy is made; the delete that follows still
-            // runs.
+            // A collision is logged in red and the copy gets a unique id after the stamp; the
+            // delete that follows then runs.
             if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
             {
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
@@ -565,6 +564,7 @@ namespace RenmeRix
             else
             {
                 Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the error folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
             if (System.IO.File.Exists(fi.FullName))
@@ -593,7 +593,8 @@ namespace RenmeRix
                 Directory.CreateDirectory($@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}");
             }
 
-            // A collision is logged and no copy is made; the delete below still runs.
+            // A collision is logged and the copy gets a unique id after the stamp; the delete below
+            // then runs.
             if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
             {
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
@@ -601,6 +602,7 @@ namespace RenmeRix
             else
             {
                 Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the Duplicates folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
             if (System.IO.File.Exists(fi.FullName))
@@ -695,7 +697,7 @@ namespace RenmeRix
             catch (Exception ex)
             {
                 Log.Write(ex.Message, System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
-                // Unlike the table writers, failures are logged and then rethrown, so callers must
+                // Unlike DataTable2FlatFile, failures are logged and then rethrown, so callers must
                 // handle them.
                 throw;
             }

@@ -199,6 +199,7 @@ namespace RenmeRix
             _parent = parent;
             _rtbLogWindow = rtbLogWindow;
             _dateFormat = dateFormat;
+            isWeb = IsWeb;
 
             CreateTable();
             if (Evolution.DatabaseContext.IsConnectionOpen)
@@ -573,6 +574,7 @@ namespace RenmeRix
                     if (message.Trim() == "")
                     {
                         rtb.AppendText(message + "\n");
+                        rtb.ResumeLayout(false);
                     }
                     else
                     {

@@ -87,8 +87,8 @@ namespace RenmeRix
 
         public static string GetMacAddress(string ipAddress)
         {
-            // Text that is not an IP address returns "not found" without starting arp.
-            if (!string.IsNullOrEmpty(ipAddress) && !IPAddress.TryParse(ipAddress, out _))
+            // Empty text or text that is not an IP address returns "not found" without starting arp.
+            if (string.IsNullOrEmpty(ipAddress) || !IPAddress.TryParse(ipAddress, out _))
                 return "not found";
 
             System.Diagnostics.Process pProcess = new System.Diagnostics.Process();
@@ -103,7 +103,7 @@ namespace RenmeRix
             // 8 then carry the MAC, e.g. "...00", "1a", "2b", "3c", "4d", "5e dynamic" give
             // 00-1A-2B-3C-4D-5E.
             var strings = strOutput.Split('-');
-            if (strings.Length >= 8)
+            if (strings.Length >= 9)
             {
                 var returner = strings[3].Substring(Math.Max(0, strings[3].Length - 2))
                          + "-" + strings[4] + "-" + strings[5] + "-" + strings[6] + "-" + strings[7]

@@ -35,7 +35,8 @@ namespace RenmeRix
             {
                 try
                 {
-                    return new StreamReader(new FileStream(Environment.CurrentDirectory + @"\VATRates.json", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)).ReadToEnd();
+                    using (var reader = new StreamReader(new FileStream(Environment.CurrentDirectory + @"\VATRates.json", FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        return reader.ReadToEnd();
                 }
                 catch
                 {

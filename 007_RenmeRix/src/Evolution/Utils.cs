@@ -29,10 +29,10 @@ namespace RenmeRix.Evolution
             // Scales to one digit past precision and keeps the integer part, so only that extra
             // digit is tested. Example: 2.675 at precision 2 gives 2675, which ends in 5, so 2.676
             // is rounded to 2.68. Math.Round alone gives 2.67 there, because 2.675 is stored
-            // slightly below.
+            // slightly below. A negative midpoint is pushed away from zero: -2.675 gives -2.676.
             double midpoint = Math.Ceiling(Math.Truncate(Math.Round(value * Math.Pow(10, (precision + 1)), precision)));
             if (midpoint % 5 == 0 && midpoint % 10 != 0)
-                return Math.Round((midpoint + 1) / Math.Pow(10, (precision + 1)) , precision, mode);
+                return Math.Round((midpoint + Math.Sign(midpoint)) / Math.Pow(10, (precision + 1)) , precision, mode);
             else
                 return Math.Round(value, precision, mode);            
         }
@@ -60,8 +60,8 @@ namespace RenmeRix.Evolution
         internal static double CalcTaxFromIncl(double amount, double rateInt)
         {
             // Takes the tax out of a tax-inclusive amount: 115 at 15 gives 115 - 100 = 15. A rate
-            // of exactly 100 returns the whole amount.
-            return (rateInt != 100) ? amount - (amount / (1 + (rateInt / 100))) : amount;
+            // of exactly -100, which would divide by zero, returns the whole amount.
+            return (rateInt != -100) ? amount - (amount / (1 + (rateInt / 100))) : amount;
         }
         internal static double ToCurrency(double value, double exchangeRate)
         {            

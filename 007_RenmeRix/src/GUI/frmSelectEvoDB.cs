@@ -188,7 +188,8 @@ namespace RenmeRix.GUI
 		/// Runs when Select is pressed. It finds the chosen row, builds the common connection and
 		/// then the company connection, and opens the company one first and the common one second.
 		/// It then saves the pick and publishes the bracketed name. A failure outside the inner
-		/// login try, such as no matching row, reaches the outer catch and only shows the message.
+		/// login try, such as no matching row, reaches the outer catch, which shows the message and
+		/// keeps the dialog open.
 		/// </summary>
 		private void cmdStep3_Next_Click(object sender, System.EventArgs e)
 		{
@@ -207,7 +208,7 @@ namespace RenmeRix.GUI
 			try
 			{
                 // Find selected dbs on server list
-                var foundRows = _dtEvoDBs.Select("EvoDBName = '" + txtSQLDatabase.Text + "' AND EvoDBServer = '" + txtSQLServer.Text + "'");
+                var foundRows = _dtEvoDBs.Select("EvoDBName = '" + txtSQLDatabase.Text.Replace("'", "''") + "' AND EvoDBServer = '" + txtSQLServer.Text.Replace("'", "''") + "'");
                 // Throws when the text boxes match no row, for example when nothing has been
                 // picked and both are empty; the outer catch then shows the message.
                 DataRow drCurrent = foundRows[0];
@@ -311,7 +312,9 @@ namespace RenmeRix.GUI
                         frmLocateEvoDB FindEvoDB = new frmLocateEvoDB(new ConfigFile(), "", "", true);
                         FindEvoDB.ShowDialog();
                         // The text boxes are not updated from the located database, so the values
-                        // saved below remain the ones picked in the list.
+                        // saved below remain the ones picked in the list. The company connection
+                        // may already be open, so it is released before being replaced.
+                        SqlCon.Dispose();
                         CommonSqlCon = new SqlConnection(FindEvoDB.configFile.GetCommonConnectionString(""));
                         SqlCon = new SqlConnection(FindEvoDB.configFile.GetEvolutionConnectionString(""));
                     }
@@ -349,6 +352,8 @@ namespace RenmeRix.GUI
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+                // Keeps the dialog open, so a modal caller does not get OK after a failed Select.
+                DialogResult = DialogResult.None;
             }
         }
 
@@ -587,7 +592,7 @@ namespace RenmeRix.GUI
 
                 // If no row matches, foundRows[0] throws and the catch clears both boxes, so a
                 // later Select then finds no row.
-                var foundRows = _dtEvoDBs.Select("EvoDBName = '" + txtSQLDatabase.Text + "' AND EvoDBServer = '" + txtSQLServer.Text + "'");
+                var foundRows = _dtEvoDBs.Select("EvoDBName = '" + txtSQLDatabase.Text.Replace("'", "''") + "' AND EvoDBServer = '" + txtSQLServer.Text.Replace("'", "''") + "'");
                 DataRow drCurrent = foundRows[0];
 
                 txtConnectionString.Text = "";
@@ -638,7 +643,7 @@ namespace RenmeRix.GUI
 		#region Windows Form Designer generated code
 		/// <summary>
 		/// Both buttons carry DialogResult OK and Select is the AcceptButton. Enter therefore
-		/// triggers Select, and a modal caller sees OK after either button.
+		/// triggers Select, and a modal caller sees OK after either button unless Select fails.
 		/// </summary>
 		private void InitializeComponent()
 		{

@@ -88,6 +88,7 @@ namespace RenmeRix.GUI
                 var sftpClient = new Renci.SshNet.SftpClient(txtHost.Text, Convert.ToInt32(nudPort.Value.ToString()), txtUser.Text, txtPassword.Text);
                 if (cmbLogonType.Text == _LogonTypes.First(e => e == "Key File"))
                 {
+                    sftpClient.Dispose();
                     var keyFile = new Renci.SshNet.PrivateKeyFile(txtKeyFile.Text, txtPassword.Text);
                     sftpClient = new Renci.SshNet.SftpClient(txtHost.Text, Convert.ToInt32(nudPort.Value.ToString()), txtUser.Text, new[] { keyFile });
                 }
