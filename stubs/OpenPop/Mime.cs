@@ -1,5 +1,5 @@
 // Stand-in for OpenPop.NET's MIME classes (OpenPop.Mime, OpenPop.Mime.Header): the members
-// 003_EmailToIncident calls, read from MimeKit's parsed message.
+// EmailToIncident calls, read from MimeKit's parsed message.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for OpenPop.NET's POP3 client (OpenPop.Pop3): the members 003_EmailToIncident calls,
+// Stand-in for OpenPop.NET's POP3 client (OpenPop.Pop3): the members EmailToIncident calls,
 // done by MailKit's Pop3Client. Message numbers are 1-based as the caller uses them.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Evolution BI exporter (BICore.exe; the same program copied as BICEvolution.exe
-// stands in for the older exporter), as 001_BIReportManagement's "BIC Execution command" runs it:
+// stands in for the older exporter), as BIReportManagement's "BIC Execution command" runs it:
 //   BICore.exe <export file> [report name ...]
 // It writes <export file> (the report row's Export Folder Name + Export File Name) as a small CSV
 // with a header and one row naming the report (default: the file name without extension), and

@@ -1,4 +1,4 @@
-// Stand-in for Windows' command processor (C:\Windows\System32\cmd.exe) as 001_BIReportManagement
+// Stand-in for Windows' command processor (C:\Windows\System32\cmd.exe) as BIReportManagement
 // runs it: "cmd.exe /C <program> <arguments>". It undoes cmd's caret escapes (^> ^< ^&), starts
 // the program with the remaining arguments and exits with the program's exit code.
 // A program path like C:\BI\BICore.exe is taken as the relative path C:/BI/BICore.exe under the

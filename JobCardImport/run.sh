@@ -3,7 +3,7 @@
 # First it does what the accounting system's client would have done on this computer: it registers the company
 # database (and its common database) in Mono's emulated registry (~/.mono/registry), marks it as the last login,
 # and makes sure both databases exist on the server, so the program's database picker lists it.
-# Usage: 005_JobCardImport/run.sh [PORT] [COMPANY DB] [COMMON DB]   (after: dotnet build 005_JobCardImport/JobCardImport.csproj)
+# Usage: JobCardImport/run.sh [PORT] [COMPANY DB] [COMMON DB]   (after: dotnet build JobCardImport/JobCardImport.csproj)
 set -e
 PORT=${1:-1433} DB=${2:-JobCardCo} COMMON=${3:-EvolutionCommon}
 DIR=$(cd "$(dirname "$0")" && pwd)/bin/Debug/net48
