@@ -808,9 +808,9 @@ namespace EmailToIncident
                     {
                         // The reply template must exist at Data\{Username}\EmailTemplate.htm for every
                         // enabled account, even one with auto reply off; without it only this account is skipped.
-                        StreamReader configWriter = new StreamReader($@"{Application.StartupPath}\Data\{drEmail["Username"]}\EmailTemplate.htm");
-                        string strBodyTemplate = configWriter.ReadToEnd();
-                        configWriter.Close();
+                        StreamReader templateReader = new StreamReader($@"{Application.StartupPath}\Data\{drEmail["Username"]}\EmailTemplate.htm");
+                        string strBodyTemplate = templateReader.ReadToEnd();
+                        templateReader.Close();
                         // Every account is fetched on port 995 with SSL. The reply-from address is the
                         // account's ReplyToAddress field.
                         FetchAllMessages(drEmail["ServerIP"].ToString(), 995, true, drEmail["Username"].ToString(), drEmail["Password"].ToString(), strBodyTemplate, drEmail, drEmail["ReplyToAddress"].ToString());
