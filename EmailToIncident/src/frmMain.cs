@@ -831,10 +831,10 @@ namespace EmailToIncident
 
         private void bbiEmails_ItemClick(object sender, ItemClickEventArgs e)
         {
-            Thread SendThread = new Thread(ProcessEmails);
+            Thread receiveThread = new Thread(ProcessEmails);
             // A background thread does not keep the process alive once the window closes.
-            SendThread.IsBackground = true;
-            SendThread.Start();
+            receiveThread.IsBackground = true;
+            receiveThread.Start();
         }
 
         private void timer1_Tick(object sender, EventArgs e)
