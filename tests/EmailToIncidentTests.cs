@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Email to Incident (003): the jobs' own code behind the licence check, against local POP3, SMTP and SQL servers.</summary>
+    /// <summary>Email to Incident: the jobs' own code behind the licence check, against local POP3, SMTP and SQL servers.</summary>
     [Collection("SqlServer")]
     public class EmailToIncidentTests
     {
@@ -57,7 +57,7 @@ namespace Tests
             Assert.False(((System.Windows.Forms.Timer)Get(form, "tmrMain")).Enabled);
         }
 
-        // EI-4: the Configuration dialog saves accounts that LoadEmails reads back, once each however often it runs.
+        // The Configuration dialog saves accounts that LoadEmails reads back, once each however often it runs.
         [Fact]
         public void Configuration_SavesAccountsThatLoadEmailsReadsBack()
         {
@@ -101,7 +101,7 @@ namespace Tests
             Assert.True(((DevExpress.XtraBars.BarButtonItem)Get(form, "bbiEmails")).Enabled);
         }
 
-        // EI-2: a new mail becomes an incident with its documents and a reply; a reply mail becomes an action;
+        // A new mail becomes an incident with its documents and a reply; a reply mail becomes an action;
         // a mail without subject is only recorded; a second run adds nothing.
         [Fact]
         public void FetchAllMessages_TurnsMailsIntoIncidentsAndActions()
