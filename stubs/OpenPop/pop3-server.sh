@@ -1,6 +1,6 @@
 #!/bin/bash
 # Stand-in for the mail host's POP3 server: Debian's dovecot (apt-get install -y dovecot-pop3d) on
-# 127.0.0.1, POP3 over SSL (003 connects with useSsl = true), one user, a self-signed certificate,
+# 127.0.0.1, POP3 over SSL (EmailToIncident connects with useSsl = true), one user, a self-signed certificate,
 # all config and state in RUNDIR; nothing under /etc is used or changed.
 #   usage: pop3-server.sh PORT MAILDIR USER PASSWORD [RUNDIR]   (starts it and returns)
 #   stop:  dovecot -c RUNDIR/dovecot.conf stop
