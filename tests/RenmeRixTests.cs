@@ -41,7 +41,7 @@ namespace Tests
             Assert.False(Maths.IsNumeric("abc"));
         }
 
-        // RX-2: without a License.db beside the program and no connection string the licence has no days.
+        // Without a License.db beside the program and no connection string the licence has no days.
         [Fact]
         public void DaysLeft_WithoutLicenceFile_IsZero()
         {
@@ -49,7 +49,7 @@ namespace Tests
             Assert.Equal(0, Registration.DaysLeft("RXTEST", "", false));
         }
 
-        // RX-3: values, typed values with defaults, sections without case, the ignore list.
+        // Values, typed values with defaults, sections without case, the ignore list.
         [Fact]
         public void ConfigFile_ReadsWritesTypedValuesAndIgnoreList()
         {
@@ -100,7 +100,7 @@ namespace Tests
             Assert.Equal("", Encryption.UnprotectPassword(""));
         }
 
-        // RX-6: CSV written and read back, file archived and moved to Error, gzip.
+        // CSV written and read back, file archived and moved to Error, gzip.
         [Fact]
         public void File_CsvRoundTripArchiveMoveAndGzip()
         {
@@ -137,7 +137,7 @@ namespace Tests
             System.IO.File.Delete(copies[0]);
         }
 
-        // RX-6: a file moved to Error while its stamped name is taken is still kept there.
+        // A file moved to Error while its stamped name is taken is still kept there.
         [Fact]
         public void File_MoveToErrorFolder_KeepsTheFileWhenItsStampedNameIsTaken()
         {
@@ -150,7 +150,7 @@ namespace Tests
             Assert.Contains("new", Directory.GetFiles(month).Select(f => System.IO.File.ReadAllText(f)));
         }
 
-        // RX-6: a DataTable written as xlsx reads back.
+        // A DataTable written as xlsx reads back.
         [Fact]
         public void File_DataTableToXlsx_WritesWorkbook()
         {
@@ -163,7 +163,7 @@ namespace Tests
             }
         }
 
-        // RX-7: working days skip weekends and public holidays; day suffixes.
+        // Working days skip weekends and public holidays; day suffixes.
         [Fact]
         public void Extensions_AddWorkingDaysSkipsHolidays()
         {
@@ -177,7 +177,7 @@ namespace Tests
             Assert.Equal("1st 2nd 3rd 4th 11th 12th 13th 22nd", string.Join(" ", new[] { 1, 2, 3, 4, 11, 12, 13, 22 }.Select(d => d + d.GetDaySuffix())));
         }
 
-        // RX-7: KillProcess ends the started process and the process it started.
+        // KillProcess ends the started process and the process it started.
         [Fact]
         public void Extensions_KillProcessEndsTheTree()
         {
@@ -193,7 +193,7 @@ namespace Tests
             }
         }
 
-        // RX-7: filter, strings, hashes, the AES pair.
+        // Filter, strings, hashes, the AES pair.
         [Fact]
         public void Extensions_FilterStringsAndHashes()
         {
@@ -210,7 +210,7 @@ namespace Tests
             Assert.Equal("secret", "secret".Encrypt("key").Decrypt("key"));
         }
 
-        // RX-7: rounding up leaves a rounded total as it is; down and nearest go to the denominator below or closest.
+        // Rounding up leaves a rounded total as it is; down and nearest go to the denominator below or closest.
         [Fact]
         public void Extensions_CalculateEvoRounding()
         {
@@ -226,7 +226,7 @@ namespace Tests
             Assert.Equal((2.68, -2.68), ((double)round.Invoke(null, new object[] { 2.675 }), (double)round.Invoke(null, new object[] { -2.675 })));
         }
 
-        // RX-7: a reply written to an HttpListener context reaches the client with its status and body.
+        // A reply written to an HttpListener context reaches the client with its status and body.
         [Fact]
         public void Extensions_SendJSONResponseReachesTheClient()
         {
@@ -272,7 +272,7 @@ namespace Tests
             Assert.False(ThymeDate.IsValidHHmmFormat(null));
         }
 
-        // RX-8: all pages of a query come back through ReadMore.
+        // All pages of a query come back through ReadMore.
         [Fact]
         public void Intacct_RunQueryGetAllResults_ReadsEveryPage()
         {
@@ -284,7 +284,7 @@ namespace Tests
             Assert.Equal("Item 5", table.Rows[4]["NAME"]);
         }
 
-        // RX-9: values kept by table, branch and key; a rewrite replaces the value.
+        // Values kept by table, branch and key; a rewrite replaces the value.
         [Fact]
         public void SqLiteDb_WritesAndReadsValues()
         {
@@ -300,7 +300,7 @@ namespace Tests
             finally { SqLiteDb.Close(); }
         }
 
-        // RX-10: dictionary to CSV and back; a delimited string becomes a sorted column.
+        // Dictionary to CSV and back; a delimited string becomes a sorted column.
         [Fact]
         public void ThymeData_ConvertsDictionaryAndDelimitedString()
         {
@@ -311,7 +311,7 @@ namespace Tests
             Assert.Equal(new[] { "apple", "fig", "pear" }, options.Rows.Cast<DataRow>().Select(r => (string)r["Option"]));
         }
 
-        // RX-11: the rate of the range holding the date, from the local VATRates.json; 15 % otherwise.
+        // The rate of the range holding the date, from the local VATRates.json; 15 % otherwise.
         [Fact]
         public void Vat_RateAtDate_UsesLocalFile()
         {
@@ -327,7 +327,7 @@ namespace Tests
             finally { Environment.CurrentDirectory = before; }
         }
 
-        // RX-12: the library version is the date its file was written.
+        // The library version is the date its file was written.
         [Fact]
         public void VersionInfo_LibraryVersionIsFileDate()
         {
@@ -335,7 +335,7 @@ namespace Tests
             Assert.Equal(System.IO.File.GetLastWriteTime(dll).ToString("yyyy.MM.dd") + ".0", VersionInfo.RenmeRixDLL_Version);
         }
 
-        // RX-13: the machine-name cipher and the Evolution password pair.
+        // The machine-name cipher and the Evolution password pair.
         [Fact]
         public void MachineNameCryptoAndEvolutionEncryption()
         {
