@@ -1,9 +1,9 @@
 /*
- * Holds a mapped drive's caption and network path, and scrambles or unscrambles machine names one
- * character at a time. Encrypt finds each character's position in ValidChars, moves it forward by
- * RotationKey and reads the result from EncryptedChars. Decrypt finds the first matching position
- * in EncryptedChars, moves it back by the same amount and reads the result from ValidChars. The
- * two methods share no state beyond the constant key and the two 65-character tables.
+ * Scrambles or unscrambles machine names one character at a time. Encrypt finds each character's
+ * position in ValidChars, moves it forward by RotationKey and reads the result from EncryptedChars.
+ * Decrypt finds the first matching position in EncryptedChars, moves it back by the same amount
+ * and reads the result from ValidChars. The two methods share no state beyond the constant key
+ * and the two 65-character tables.
  */
 using System;
 using System.Linq;
@@ -13,15 +13,6 @@ using System.Security.Principal;
 
 namespace RenmeRix
 {
-    /// <summary>
-    /// A plain data holder with no behaviour; both properties may be null until set.
-    /// </summary>
-    public class NetworkHardDrive
-    {
-        public string Caption { get; set; }
-        public string NetworkPath { get; set; }
-    }
-
     /// <summary>
     /// Provides machine name encryption/decryption using a character rotation technique
     /// </summary>

@@ -1,6 +1,7 @@
 /*
  * The mapped network drives of this machine: "Z:" and, where Windows records it under
- * HKCU\Network\<letter>, the \\host\share it maps.
+ * HKCU\Network\<letter>, the \\host\share it maps; NetworkHardDrive holds one drive's caption and
+ * network path.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,15 @@ using Microsoft.Win32;
 
 namespace RenmeRix
 {
+    /// <summary>
+    /// A plain data holder with no behaviour; both properties may be null until set.
+    /// </summary>
+    public class NetworkHardDrive
+    {
+        public string Caption { get; set; }
+        public string NetworkPath { get; set; }
+    }
+
     public class NetworkHDDInfo
     {
         public List<NetworkHardDrive> hardDrives { get; } = DriveInfo.GetDrives()
