@@ -462,7 +462,7 @@ namespace RenmeRix
         /// <param name="fi">FileInfo object</param>
         public static void MoveToProcessedFolder(this FileInfo fi)
         {
-            string intFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
+            string strStampedFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
             Log.Write($"Moving file: {fi.Name} to processed folder...", System.Drawing.Color.Gray, MethodBase.GetCurrentMethod().Name);
 
             if (!Directory.Exists($@"{fi.Directory?.ToString()}\Processed"))
@@ -477,13 +477,13 @@ namespace RenmeRix
 
             // A name collision within the same second is logged and the copy gets a unique id
             // after the stamp, so the file is kept before the source is deleted below.
-            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
+            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}"))
             {
-                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}");
             }
             else
             {
-                Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the processed folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                Log.Write($"File [{Path.GetFileName(strStampedFileName)}] already exists in the processed folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Processed\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
@@ -503,7 +503,7 @@ namespace RenmeRix
         {
             // Same copy-then-delete pattern as MoveToProcessedFolder, but with the folder name
             // Already_Processed beside the file.
-            string intFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
+            string strStampedFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
             Log.Write($"Moving file: {fi.Name} to already processed folder...", System.Drawing.Color.Gray, MethodBase.GetCurrentMethod().Name);
 
             if (!Directory.Exists($@"{fi.Directory?.ToString()}\Already_Processed"))
@@ -518,13 +518,13 @@ namespace RenmeRix
 
             // The log names the stamped file when the target already exists, and the copy then gets
             // a unique id after the stamp before the source is removed below.
-            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
+            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}"))
             {
-                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}");
             }
             else
             {
-                Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the already_processed folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                Log.Write($"File [{Path.GetFileName(strStampedFileName)}] already exists in the already_processed folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Already_Processed\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
@@ -542,7 +542,7 @@ namespace RenmeRix
         {
             // Same pattern with an Error folder beside the file, so failed inputs and their month
             // folders build up next to new inputs.
-            string intFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
+            string strStampedFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
             Log.Write($"Moving file: {fi.Name} to error folder...", System.Drawing.Color.Gray, MethodBase.GetCurrentMethod().Name);
 
             if (!Directory.Exists($@"{fi.Directory?.ToString()}\Error"))
@@ -557,13 +557,13 @@ namespace RenmeRix
 
             // A collision is logged in red and the copy gets a unique id after the stamp; the
             // delete that follows then runs.
-            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
+            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}"))
             {
-                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}");
             }
             else
             {
-                Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the error folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                Log.Write($"File [{Path.GetFileName(strStampedFileName)}] already exists in the error folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Error\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
@@ -577,10 +577,10 @@ namespace RenmeRix
         /// Moves the specified file to the Duplicates folder.
         /// </summary>
         /// <param name="fi">FileInfo object</param>
-        public static void MoveToMoveToDuplicateFolder(this FileInfo fi)
+        public static void MoveToDuplicateFolder(this FileInfo fi)
         {
             // Same pattern with a Duplicates folder beside the file.
-            string intFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
+            string strStampedFileName = "[" + DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss") + "] - " + fi.Name;
             Log.Write($"Moving file: {fi.Name} to Duplicates folder...", System.Drawing.Color.Gray, MethodBase.GetCurrentMethod().Name);
 
             if (!Directory.Exists($@"{fi.Directory?.ToString()}\Duplicates"))
@@ -595,13 +595,13 @@ namespace RenmeRix
 
             // A collision is logged and the copy gets a unique id after the stamp; the delete below
             // then runs.
-            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}"))
+            if (!System.IO.File.Exists($@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}"))
             {
-                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\{intFileName}");
+                System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\{strStampedFileName}");
             }
             else
             {
-                Log.Write($"File [{Path.GetFileName(intFileName)}] already exists in the Duplicates folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
+                Log.Write($"File [{Path.GetFileName(strStampedFileName)}] already exists in the Duplicates folder", System.Drawing.Color.Red, MethodBase.GetCurrentMethod().Name);
                 System.IO.File.Copy(fi.FullName, $@"{fi.Directory?.ToString()}\Duplicates\{DateTime.Now.ToString("yyyy-MMM")}\[{DateTime.Now.ToString("yyyy.MM.dd HH.mm.ss")}] {Guid.NewGuid():N} - {fi.Name}");
             }
 
