@@ -85,12 +85,12 @@ namespace RenmeRix.GUI
             {
                 // Password login is the default. For "Key File" this client is replaced and the
                 // password field is used as the key's passphrase.
-                var sftpClient = new Renci.SshNet.SftpClient(txtHost.Text, Convert.ToInt32(nudPort.Value.ToString()), txtUser.Text, txtPassword.Text);
+                var sftpClient = new Renci.SshNet.SftpClient(txtHost.Text, Convert.ToInt32(nudPort.Value), txtUser.Text, txtPassword.Text);
                 if (cmbLogonType.Text == _LogonTypes.First(e => e == "Key File"))
                 {
                     sftpClient.Dispose();
                     var keyFile = new Renci.SshNet.PrivateKeyFile(txtKeyFile.Text, txtPassword.Text);
-                    sftpClient = new Renci.SshNet.SftpClient(txtHost.Text, Convert.ToInt32(nudPort.Value.ToString()), txtUser.Text, new[] { keyFile });
+                    sftpClient = new Renci.SshNet.SftpClient(txtHost.Text, Convert.ToInt32(nudPort.Value), txtUser.Text, new[] { keyFile });
                 }
                 using (var sftp = sftpClient)
                 {
@@ -112,7 +112,7 @@ namespace RenmeRix.GUI
 
         public List<string> GetProtocolsNames()
         {
-            return _protocols.Keys.Cast<string>().ToList();
+            return _protocols.Keys.ToList();
         }
 
         private void frmSetupFTP_Load(object sender, EventArgs e)
@@ -210,11 +210,11 @@ namespace RenmeRix.GUI
 
         private void btnBrowseFile_Click(object sender, EventArgs e)
         {
-            using (var fbd = new System.Windows.Forms.OpenFileDialog())
+            using (var ofd = new System.Windows.Forms.OpenFileDialog())
             {
-                if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK && !string.IsNullOrWhiteSpace(fbd.FileName))
+                if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK && !string.IsNullOrWhiteSpace(ofd.FileName))
                 {
-                    txtKeyFile.Text = fbd.FileName;
+                    txtKeyFile.Text = ofd.FileName;
                 }
             }
         }
