@@ -199,9 +199,9 @@ namespace RenmeRix.GUI
             // builder.
             SqlConBuilder = null;
 
-            // Every _log read checks the disk again, so creating or deleting log.txt changes
-            // logging while the form is open.
-            if (_log) Log.Write("User selected database [" + txtSQLDatabase.Text + "] on server [" + txtSQLServer.Text + "]");
+            // Every DetailedLogging read checks the disk again, so creating or deleting log.txt
+            // changes logging while the form is open.
+            if (DetailedLogging) Log.Write("User selected database [" + txtSQLDatabase.Text + "] on server [" + txtSQLServer.Text + "]");
 
             this.Cursor = Cursors.WaitCursor;
                 
@@ -212,8 +212,6 @@ namespace RenmeRix.GUI
                 // Throws when the text boxes match no row, for example when nothing has been
                 // picked and both are empty; the outer catch then shows the message.
                 DataRow drCurrent = foundRows[0];
-
-                string sConnectionString = string.Empty;
 
                 // The connect timeout is in seconds and applies to both connections, far longer
                 // than the five seconds used for the existence check.
@@ -280,16 +278,16 @@ namespace RenmeRix.GUI
                 // reach callers through the public fields.
                 try
                 {
-                    if (_log) Log.Write("Trying to open SqlCon...");
+                    if (DetailedLogging) Log.Write("Trying to open SqlCon...");
                     // The password is removed before logging, so the log shows the server, the
                     // database and the other options only.
-                    if (_log) Log.Write(WithoutPassword(SqlCon.ConnectionString));
+                    if (DetailedLogging) Log.Write(WithoutPassword(SqlCon.ConnectionString));
 
                     //open SqlCon to check if user has permission
                     SqlCon.Open();
 
-                    if (_log) Log.Write("Trying to open CommonSqlCon...");
-                    if (_log) Log.Write(WithoutPassword(CommonSqlCon.ConnectionString));
+                    if (DetailedLogging) Log.Write("Trying to open CommonSqlCon...");
+                    if (DetailedLogging) Log.Write(WithoutPassword(CommonSqlCon.ConnectionString));
 
                     //open CommonSql to check if user has permission
                     CommonSqlCon.Open();
@@ -343,10 +341,9 @@ namespace RenmeRix.GUI
                 }
                 
                 // Create database name that is passed to Engine Data Methods
-                Initialize init = Initialize.Instance;
                 // Example: server SQL01 and database Co1 give [SQL01].[Co1]. The parts come from
                 // SqlCon, so after the fallback they reflect the located database.
-                Initialize.PassedDbName = "[" + SqlCon.DataSource.ToString() + "].[" + SqlCon.Database.ToString() + "]";
+                Initialize.PassedDbName = "[" + SqlCon.DataSource + "].[" + SqlCon.Database + "]";
                 Close();
             }
             catch (Exception exc)
@@ -374,7 +371,7 @@ namespace RenmeRix.GUI
         /// Detailed logging is on only while a log.txt file sits in the application folder; the
         /// check touches the disk on every read.
         /// </summary>
-        private bool _log { get { return System.IO.File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log.txt")); } }
+        private bool DetailedLogging { get { return System.IO.File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log.txt")); } }
 
         /// <summary>
         /// Queries the databases available on a given server.
@@ -451,13 +448,13 @@ namespace RenmeRix.GUI
 		{
 			try
 			{
-                Log.Write("Detailed connection logging has" + (_log ? " " : " not ") + "been enabled.");
+                Log.Write("Detailed connection logging has" + (DetailedLogging ? " " : " not ") + "been enabled.");
 
                 tvStep3_EvoDatabaseSelection.Nodes.Clear();
 
                 Log.Write("Populating list of evo dbs (from registry)...");
                 // The logging flag is passed on to the list reader.
-                _dtEvoDBs = Evolution.DatabaseContext.dtSQLServersList(_log);
+                _dtEvoDBs = Evolution.DatabaseContext.dtSQLServersList(DetailedLogging);
 
                 Log.Write(string.Format("List of DBs contains [{0}] elements.", _dtEvoDBs.Rows.Count));
 
@@ -618,9 +615,8 @@ namespace RenmeRix.GUI
             SqlCon = new SqlConnection(FindEvoDB.configFile.GetEvolutionConnectionString(""));
 
             //export server\database name for the engine to use
-            Initialize init = Initialize.Instance;
             // Same bracketed server.database format as the Select path.
-            Initialize.PassedDbName = "[" + SqlCon.DataSource.ToString() + "].[" + SqlCon.Database.ToString() + "]";
+            Initialize.PassedDbName = "[" + SqlCon.DataSource + "].[" + SqlCon.Database + "]";
             Close();
         }
 
