@@ -122,9 +122,6 @@ namespace RenmeRix
 
                 ztthymeLoggingHasRunOnce = true;
             }
-
-            // Reads RenmeRix.Initialize.Instance on every path, whether or not the table step ran.
-            var initInstance = RenmeRix.Initialize.Instance;
         }
 
         #region Initialize Methods
@@ -367,8 +364,8 @@ namespace RenmeRix
                 // a Color; console, file and table are skipped.
                 if (message.Trim() == "" && _rtbLogWindow != null)
                 {
-                    if (color is Color rtbColor1)
-                        RichTextBoxWrite(rtbColor1, message);
+                    if (color is Color blankLineColor)
+                        RichTextBoxWrite(blankLineColor, message);
                     return;
                 }
 
@@ -378,9 +375,9 @@ namespace RenmeRix
                 Console.Write(time);
 
                 ConsoleColor consoleColor;
-                if (color is ConsoleColor consoleColor1)
+                if (color is ConsoleColor givenConsoleColor)
                 {
-                    consoleColor = consoleColor1;
+                    consoleColor = givenConsoleColor;
                 }
                 else
                 {
@@ -402,9 +399,9 @@ namespace RenmeRix
                     return;
 
                 // A ConsoleColor caller gets black in the box and in the Color column.
-                Color rtbColor2 = (color is Color c) ? c : Color.Black;
+                Color boxColor = (color is Color c) ? c : Color.Black;
 
-                PrivateWrite(time, message, rtbColor2, callingMethod, agentName, emailed);
+                PrivateWrite(time, message, boxColor, callingMethod, agentName, emailed);
             }
         }
 
@@ -538,14 +535,14 @@ namespace RenmeRix
 
             if (LoggingSqlConnection.State != ConnectionState.Open)
                 LoggingSqlConnection.Open();
-            var cmd1 = new SqlCommand(sql, LoggingSqlConnection);
+            var cmd = new SqlCommand(sql, LoggingSqlConnection);
             if (parameters != null)
-                cmd1.Parameters.AddRange(parameters);
+                cmd.Parameters.AddRange(parameters);
 
-            var dt1 = new DataTable();
-            var da1 = new SqlDataAdapter(cmd1);
-            da1.Fill(dt1);
-            return dt1;
+            var dt = new DataTable();
+            var da = new SqlDataAdapter(cmd);
+            da.Fill(dt);
+            return dt;
         }
 
         private static void RichTextBoxWrite(Color color, string message)
