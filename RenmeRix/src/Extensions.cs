@@ -153,11 +153,11 @@ namespace RenmeRix
                 {
                     if (ex.InnerException != null)
                     {
-                        throw new Exception($"{ex.Message.ToString()} - {ex.InnerException.ToString()} on record: {recordCount} of: {response.Results[0].Count}");
+                        throw new Exception($"{ex.Message} - {ex.InnerException.ToString()} on record: {recordCount} of: {response.Results[0].Count}");
                     }
                     else
                     {
-                        throw new Exception($"{ex.Message.ToString()} on record: {recordCount} of: {response.Results[0].Count}");
+                        throw new Exception($"{ex.Message} on record: {recordCount} of: {response.Results[0].Count}");
                     }
                 }
             }
@@ -165,10 +165,10 @@ namespace RenmeRix
             var resultId = response.Results[0].ResultId;
             while (numRemaining > 0)
             {
-                OnlineResponse response_two = await onlineClient.Execute(new ReadMore() { ResultId = resultId }).ConfigureAwait(false);
-                numRemaining = response_two.Results[0].NumRemaining;
-                resultId = response_two.Results[0].ResultId;
-                foreach (System.Xml.Linq.XElement xElementItem in response_two.Results[0].Data)
+                OnlineResponse nextResponse = await onlineClient.Execute(new ReadMore() { ResultId = resultId }).ConfigureAwait(false);
+                numRemaining = nextResponse.Results[0].NumRemaining;
+                resultId = nextResponse.Results[0].ResultId;
+                foreach (System.Xml.Linq.XElement xElementItem in nextResponse.Results[0].Data)
                 {
                     records.Add(xElementItem.ToXMLString().FromXMLString<T>());
                 }
@@ -227,10 +227,10 @@ namespace RenmeRix
             var resultId = response.Results[0].ResultId;
             while (numRemaining > 0)
             {
-                OnlineResponse response_two = await onlineClient.Execute(new ReadMore() { ResultId = resultId }).ConfigureAwait(false);
-                numRemaining = response_two.Results[0].NumRemaining;
-                resultId = response_two.Results[0].ResultId;
-                foreach (System.Xml.Linq.XElement result in response_two.Results[0].Data)
+                OnlineResponse nextResponse = await onlineClient.Execute(new ReadMore() { ResultId = resultId }).ConfigureAwait(false);
+                numRemaining = nextResponse.Results[0].NumRemaining;
+                resultId = nextResponse.Results[0].ResultId;
+                foreach (System.Xml.Linq.XElement result in nextResponse.Results[0].Data)
                 {
                     DataRow dr = dt.NewRow();
                     foreach (DataColumn column in dt.Columns.Cast<DataColumn>().ToArray())
@@ -331,10 +331,10 @@ namespace RenmeRix
                 var resultId = result.ResultId;
                 while (numRemaining > 0)
                 {
-                    OnlineResponse response_two = await onlineClient.Execute(new ReadMore() { ResultId = resultId }).ConfigureAwait(false);
-                    numRemaining = response_two.Results[0].NumRemaining;
-                    resultId = response_two.Results[0].ResultId;
-                    foreach (System.Xml.Linq.XElement xelement in response_two.Results[0].Data)
+                    OnlineResponse nextResponse = await onlineClient.Execute(new ReadMore() { ResultId = resultId }).ConfigureAwait(false);
+                    numRemaining = nextResponse.Results[0].NumRemaining;
+                    resultId = nextResponse.Results[0].ResultId;
+                    foreach (System.Xml.Linq.XElement xelement in nextResponse.Results[0].Data)
                     {
                         DataRow dr = dt.NewRow();
                         foreach (DataColumn column in dt.Columns.Cast<DataColumn>().ToArray())
@@ -385,9 +385,9 @@ namespace RenmeRix
             while (numRemaining > 0)
             {
                 query.Offset = query.PageSize * count;
-                OnlineResponse response_two = await onlineClient.Execute(query).ConfigureAwait(false);
-                numRemaining = response_two.Results[0].NumRemaining;
-                foreach (System.Xml.Linq.XElement xElementItem in response_two.Results[0].Data)
+                OnlineResponse nextResponse = await onlineClient.Execute(query).ConfigureAwait(false);
+                numRemaining = nextResponse.Results[0].NumRemaining;
+                foreach (System.Xml.Linq.XElement xElementItem in nextResponse.Results[0].Data)
                 {
                     records.Add(xElementItem.ToXMLString().FromXMLString<T>());
                 }
@@ -490,17 +490,17 @@ namespace RenmeRix
         public static bool IsChildOfParent(this XElement element, XElement parent)
         {
             string pathToRoot = GetPathToRoot(element.Parent); //GetPathToRoot does array in reverse
-            string pathToRoot2 = GetPathToRoot(parent.Parent);
+            string parentPathToRoot = GetPathToRoot(parent.Parent);
 
-            return pathToRoot.Contains(pathToRoot2);
+            return pathToRoot.Contains(parentPathToRoot);
         }
 
         public static bool IsChildOf(this XElement element, XElement parent)
         {
             string pathToRoot = GetPathToRoot(element); //GetPathToRoot does array in reverse
-            string pathToRoot2 = GetPathToRoot(parent);
+            string parentPathToRoot = GetPathToRoot(parent);
 
-            return pathToRoot.Contains(pathToRoot2);
+            return pathToRoot.Contains(parentPathToRoot);
         }
 
         public static string GetPathToRoot(this XElement element)
@@ -832,9 +832,9 @@ namespace RenmeRix
             }
         }
 
-        public static byte[] GetFirstLine(this byte[] body, byte[] lineSeparater)
+        public static byte[] GetFirstLine(this byte[] body, byte[] lineSeparator)
         {
-            return body.Split(lineSeparater, false)[0];
+            return body.Split(lineSeparator, false)[0];
         }
 
         public static byte[][] Split(this byte[] source, byte[] separator, bool separateByFirst = false)
@@ -923,7 +923,7 @@ namespace RenmeRix
             {
                 if (control.InvokeRequired)
                 {
-                    var d = new EnableThreadSafeEnableCallback(EnableThreadSafe);
+                    var d = new EnableThreadSafeCallback(EnableThreadSafe);
                     control.Invoke(d, new object[] { control, enable });
                 }
                 else
@@ -937,7 +937,7 @@ namespace RenmeRix
             { }
         }
 
-        private delegate void EnableThreadSafeEnableCallback(Control control, bool enable = true);
+        private delegate void EnableThreadSafeCallback(Control control, bool enable = true);
 
         public static void PerformStepThreadSafe(this ProgressBar prg)
         {
@@ -1201,17 +1201,17 @@ namespace RenmeRix
         public static string Encrypt(this string input, string secretKey)
         {
             string passPhrase = secretKey;        // Can be any string
-            string saltValue = "IV_PLACEHOLDER16";
+            string ivText = "IV_PLACEHOLDER16";
 
-            byte[] iv = Encoding.UTF8.GetBytes(saltValue);
+            byte[] iv = Encoding.UTF8.GetBytes(ivText);
             MD5CryptoServiceProvider MD5 = new MD5CryptoServiceProvider();
             byte[] hash = MD5.ComputeHash(System.Text.Encoding.ASCII.GetBytes(passPhrase));
 
             RijndaelManaged rij = new RijndaelManaged();
             ICryptoTransform encryptor = rij.CreateEncryptor(hash, iv);
 
-            byte[] input2 = System.Text.Encoding.ASCII.GetBytes(input);
-            return System.Convert.ToBase64String(encryptor.TransformFinalBlock(input2, 0, input2.Length));
+            byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
+            return System.Convert.ToBase64String(encryptor.TransformFinalBlock(inputBytes, 0, inputBytes.Length));
         }
 
         public static string Decrypt(this string input, string secretKey)
@@ -1221,9 +1221,9 @@ namespace RenmeRix
                 return "";
             }
             string passPhrase = secretKey;        // Can be any string
-            string saltValue = "IV_PLACEHOLDER16";
+            string ivText = "IV_PLACEHOLDER16";
 
-            byte[] iv = Encoding.UTF8.GetBytes(saltValue);
+            byte[] iv = Encoding.UTF8.GetBytes(ivText);
             if (input.StartsWith("\"") && input.EndsWith("\""))
             {
                 input = input.Substring(1, input.Length - 2);
@@ -1233,8 +1233,8 @@ namespace RenmeRix
 
             RijndaelManaged rij = new RijndaelManaged();
             ICryptoTransform decryptor = rij.CreateDecryptor(hash, iv);
-            byte[] input2 = Convert.FromBase64String(input);
-            byte[] output = decryptor.TransformFinalBlock(input2, 0, input2.Length);
+            byte[] inputBytes = Convert.FromBase64String(input);
+            byte[] output = decryptor.TransformFinalBlock(inputBytes, 0, inputBytes.Length);
             return System.Text.Encoding.ASCII.GetString(output);
         }
 
