@@ -105,11 +105,11 @@ namespace RenmeRix
             var strings = strOutput.Split('-');
             if (strings.Length >= 9)
             {
-                var returner = strings[3].Substring(Math.Max(0, strings[3].Length - 2))
+                var macAddress = strings[3].Substring(Math.Max(0, strings[3].Length - 2))
                          + "-" + strings[4] + "-" + strings[5] + "-" + strings[6] + "-" + strings[7]
                          + "-" + strings[8].Substring(0, 2);
 
-                return returner.ToUpper();
+                return macAddress.ToUpper();
             }
             else
             {

@@ -29,7 +29,7 @@ namespace RenmeRix
         /// Reads the cached file from the current working directory, which need not be the
         /// executable's folder, and returns an empty string if it can't be read.
         /// </summary>
-        private static string ReadRate
+        private static string LocalRatesJson
         {
             get
             {
@@ -65,7 +65,7 @@ namespace RenmeRix
                         // The downloaded list is re-serialized indented and compared with the file
                         // text, so the file is rewritten only when the content differs.
                         string serializedOutput = JsonConvert.SerializeObject(LatestRatesLocal, Formatting.Indented);
-                        if (ReadRate != serializedOutput)
+                        if (LocalRatesJson != serializedOutput)
                         {
                             System.IO.File.WriteAllText(Environment.CurrentDirectory + @"\VATRates.json", serializedOutput);
                         }
@@ -84,7 +84,7 @@ namespace RenmeRix
                 }
             }
             // Read the LOCAL Json VAT rates in order to use them (This is in case the latest rates could not be downloaded)
-            LatestRatesLocal = JsonConvert.DeserializeObject<List<VatRate>>(ReadRate);
+            LatestRatesLocal = JsonConvert.DeserializeObject<List<VatRate>>(LocalRatesJson);
             // If the local copy yields no list, no rate can be worked out, and the exception asks
             // for the file to be placed by hand.
             if (LatestRatesLocal == null)
