@@ -425,22 +425,22 @@ namespace RenmeRix
         }
 
         //Before or At
-        public static bool IsBeforeOrAt(this DateTime input, DateTime date1)
+        public static bool IsBeforeOrAt(this DateTime input, DateTime date)
         {
-            return input <= date1;
+            return input <= date;
         }
         //After Or At
-        public static bool IsAfterOrAt(this DateTime input, DateTime date1)
+        public static bool IsAfterOrAt(this DateTime input, DateTime date)
         {
-            return input >= date1;
+            return input >= date;
         }
         //Between Inclusive
         public static bool IsBetween(
             this DateTime input,
-            DateTime date1,
-            DateTime date2)
+            DateTime startDate,
+            DateTime endDate)
         {
-            return (input >= date1 && input <= date2);
+            return (input >= startDate && input <= endDate);
         }
 
         public static DateTime GetFirstDayOfMonth(this DateTime dtInput)
