@@ -271,16 +271,16 @@ namespace BI_Report_Management
 
         string GetDayFromAddingWorkingDays(string day, int daysToAdd, string countryCode)
         {
-            List<DayOfWeek> workingDaysCountry = new();
-            workingDaysCountry.Add(DayOfWeek.Saturday);
-            workingDaysCountry.Add(DayOfWeek.Sunday);
+            List<DayOfWeek> nonWorkingDays = new();
+            nonWorkingDays.Add(DayOfWeek.Saturday);
+            nonWorkingDays.Add(DayOfWeek.Sunday);
 
             // The day is shifted from last month and from this month, so a shift past a month end
             // lands in the next month. An entry that is not a day of that month (LastDayOfMonth,
             // blank, 31 in a 30-day month) never matches. Today's day number is returned on a match.
             foreach (DateTime month in new[] { DateTime.Today.AddMonths(-1), DateTime.Today })
                 if (int.TryParse(day, out int d) && d <= DateTime.DaysInMonth(month.Year, month.Month) &&
-                    new DateTime(month.Year, month.Month, d).AddWorkingDays(daysToAdd, workingDaysCountry, countryCode) == DateTime.Today)
+                    new DateTime(month.Year, month.Month, d).AddWorkingDays(daysToAdd, nonWorkingDays, countryCode) == DateTime.Today)
                     return DateTime.Now.Day.ToString();
             return "";
         }
