@@ -636,7 +636,7 @@ namespace BI_Report_Management
                     // throw lands in this call's own catch, which sends the single error email.
                     // The message uses HTML line breaks.
                     if (retriesRemaining == 0)
-                        throw new Exception($"Failed to export report: {htmlTextBox(drCurrent["Report Name"].ToString())} after 3 attempts." +
+                        throw new Exception($"Failed to export report: {InBrackets(drCurrent["Report Name"].ToString())} after 3 attempts." +
                                             $"<br><br>Last exit code was: [{p.ExitCode}] it will be manually run shortly.");
 
                     Log.Write($"Failed to generate report got exit code {Extensions.ExitCode(p)}, retrying in 5 seconds...", "ExportReport");
@@ -665,7 +665,7 @@ namespace BI_Report_Management
             }
         }
 
-        string htmlTextBox(string value)
+        string InBrackets(string value)
         {
             return "[" + value + "]";
         }
