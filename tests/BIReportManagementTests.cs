@@ -208,7 +208,7 @@ namespace Tests
             System.IO.File.Delete(recent);
         }
 
-        // BI-8: an unlicensed copy (no License.db) stops the scheduler thread, whether [Excel] Close is on or off.
+        // An unlicensed copy (no License.db) stops the scheduler thread, whether [Excel] Close is on or off.
         [Theory]
         [InlineData("True")]
         [InlineData("False")]
