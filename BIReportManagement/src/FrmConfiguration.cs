@@ -252,7 +252,7 @@ namespace BI_Report_Management
             lstReports.DataSource = dtReports;
         }
 
-        private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void lstReports_SelectedIndexChanged(object sender, EventArgs e)
         {
             // DataSource is null while Save runs, and selection changes raised by unbinding are
             // ignored here.
@@ -782,7 +782,7 @@ namespace BI_Report_Management
             this.lstReports.Name = "lstReports";
             this.lstReports.Size = new System.Drawing.Size(414, 543);
             this.lstReports.TabIndex = 29;
-            this.lstReports.SelectedIndexChanged += new System.EventHandler(this.listBox1_SelectedIndexChanged);
+            this.lstReports.SelectedIndexChanged += new System.EventHandler(this.lstReports_SelectedIndexChanged);
             // 
             // btnAddReport
             // 
