@@ -21,9 +21,9 @@ namespace Document_Import
         /// </summary>
         private void CheckCells(object sender, RowCellStyleEventArgs e)
         {
-			// The document type is read for every cell, because the warehouse check and the choice
+			// The module (column "40") is read for every cell, because the warehouse check and the choice
 			// between an inventory item and a GL account in column "30" both depend on it.
-			string DocType = gridView1.GetRowCellDisplayText(e.RowHandle, e.Column.View.Columns["40"]);
+			string module = gridView1.GetRowCellDisplayText(e.RowHandle, e.Column.View.Columns["40"]);
 			if (e.Column.FieldName == "40")
             {
                 CheckModule(e);
@@ -80,7 +80,7 @@ namespace Document_Import
             {
                 CheckPeriod(e);
             }
-            else if (e.Column.FieldName == "29"&& DocType == "0")
+            else if (e.Column.FieldName == "29"&& module == "0")
             {
                 // The warehouse ID found here is passed on so the item can be checked against that
                 // warehouse; it may be null when no warehouse is found.
@@ -90,7 +90,7 @@ namespace Document_Import
             else if (e.Column.FieldName == "30")
             {
                 // Either being Gl account or inventory
-                if (DocType == "0")
+                if (module == "0")
                     CheckInventoryItem(e);
                 else
                     CheckGLAccount(e);
@@ -201,12 +201,12 @@ namespace Document_Import
         /// </summary>
         private void CheckLen(RowCellStyleEventArgs e, int len)
         {
-            string Number = gridView1.GetRowCellDisplayText(e.RowHandle, e.Column.FieldName);
+            string text = gridView1.GetRowCellDisplayText(e.RowHandle, e.Column.FieldName);
 
-            if (Number.Trim() == string.Empty)
+            if (text.Trim() == string.Empty)
                 return;
 
-            if (Number.Length > len)
+            if (text.Length > len)
             {
                 ErrorFunction(e.Column.Caption + " name needs to be <= " + len + " characters;", e);
             }
@@ -336,40 +336,40 @@ namespace Document_Import
 
             if (e.Column.Name == "DocTypeDesc")
             {
-                string FActualValue = gridView1.GetRowCellDisplayText(e.RowHandle, "0");
-                string FDisplayValue;
+                string docType = gridView1.GetRowCellDisplayText(e.RowHandle, "0");
+                string displayValue;
 
-                switch (FActualValue)
+                switch (docType)
                 {
                     case "\uFEFF0":
 					case "0":
-						FDisplayValue = "Invoice";
+						displayValue = "Invoice";
                         break;
                     case "1":
-						FDisplayValue = "Credit Note";
+						displayValue = "Credit Note";
 						break;
 					case "4":
-						FDisplayValue = "Sales Order";
+						displayValue = "Sales Order";
 						break;
 					case "3":
-						FDisplayValue = "RTS";
+						displayValue = "RTS";
 						break;
 					case "2":
-						FDisplayValue = "GRV";
+						displayValue = "GRV";
 						break;
 					case "5":
-						FDisplayValue = "Purchase Order";
+						displayValue = "Purchase Order";
 						break;
 					case "6":
-						FDisplayValue = "Quote";
+						displayValue = "Quote";
 						break;
 					default:
-                        FDisplayValue = "Unknown"; // Default case if none of the above
+                        displayValue = "Unknown"; // Default case if none of the above
                         break;
                 }
 
                 // Set the display text of the current cell
-                e.DisplayText = FDisplayValue;
+                e.DisplayText = displayValue;
             }
         }
 

@@ -252,7 +252,7 @@ namespace Document_Import
         private void CheckItemBelongsToWarehouse(RowCellStyleEventArgs e, int? whseLink)
         {
             string docType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["0"]);
-            string docNo = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["1"]);
+            string docState = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["1"]);
             string itemCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["30"]);
             if (itemCode.Trim() == "") return;
             InventoryItem item = InventoryItem.GetByCode(itemCode);
@@ -279,7 +279,7 @@ namespace Document_Import
                 if (docType == "1" || docType == "5") return;
                 // Warehouses that allow negative stock skip the quantity check.
                 if (dtWhseStk.Rows[0]["bWHAllowNegStock"].ToString()!="0" && dtWhseStk.Rows[0]["bWHAllowNegStock"].ToString()!="False") return;
-                if (docNo == "0") return;
+                if (docState == "0") return;
 
                 Double TotalQtyOnHand = Double.Parse(dtWhseStk.Rows[0]["QtyOnHand"].ToString());
                 // The needed quantity is parsed from the displayed text of column "32"; a
@@ -420,9 +420,9 @@ namespace Document_Import
         /// <param name="e">The <see cref="RowCellStyleEventArgs"/> instance containing the event data.</param>
         private void CheckLotNoAgainstItem(RowCellStyleEventArgs e)
         {
-            string batchTracked = gridView1.GetRowCellDisplayText(e.RowHandle,gridView1.Columns["40"]);
+            string module = gridView1.GetRowCellDisplayText(e.RowHandle,gridView1.Columns["40"]);
             // A cell in column "40" holding "1" skips the lot check entirely.
-            if (batchTracked == "1") return;
+            if (module == "1") return;
 
             string itemCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["30"] );
             string lotNo = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["41"]);
@@ -609,7 +609,7 @@ namespace Document_Import
             // Column "40" doubles as the line kind: "0" selects the stock-line dictionary code
             // (TxST), anything else the GL-line one (TxGL). Example: a credit note stock line
             // gives "CrnTxST".
-            string taxRateType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["40"]);
+            string module = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["40"]);
             string UDFs = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["43"]);
             string docType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["0"]);
             string sql = "";
@@ -619,7 +619,7 @@ namespace Document_Import
             if (docType == "3") dictionaryCode = "Rts";
             if (docType == "4") dictionaryCode = "SOrd";
             if (docType == "5") dictionaryCode = "POrd";
-            if (taxRateType == "0")dictionaryCode += "TxST";
+            if (module == "0")dictionaryCode += "TxST";
             else dictionaryCode += "TxGL";
 
              // Nothing separates "1" from "AND" when these two strings are joined, so the text
