@@ -31,7 +31,7 @@ namespace Document_Import
     {
         /// <summary>
         /// Imports every document in dtMain: customer documents first, then supplier documents. A
-        /// failure in one document is logged and counted in f, and the loop moves on to the next.
+        /// failure in one document is logged and counted in failures, and the loop moves on to the next.
         /// If any failed, the method throws at the end so the caller can roll back the whole run.
         /// </summary>
         private void ImportDocuments(bool blnScheduledRun, bool confirmMaximum, bool process)
@@ -39,7 +39,7 @@ namespace Document_Import
             txtProgress.Text = "Importing documents ...";
             System.Collections.Generic.List<string> linesCustomer = null;
             System.Collections.Generic.List<string> linesSupplier = null;
-            int f = 0;
+            int failures = 0;
             // On a scheduled run nothing can be asked, so the confirmMaximum and process values
             // passed in are used as given. Otherwise both are replaced by the user's answers.
             if (!blnScheduledRun)
@@ -108,7 +108,7 @@ namespace Document_Import
             progressBar1.Maximum = dtMain.Rows.Count;
 
             Log($"Importing {linesCustomer.Count} Customer Documents...", Color.Blue);
-            f = 0;
+            failures = 0;
             int i = 0;
             while (i < linesCustomer.Count)
             {
@@ -139,7 +139,7 @@ namespace Document_Import
                         if (branchID == -1)
                         {
                             MessageBoxShow("Unable to find branch with code: " + branch + "\r\nImport Aborted.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);
-                            f++; break; // counted as a failure, so the run is rolled back rather than committed half done
+                            failures++; break; // counted as a failure, so the run is rolled back rather than committed half done
                         }
                         string strSQLBranch = "SELECT cValue FROM _etblSystem WHERE cIdentity = 'CompanyBranchID' ";
                         string currentBranch = DatabaseContext.ExecuteCommandScalar(strSQLBranch).ToString();
@@ -157,9 +157,9 @@ namespace Document_Import
                     }
 
                     string doctype = currentRows[0][0].ToString();
-                    string stockTake = currentRows[0][1].ToString();
+                    string docState = currentRows[0][1].ToString();
                     string invoiceNumber = currentRows[0][3].ToString();
-                    string reference = currentRows[0][2].ToString();
+                    string generateDocNumber = currentRows[0][2].ToString();
                     string account = currentRows[0][4].ToString();
                     string description = currentRows[0][6].ToString();
                     string date = currentRows[0][7].ToString();
@@ -254,9 +254,9 @@ namespace Document_Import
                     so.RawFieldData["PAddress5"] = paddress5;
                     so.RawFieldData["PAddress6"] = paddress6;
                     
-                    // Reference "0" means the file's document number is used as InvNumber. Any
+                    // Generate "0" means the file's document number is used as InvNumber. Any
                     // other value leaves numbering to the accounting system.
-                    if (reference == "0")
+                    if (generateDocNumber == "0")
                     {
                         so.OrderNo = orderNo;
                         so.RawFieldData["InvNumber"] = invoiceNumber;
@@ -461,7 +461,7 @@ namespace Document_Import
                                 // still filled in below but is never attached to the document, so
                                 // the document counts as failed.
                                 MessageBoxShow(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);
-                                f++;
+                                failures++;
                             }
                             line1.GLAccount = GLAccount.GetByCode(productCode);
                             if (description2.Trim() == string.Empty) description2 = line1.GLAccount.Description;
@@ -504,9 +504,9 @@ namespace Document_Import
                         }
 
                         line1.Quantity = Double.Parse(quantity);
-                        // A stock-take flag other than "0" forces the quantity to process to the
+                        // A document state other than "0" forces the quantity to process to the
                         // full quantity, even when the user declined to confirm maximums.
-                        if (confirmMaximum || stockTake != "0")
+                        if (confirmMaximum || docState != "0")
                             line1.ToProcess = Double.Parse(quantity);
                         if (taxType != string.Empty) line1.TaxType = taxrate;
                         // A blank unit cost takes the item's cost. For a warehouse-tracked item in
@@ -576,11 +576,11 @@ namespace Document_Import
                     so.Save();
 
                     // With auto-numbering off, the saved record gets the file's document number
-                    // written straight into InvNum, whatever reference was set to.
+                    // written straight into InvNum, whatever generateDocNumber was set to.
                     if (!Defaults.Inventory.AutoNumbering.IsEnabled)
                     {
-                        string strSQLADateCreated = $"UPDATE InvNum SET InvNumber = '{invoiceNumber.Replace("'", "''")}' WHERE AutoIndex = {so.LongID} ";
-                        DatabaseContext.ExecuteCommandNonQuery(strSQLADateCreated);
+                        string strSQLInvNumber = $"UPDATE InvNum SET InvNumber = '{invoiceNumber.Replace("'", "''")}' WHERE AutoIndex = {so.LongID} ";
+                        DatabaseContext.ExecuteCommandNonQuery(strSQLInvNumber);
                     }
 
                     Log("Document Saved...", Color.Green);
@@ -629,7 +629,7 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
-                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    failures++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                     if (blnOnHold) { so.Customer.IsOnHold = true; so.Customer.Save(); }
                                 }
 
@@ -653,39 +653,39 @@ namespace Document_Import
                                     // A credit note is saved as a SalesOrder with DocType 1, then
                                     // reloaded by ID as a CreditNote so it can be processed as
                                     // one.
-                                    CreditNote so1 = new CreditNote(so.LongID);
-                                    so1.Save();
+                                    CreditNote creditNote = new CreditNote(so.LongID);
+                                    creditNote.Save();
                                     string invNumber = so.RawFieldData["InvNumber"].ToString();
-                                    if (so1.Customer.IsOnHold)
+                                    if (creditNote.Customer.IsOnHold)
                                     {
-                                        so1.Customer.IsOnHold = false;
-                                        so1.Customer.Save();
-                                        Log("Customer [" + so1.Customer.Code + "] taken off-hold.", Color.Black);
+                                        creditNote.Customer.IsOnHold = false;
+                                        creditNote.Customer.Save();
+                                        Log("Customer [" + creditNote.Customer.Code + "] taken off-hold.", Color.Black);
 
-                                        if (invNumber == string.Empty) so1.Process();
+                                        if (invNumber == string.Empty) creditNote.Process();
                                         else
-                                            so1.Process(invNumber);
+                                            creditNote.Process(invNumber);
 
-                                        so1.Customer.IsOnHold = true;
-                                        so1.Customer.Save();
-                                        Log("Customer [" + so1.Customer.Code + "] put back onhold.", Color.Black);
+                                        creditNote.Customer.IsOnHold = true;
+                                        creditNote.Customer.Save();
+                                        Log("Customer [" + creditNote.Customer.Code + "] put back onhold.", Color.Black);
                                     }
                                     else
                                     {
-                                        if (invNumber == string.Empty) so1.Process();
+                                        if (invNumber == string.Empty) creditNote.Process();
                                         else
-                                            so1.Process(invNumber);
+                                            creditNote.Process(invNumber);
                                     }
 
                                     //Update delivery note number value
-                                    string strSQlReference = $"UPDATE InvNum SET DeliveryNote = '{strDeliveryNoteNumber.Replace("'", "''")}' WHERE AutoIndex = {so1.LongID} ";
-                                    strSQlReference += $"UPDATE PostAR SET cReference2 = '{strDeliveryNoteNumber.Replace("'", "''")}' WHERE InvNumKey = {so1.LongID} ";
+                                    string strSQlReference = $"UPDATE InvNum SET DeliveryNote = '{strDeliveryNoteNumber.Replace("'", "''")}' WHERE AutoIndex = {creditNote.LongID} ";
+                                    strSQlReference += $"UPDATE PostAR SET cReference2 = '{strDeliveryNoteNumber.Replace("'", "''")}' WHERE InvNumKey = {creditNote.LongID} ";
                                     DatabaseContext.ExecuteCommandScalar(strSQlReference);
                                 }
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
-                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    failures++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                     if (blnOnHold) { so.Customer.IsOnHold = true; so.Customer.Save(); }
                                 }
 
@@ -718,7 +718,7 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
-                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    failures++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                     if (blnOnHold) { so.Customer.IsOnHold = true; so.Customer.Save(); }
                                 }
 
@@ -752,7 +752,7 @@ namespace Document_Import
                     Log(ex.Message, Color.Red);
                     // The error count is shared by both loops. A single failure anywhere makes the
                     // run throw at the end.
-                    f++;
+                    failures++;
                 }
 
                 // A blank log line separates one document from the next.
@@ -782,7 +782,7 @@ namespace Document_Import
                         if (branchID == -1)
                         {
                             MessageBoxShow("Unable to find branch with code: " + branch + "\r\nImport Aborted.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error, blnScheduledRun);
-                            f++; break; // counted as a failure, so the run is rolled back rather than committed half done
+                            failures++; break; // counted as a failure, so the run is rolled back rather than committed half done
                         }
                         string strSQLBranch = "SELECT cValue FROM _etblSystem WHERE cIdentity = 'CompanyBranchID' ";
                         string currentBranch = DatabaseContext.ExecuteCommandScalar(strSQLBranch).ToString();
@@ -798,9 +798,9 @@ namespace Document_Import
                     }
 
                     string doctype = currentRows[0][0].ToString();
-                    string stockTake = currentRows[0][1].ToString();
+                    string docState = currentRows[0][1].ToString();
                     string invoiceNumber = currentRows[0][3].ToString();
-                    string reference = currentRows[0][2].ToString();
+                    string generateDocNumber = currentRows[0][2].ToString();
                     string account = currentRows[0][4].ToString();
                     string description = currentRows[0][6].ToString();
                     string date = currentRows[0][7].ToString();
@@ -891,7 +891,7 @@ namespace Document_Import
                     po.RawFieldData["PAddress5"] = paddress5;
                     po.RawFieldData["PAddress6"] = paddress6;
 
-                    if (reference == "0")
+                    if (generateDocNumber == "0")
                     {
                         po.OrderNo = orderNo;
                         po.RawFieldData["InvNumber"] = invoiceNumber;
@@ -988,8 +988,8 @@ namespace Document_Import
                         int iTaxtype = TaxRate.FindByCode(taxType);
                         if (iTaxtype == -1)
                         {
-                            Supplier customer1 = new Supplier(po.AccountID);
-                            if (customer1.ChargeTax)
+                            Supplier supplier = new Supplier(po.AccountID);
+                            if (supplier.ChargeTax)
                             {
                                 if (type == "0")
                                 {
@@ -1184,7 +1184,7 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
-                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    failures++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                 }
 
                                 break;
@@ -1194,19 +1194,19 @@ namespace Document_Import
                                 // reloaded by ID as a ReturnToSupplier so it can be processed as
                                 // one. This reload sits outside the inner try, so a failure here
                                 // fails the whole document.
-                                ReturnToSupplier po1 = new ReturnToSupplier(po.LongID);
-                                po1.Save();
+                                ReturnToSupplier returnToSupplier = new ReturnToSupplier(po.LongID);
+                                returnToSupplier.Save();
                                 try {
-                                    string invNumber = po1.RawFieldData["InvNumber"].ToString();
+                                    string invNumber = returnToSupplier.RawFieldData["InvNumber"].ToString();
                                     if (invNumber == string.Empty)
-                                        po1.Process();
+                                        returnToSupplier.Process();
                                     else
-                                        po1.Process(invNumber);
+                                        returnToSupplier.Process(invNumber);
                                 }
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
-                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    failures++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                 }
 
                                 break;
@@ -1230,7 +1230,7 @@ namespace Document_Import
                                 catch (Exception ex)
                                 {
                                     Log(ex.Message, Color.Red);
-                                    f++; // counted as a failure, so the run is rolled back rather than committed unprocessed
+                                    failures++; // counted as a failure, so the run is rolled back rather than committed unprocessed
                                 }
 
                                 break;
@@ -1240,7 +1240,7 @@ namespace Document_Import
                 catch (Exception ex)
                 {
                     Log(ex.Message, Color.Red);
-                    f++;
+                    failures++;
                 }
 
                 Log("", Color.White);
@@ -1253,8 +1253,8 @@ namespace Document_Import
 
             // This exception is the signal that the run failed. The failed documents were already
             // logged one by one in the loops above.
-            if (f > 0)
-                throw new Exception($"[{f}] errors occured ALL transactions will be rolled back");
+            if (failures > 0)
+                throw new Exception($"[{failures}] errors occured ALL transactions will be rolled back");
 
             if (!blnScheduledRun) MessageBox.Show("Document Import Complete", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 
