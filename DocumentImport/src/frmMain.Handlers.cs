@@ -70,7 +70,7 @@ namespace Document_Import
             await LoadFile(false);
         }
 
-        private void richTextBox_RTCevents_TextChanged(object sender, EventArgs e)
+        private void txtLog_TextChanged(object sender, EventArgs e)
         {
             try
             {
@@ -109,9 +109,9 @@ namespace Document_Import
             foreach (DataRow dr in dtSchedules.Rows)
             {
                 string strTask = dr["Task"].ToString();
-                string strWhereToSaveConvertedFile = dr["Process"].ToString();
+                string strProcess = dr["Process"].ToString();
                 string strConfirmMaximumQuantities = dr["ConfirmMaximumQuantities"].ToString();
-                Run(strTask, strWhereToSaveConvertedFile, strConfirmMaximumQuantities);
+                Run(strTask, strProcess, strConfirmMaximumQuantities);
             }
         }
 
@@ -186,14 +186,14 @@ namespace Document_Import
                             // (case-insensitive). The outer catch then logs the exception and moves
                             // the file to the error folder unimported.
                             var blnConfirmMaximumQuantities = bool.Parse(ConfirmMaximumQuantities);
-                            var blnImportAsNonStock = bool.Parse(Process);
+                            var blnProcess = bool.Parse(Process);
                             // One transaction per file, as on the manual import: a failed file leaves
                             // nothing behind and goes to the error folder.
                             bool blnImported = false;
                             DatabaseContext.BeginTran();
                             try
                             {
-                                ImportDocuments(true, blnConfirmMaximumQuantities, blnImportAsNonStock);
+                                ImportDocuments(true, blnConfirmMaximumQuantities, blnProcess);
                                 DatabaseContext.CommitTran();
                                 blnImported = true;
                             }
@@ -267,7 +267,7 @@ namespace Document_Import
                 try
                 {
                     string strTask = dr["Task"].ToString();
-                    string strWhereToSaveConvertedFile = dr["Process"].ToString();
+                    string strProcess = dr["Process"].ToString();
                     string strStartTime = dr["StartTime"].ToString();
                     string strEndTime = dr["EndTime"].ToString();
                     int intInterval = int.Parse(dr["Interval"].ToString());
@@ -286,7 +286,7 @@ namespace Document_Import
                         // first second of the minute. This relies on the timer ticking at least
                         // once per second.
                         if ((intTotalTimeDiff % intInterval) == 0 && DateTime.Now.Second == 0)
-                            Run(strTask, strWhereToSaveConvertedFile, strConfirmMaximumQuantities);
+                            Run(strTask, strProcess, strConfirmMaximumQuantities);
                     }
                 }
                 catch

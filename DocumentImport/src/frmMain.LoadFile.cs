@@ -49,7 +49,7 @@ namespace Document_Import
 
             this.cmdRefreshLogHistory_Click(null, null);
 
-            string autoCreateInventoryItemsAsServiceItems = this.config.ReadValue("Open File", "Create Missing");
+            string autoCreateMissing = this.config.ReadValue("Open File", "Create Missing");
 
             bool blnCashCustomer;
 
@@ -131,7 +131,7 @@ namespace Document_Import
             if (String.IsNullOrEmpty(this.file))
                 return;
 
-            this.Log(autoCreateInventoryItemsAsServiceItems == "true" ? "Auto create missing customers and items has been selected." : "Auto create missing customers and items has not been selected.", Color.Green);
+            this.Log(autoCreateMissing == "true" ? "Auto create missing customers and items has been selected." : "Auto create missing customers and items has not been selected.", Color.Green);
             this.Log(autoCreateSalesRep == "true" ? "Auto create missing Sales Reps has been selected." : "Auto create missing Sales Reps has not been selected.", Color.Green);
 
             using (FileStream fs = new FileStream(this.file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -265,7 +265,7 @@ namespace Document_Import
                     }
                 }
 
-                if (autoCreateInventoryItemsAsServiceItems == "true") {
+                if (autoCreateMissing == "true") {
 
                     // Item and warehouse pairs are gathered only from rows where column 40 is '0',
                     // joined as "item|warehouse|". A bare "||" means both values are empty.
@@ -426,7 +426,7 @@ namespace Document_Import
                     else {
 
                         if (DocType == "0" || DocType == "1" || DocType == "4" || DocType == "6") {
-                            if (autoCreateInventoryItemsAsServiceItems == "true") {
+                            if (autoCreateMissing == "true") {
                                 Log("Customer [" + dr["4"]?.ToString() + "] not found, auto-creating...", Color.Black);
 
                                 Customer c = new Customer();
@@ -470,7 +470,7 @@ namespace Document_Import
                             }
                         }
                         else {
-                            if (autoCreateInventoryItemsAsServiceItems == "true") {
+                            if (autoCreateMissing == "true") {
                                 Log("Supplier [" + dr["4"]?.ToString() + "] not found, auto-creating...", Color.Black);
 
                                 Supplier sup = new Supplier();

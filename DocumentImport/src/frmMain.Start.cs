@@ -36,7 +36,7 @@ namespace Document_Import
             InitializeComponent();
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void frmMain_Load(object sender, EventArgs e)
         {
             Shown += frmMain_Shown;
             gridView1.RowCellStyle += RowCellColor;

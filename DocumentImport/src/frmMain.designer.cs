@@ -1240,7 +1240,7 @@ namespace Document_Import
             txtLog.Size = new System.Drawing.Size(500, 231);
             txtLog.TabIndex = 69;
             txtLog.Text = "";
-            txtLog.TextChanged += richTextBox_RTCevents_TextChanged;
+            txtLog.TextChanged += txtLog_TextChanged;
             // 
             // timer1
             // 
@@ -1377,7 +1377,7 @@ namespace Document_Import
             StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             Text = "Document Import for Sage Evolution";
             WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            Load += Form1_Load;
+            Load += frmMain_Load;
             ((System.ComponentModel.ISupportInitialize)repositoryItemCheckEdit1).EndInit();
             ((System.ComponentModel.ISupportInitialize)gridControl1).EndInit();
             ((System.ComponentModel.ISupportInitialize)gridView1).EndInit();
