@@ -330,8 +330,7 @@ namespace Document_Import
             {
                 // The value is read through the grid, so it is the shown row's also when the grid
                 // is sorted or filtered.
-                string x = gridView1.GetRowCellDisplayText(e.RowHandle, "2");
-                e.DisplayText = x;
+                e.DisplayText = gridView1.GetRowCellDisplayText(e.RowHandle, "2");
             }
 
             if (e.Column.Name == "DocTypeDesc")

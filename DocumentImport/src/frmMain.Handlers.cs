@@ -310,7 +310,7 @@ namespace Document_Import
                         // are removed are listed. long.Parse acts as the filter, and the parsed
                         // value is not used.
                         string strFileName = fi.Name.Replace(".", "").Replace(" ", "").Replace("log", "");
-                        long lngVal = long.Parse(strFileName);
+                        long.Parse(strFileName);
                         lstOrderLogNames.Add(fi.Name);
                     }
                     catch

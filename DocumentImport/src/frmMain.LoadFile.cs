@@ -22,11 +22,9 @@ namespace Document_Import
      /// <summary>
     /// Load text file for import
     /// </summary>
-    /// <param name="objScheduledImport">True where its a scheduled run, not a manual load</param>
-    private async Task LoadFile(object objScheduledImport)
+    /// <param name="blnScheduledImport">True where its a scheduled run, not a manual load</param>
+    private async Task LoadFile(bool blnScheduledImport)
     {
-            // Get a flag that now when we've started a scheduled run
-            Boolean blnScheduledImport = (Boolean)objScheduledImport;
             this.cmdImport.Enabled = false; // enabled again below only when this file checks clean
 
             // Some logging

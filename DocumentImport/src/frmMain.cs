@@ -66,8 +66,7 @@ namespace Document_Import
             string projectCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns[columnName]);
             if (projectCode.Trim() == "") return;
 
-            int i = Project.FindByCode(projectCode);
-            if (i == -1)
+            if (Project.FindByCode(projectCode) == -1)
             {
                 ErrorFunction("Invalid Project Code; ", e);
             }
@@ -127,8 +126,7 @@ namespace Document_Import
             // flagged.
             string taxCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["35"]);
             if (taxCode == string.Empty) return;
-            int i = TaxRate.FindByCode(taxCode);
-            if (i == -1)
+            if (TaxRate.FindByCode(taxCode) == -1)
             {
                 ErrorFunction("Invalid Tax Rate Code; ", e);
             }
@@ -142,8 +140,7 @@ namespace Document_Import
         {
             string jobCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["36"]);
             if (jobCode == string.Empty) return;
-            int i = JobCard.FindByCode(jobCode);
-            if (i == -1)
+            if (JobCard.FindByCode(jobCode) == -1)
             {
                 ErrorFunction("Invalid Job Code; ", e);
             }
@@ -172,7 +169,7 @@ namespace Document_Import
                 // Only the exception matters; a date that fails the format or a period that
                 // GetGLPeriod rejects both land in the catch. Example: with format "dd/MM/yyyy",
                 // "2024-01-31" fails.
-                int?p = Defaults.GetGLPeriod(DateTime.ParseExact(period, DateFormat, System.Globalization.CultureInfo.InvariantCulture), true);
+                Defaults.GetGLPeriod(DateTime.ParseExact(period, DateFormat, System.Globalization.CultureInfo.InvariantCulture), true);
             }
             catch
             {
@@ -548,7 +545,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                int i = int.Parse(fieldValue);
+                                int.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -560,7 +557,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                double d = double.Parse(fieldValue);
+                                double.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -572,7 +569,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                DateTime date = DateTime.Parse(fieldValue);
+                                DateTime.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -684,7 +681,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                int i = int.Parse(fieldValue);
+                                int.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -696,7 +693,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                double d = double.Parse(fieldValue);
+                                double.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -708,7 +705,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                DateTime date = DateTime.Parse(fieldValue);
+                                DateTime.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -742,8 +739,7 @@ namespace Document_Import
         {
             string orderStatus = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["51"]);
             if(orderStatus.Trim() == string.Empty) return;
-            int i = OrderStatus.Find("StatusDescrip = '"+ orderStatus.Replace("'", "''") +"'");
-            if (i==-1)
+            if (OrderStatus.Find("StatusDescrip = '"+ orderStatus.Replace("'", "''") +"'") == -1)
             {
                 ErrorFunction("Invalid order status supplied; ", e);
             }
@@ -757,8 +753,7 @@ namespace Document_Import
         {
             string branchCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["Branch"]);
             if(branchCode.Trim() == string.Empty) return;
-            int i = Pastel.Evolution.Branch.FindByCode(branchCode);
-            if (i==-1)
+            if (Pastel.Evolution.Branch.FindByCode(branchCode) == -1)
             {
                 ErrorFunction("Invalid branch code supplied; ", e);
             }
