@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Document Import (004 + 006): start, Open File and the checks, import, scheduled import, schedules, log history.</summary>
+    /// <summary>Document Import: start, Open File and the checks, import, scheduled import, schedules, log history.</summary>
     [Collection("SqlServer")]
     public class DocumentImportTests : IDisposable
     {
@@ -119,7 +119,7 @@ namespace Tests
 
         private static string Stock() => Rows("SELECT QtyOnHand FROM _etblStockQtys WHERE StockID = 1 AND WhseID = 1");
 
-        // DI-1: the window starts on the settings beside the program: connected to the company, demonstration banner shown (no licence).
+        // The window starts on the settings beside the program: connected to the company, demonstration banner shown (no licence).
         [Fact]
         public void Start_ConnectsToTheCompanyOfTheSettings()
         {
@@ -131,7 +131,7 @@ namespace Tests
             }
         }
 
-        // DI-2: Open File through the 004 dialog; a clean file enables Import; an unknown account, a date outside every period and
+        // Open File through its dialog; a clean file enables Import; an unknown account, a date outside every period and
         // more than is on hand colour those cells and keep Import off.
         [Fact]
         public void OpenFile_CleanFileEnablesImport_BadCellsAreColouredAndKeepItOff()
@@ -219,7 +219,7 @@ namespace Tests
             }
         }
 
-        // DI-4: an invoice of two stock lines, a quote (a sales order left unprocessed) and a purchase order are saved and processed in one go; when a document fails, the others are rolled back too.
+        // An invoice of two stock lines, a quote (a sales order left unprocessed) and a purchase order are saved and processed in one go; when a document fails, the others are rolled back too.
         [Fact]
         public void Import_SavesAndProcessesEveryDocument_AndAFailureRollsBackTheRun()
         {
@@ -260,7 +260,7 @@ namespace Tests
             Assert.Equal("10", Stock());
         }
 
-        // DI-5: a scheduled run imports the good file of the folder (headerless, as set) and moves it to Processed; a file that fails its checks goes
+        // A scheduled run imports the good file of the folder (headerless, as set) and moves it to Processed; a file that fails its checks goes
         // to Error once and is not ignored; a file whose purchase order fails on import (no tax code, no item default) is rolled back whole and goes to Error.
         [Fact]
         public void ScheduledRun_ImportsGoodFilesToProcessed_AndMovesBadFilesToError()
@@ -317,7 +317,7 @@ namespace Tests
             Directory.Delete(folder, true);
         }
 
-        // DI-6: the schedule dialog refuses a row without a valid interval, saves the folder and the schedules, and the main window reads them back and starts its timer.
+        // The schedule dialog refuses a row without a valid interval, saves the folder and the schedules, and the main window reads them back and starts its timer.
         [Fact]
         public void ScheduleDialog_SavesSchedules_ThatTheWindowLoads()
         {
@@ -362,7 +362,7 @@ namespace Tests
             }
         }
 
-        // DI-7: the log history lists the run logs (date-time names), newest first, and leaves other .log files out.
+        // The log history lists the run logs (date-time names), newest first, and leaves other .log files out.
         [Fact]
         public void LogHistory_ListsRunLogsNewestFirst()
         {
@@ -386,7 +386,7 @@ namespace Tests
             }
         }
 
-        // DI-9: About shows the days left of the licence, here none (demonstration mode).
+        // About shows the days left of the licence, here none (demonstration mode).
         [Fact]
         public void About_ShowsTheLicenceState()
         {
