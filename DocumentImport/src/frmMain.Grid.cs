@@ -122,7 +122,7 @@ namespace Document_Import
             }
             else if(e.Column.FieldName == "51")
             {
-                CheckOrderStatusUDFs(e);
+                CheckOrderStatus(e);
             }
             else if(e.Column.FieldName == "Branch")
             {

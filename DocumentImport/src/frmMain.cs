@@ -426,8 +426,8 @@ namespace Document_Import
             if(lotNo == string.Empty) return ;
             // If the item code is unknown, the -1 it yields is passed on to Lot.Find, so the lot
             // lookup fails and the error is shown.
-            int l = InventoryItem.FindByCode(itemCode);
-            int lot = Lot.Find(l, lotNo);
+            int itemId = InventoryItem.FindByCode(itemCode);
+            int lot = Lot.Find(itemId, lotNo);
             if (lot == -1)
             {
                 e.Appearance.BackColor = Color1;
@@ -630,13 +630,13 @@ namespace Document_Import
                 {
                     e.Appearance.BackColor = Color1;
                     e.Appearance.BackColor2 = Color2;
-                    string t = string.Empty;
+                    string forcedFields = string.Empty;
                     foreach (DataRow item in dt.Rows)
                     {
-                        t = t + "[" + item[0].ToString() + "];";
+                        forcedFields = forcedFields + "[" + item[0].ToString() + "];";
                     }
                     ErrorFunction("Some Line UDFs are forced yet not supplied; ", e);
-                    ErrorFunction(t, e);
+                    ErrorFunction(forcedFields, e);
                 }
                 else
                 {
@@ -732,10 +732,10 @@ namespace Document_Import
         }
 
         /// <summary>
-        /// Checks the order status UD fs.
+        /// Checks the order status.
         /// </summary>
         /// <param name="e">The <see cref="RowCellStyleEventArgs"/> instance containing the event data.</param>
-        private void CheckOrderStatusUDFs(RowCellStyleEventArgs e)
+        private void CheckOrderStatus(RowCellStyleEventArgs e)
         {
             string orderStatus = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["51"]);
             if(orderStatus.Trim() == string.Empty) return;
