@@ -18,12 +18,12 @@ namespace Document_Import
         /// The main form that receives the file, format, header flag and warehouse when OK is
         /// pressed.
         /// </summary>
-        readonly frmMain f;
+        readonly frmMain mainForm;
         readonly RenmeRix.ConfigFile configFile;
 
-        public frmSelectCSVFile(frmMain f, RenmeRix.ConfigFile config)
+        public frmSelectCSVFile(frmMain mainForm, RenmeRix.ConfigFile config)
         {
-            this.f = f;
+            this.mainForm = mainForm;
             configFile = config;
             InitializeComponent();
             
@@ -106,9 +106,9 @@ namespace Document_Import
             // to close until one is picked.
             try
             {
-                string inc = configFile.ReadValue("Open File", "Use Exchange Rate");
-                rdbUseExchangeRate.Checked = Boolean.Parse(inc);
-                rdbUseForeignUnitCost.Checked = !Boolean.Parse(inc);
+                string useExchangeRate = configFile.ReadValue("Open File", "Use Exchange Rate");
+                rdbUseExchangeRate.Checked = Boolean.Parse(useExchangeRate);
+                rdbUseForeignUnitCost.Checked = !Boolean.Parse(useExchangeRate);
             }
             catch { }
 
@@ -161,10 +161,10 @@ namespace Document_Import
             }
             else
             {
-                f.intImportFileFormat = rdgCSVorXML.SelectedIndex;
-                f.file = txtFileName.Text;
-                f.containsHeaderLine = chkHeaderRecord.Checked;
-                f.FromWarehouseCode = cmbFromWarehouseCode.Text;
+                mainForm.intImportFileFormat = rdgCSVorXML.SelectedIndex;
+                mainForm.file = txtFileName.Text;
+                mainForm.containsHeaderLine = chkHeaderRecord.Checked;
+                mainForm.FromWarehouseCode = cmbFromWarehouseCode.Text;
                 // The date format is saved only on OK, while every other option is saved as soon
                 // as it changes. Cancel therefore drops a date format change but keeps the rest.
                 configFile.WriteValue("Open File", "Date Format", txtCustomDateFormat.Text);
