@@ -66,8 +66,7 @@ namespace Document_Import
             string projectCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns[columnName]);
             if (projectCode.Trim() == "") return;
 
-            int i = Project.FindByCode(projectCode);
-            if (i == -1)
+            if (Project.FindByCode(projectCode) == -1)
             {
                 ErrorFunction("Invalid Project Code; ", e);
             }
@@ -127,8 +126,7 @@ namespace Document_Import
             // flagged.
             string taxCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["35"]);
             if (taxCode == string.Empty) return;
-            int i = TaxRate.FindByCode(taxCode);
-            if (i == -1)
+            if (TaxRate.FindByCode(taxCode) == -1)
             {
                 ErrorFunction("Invalid Tax Rate Code; ", e);
             }
@@ -142,8 +140,7 @@ namespace Document_Import
         {
             string jobCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["36"]);
             if (jobCode == string.Empty) return;
-            int i = JobCard.FindByCode(jobCode);
-            if (i == -1)
+            if (JobCard.FindByCode(jobCode) == -1)
             {
                 ErrorFunction("Invalid Job Code; ", e);
             }
@@ -172,7 +169,7 @@ namespace Document_Import
                 // Only the exception matters; a date that fails the format or a period that
                 // GetGLPeriod rejects both land in the catch. Example: with format "dd/MM/yyyy",
                 // "2024-01-31" fails.
-                int?p = Defaults.GetGLPeriod(DateTime.ParseExact(period, DateFormat, System.Globalization.CultureInfo.InvariantCulture), true);
+                Defaults.GetGLPeriod(DateTime.ParseExact(period, DateFormat, System.Globalization.CultureInfo.InvariantCulture), true);
             }
             catch
             {
@@ -252,7 +249,7 @@ namespace Document_Import
         private void CheckItemBelongsToWarehouse(RowCellStyleEventArgs e, int? whseLink)
         {
             string docType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["0"]);
-            string docNo = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["1"]);
+            string docState = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["1"]);
             string itemCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["30"]);
             if (itemCode.Trim() == "") return;
             InventoryItem item = InventoryItem.GetByCode(itemCode);
@@ -279,7 +276,7 @@ namespace Document_Import
                 if (docType == "1" || docType == "5") return;
                 // Warehouses that allow negative stock skip the quantity check.
                 if (dtWhseStk.Rows[0]["bWHAllowNegStock"].ToString()!="0" && dtWhseStk.Rows[0]["bWHAllowNegStock"].ToString()!="False") return;
-                if (docNo == "0") return;
+                if (docState == "0") return;
 
                 Double TotalQtyOnHand = Double.Parse(dtWhseStk.Rows[0]["QtyOnHand"].ToString());
                 // The needed quantity is parsed from the displayed text of column "32"; a
@@ -420,17 +417,17 @@ namespace Document_Import
         /// <param name="e">The <see cref="RowCellStyleEventArgs"/> instance containing the event data.</param>
         private void CheckLotNoAgainstItem(RowCellStyleEventArgs e)
         {
-            string batchTracked = gridView1.GetRowCellDisplayText(e.RowHandle,gridView1.Columns["40"]);
+            string module = gridView1.GetRowCellDisplayText(e.RowHandle,gridView1.Columns["40"]);
             // A cell in column "40" holding "1" skips the lot check entirely.
-            if (batchTracked == "1") return;
+            if (module == "1") return;
 
             string itemCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["30"] );
             string lotNo = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["41"]);
             if(lotNo == string.Empty) return ;
             // If the item code is unknown, the -1 it yields is passed on to Lot.Find, so the lot
             // lookup fails and the error is shown.
-            int l = InventoryItem.FindByCode(itemCode);
-            int lot = Lot.Find(l, lotNo);
+            int itemId = InventoryItem.FindByCode(itemCode);
+            int lot = Lot.Find(itemId, lotNo);
             if (lot == -1)
             {
                 e.Appearance.BackColor = Color1;
@@ -548,7 +545,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                int i = int.Parse(fieldValue);
+                                int.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -560,7 +557,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                double d = double.Parse(fieldValue);
+                                double.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -572,7 +569,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                DateTime date = DateTime.Parse(fieldValue);
+                                DateTime.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -609,7 +606,7 @@ namespace Document_Import
             // Column "40" doubles as the line kind: "0" selects the stock-line dictionary code
             // (TxST), anything else the GL-line one (TxGL). Example: a credit note stock line
             // gives "CrnTxST".
-            string taxRateType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["40"]);
+            string module = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["40"]);
             string UDFs = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["43"]);
             string docType = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["0"]);
             string sql = "";
@@ -619,7 +616,7 @@ namespace Document_Import
             if (docType == "3") dictionaryCode = "Rts";
             if (docType == "4") dictionaryCode = "SOrd";
             if (docType == "5") dictionaryCode = "POrd";
-            if (taxRateType == "0")dictionaryCode += "TxST";
+            if (module == "0")dictionaryCode += "TxST";
             else dictionaryCode += "TxGL";
 
              // Nothing separates "1" from "AND" when these two strings are joined, so the text
@@ -633,13 +630,13 @@ namespace Document_Import
                 {
                     e.Appearance.BackColor = Color1;
                     e.Appearance.BackColor2 = Color2;
-                    string t = string.Empty;
+                    string forcedFields = string.Empty;
                     foreach (DataRow item in dt.Rows)
                     {
-                        t = t + "[" + item[0].ToString() + "];";
+                        forcedFields = forcedFields + "[" + item[0].ToString() + "];";
                     }
                     ErrorFunction("Some Line UDFs are forced yet not supplied; ", e);
-                    ErrorFunction(t, e);
+                    ErrorFunction(forcedFields, e);
                 }
                 else
                 {
@@ -684,7 +681,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                int i = int.Parse(fieldValue);
+                                int.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -696,7 +693,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                double d = double.Parse(fieldValue);
+                                double.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -708,7 +705,7 @@ namespace Document_Import
                         {
                             try
                             {
-                                DateTime date = DateTime.Parse(fieldValue);
+                                DateTime.Parse(fieldValue);
                             }
                             catch (Exception)
                             {
@@ -735,15 +732,14 @@ namespace Document_Import
         }
 
         /// <summary>
-        /// Checks the order status UD fs.
+        /// Checks the order status.
         /// </summary>
         /// <param name="e">The <see cref="RowCellStyleEventArgs"/> instance containing the event data.</param>
-        private void CheckOrderStatusUDFs(RowCellStyleEventArgs e)
+        private void CheckOrderStatus(RowCellStyleEventArgs e)
         {
             string orderStatus = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["51"]);
             if(orderStatus.Trim() == string.Empty) return;
-            int i = OrderStatus.Find("StatusDescrip = '"+ orderStatus.Replace("'", "''") +"'");
-            if (i==-1)
+            if (OrderStatus.Find("StatusDescrip = '"+ orderStatus.Replace("'", "''") +"'") == -1)
             {
                 ErrorFunction("Invalid order status supplied; ", e);
             }
@@ -757,8 +753,7 @@ namespace Document_Import
         {
             string branchCode = gridView1.GetRowCellDisplayText(e.RowHandle, gridView1.Columns["Branch"]);
             if(branchCode.Trim() == string.Empty) return;
-            int i = Pastel.Evolution.Branch.FindByCode(branchCode);
-            if (i==-1)
+            if (Pastel.Evolution.Branch.FindByCode(branchCode) == -1)
             {
                 ErrorFunction("Invalid branch code supplied; ", e);
             }
