@@ -237,11 +237,11 @@ namespace BOM_Management
         }
 		
         /// <summary>
-        /// transactionCodeId is used for every posting. The stock account of parentId2's item group
+        /// transactionCodeId is used for every posting. The stock account of parentItemId's item group
         /// becomes the debit account for the component issues. Errors are not rethrown; callers
         /// must read ErrorMessage.
         /// </summary>
-        public void Manufacture(bool validateOnly, int transactionCodeId, int parentId2)
+        public void Manufacture(bool validateOnly, int transactionCodeId, int parentItemId)
         {
             // This runs before the try block, so expansion or parse errors propagate to the caller
             // instead of landing in ErrorMessage.
@@ -285,7 +285,7 @@ namespace BOM_Management
                     transaction.TransactionCode = new TransactionCode(transactionCodeId);
                     transaction.Operation = InventoryOperation.Decrease;
 
-                    InventoryItem parentItem = new InventoryItem(parentId2);
+                    InventoryItem parentItem = new InventoryItem(parentItemId);
                     App.Log.Write($"Over-riding Debit account ID to: [{parentItem.Group.StockAccountID}]", "Manufacture");
                     transaction.OverrideDebitAccount = new GLAccount(parentItem.Group.StockAccountID);
 
