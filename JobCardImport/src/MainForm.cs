@@ -667,13 +667,13 @@ namespace JobCardImport
                         // description or address adds a field and moves every later value one
                         // column along. If a line has more fields than there are columns, the
                         // ItemArray assignment below throws.
-                        string[] Rows = currentLine.Split(new char[] { ',' });
+                        string[] Fields = currentLine.Split(new char[] { ',' });
                         DataRow dr = dtJobCardInfo.NewRow();
                         try
                         {
                             // If a line has fewer fields than columns, the trailing columns keep
                             // their defaults, so they are not empty strings.
-                            dr.ItemArray = Rows;
+                            dr.ItemArray = Fields;
                             dtJobCardInfo.Rows.Add(dr);
                         }
                         catch (Exception ex)
