@@ -750,9 +750,9 @@ namespace JobCardImport
             }
             else
             {
-                DialogResult txtCancel;
-                txtCancel = System.Windows.Forms.MessageBox.Show("Are you sure you would like to import the selected files job cards?", this.Text, MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
-                if (txtCancel == System.Windows.Forms.DialogResult.No)
+                DialogResult Answer;
+                Answer = System.Windows.Forms.MessageBox.Show("Are you sure you would like to import the selected files job cards?", this.Text, MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
+                if (Answer == System.Windows.Forms.DialogResult.No)
                     return;
 
                 if (!(txtFileName.Text.Trim().Equals("")))
