@@ -767,13 +767,13 @@ namespace JobCardImport
                             Cursor.Current = Cursors.WaitCursor;
 
                             FileInfo f = new FileInfo(txtFileName.Text);
-                            DataTable InvDT = dtLoadJobCardInfo(f);
+                            DataTable dtJobCards = dtLoadJobCardInfo(f);
                             // Both early stops go through the catch below, so the transaction is
                             // rolled back and the log says nothing was imported.
-                            if (InvDT == null)
+                            if (dtJobCards == null)
                                 throw new Exception("The selected file has lines that could not be loaded");
 
-                            if (InvDT.Rows.Count == 0)
+                            if (dtJobCards.Rows.Count == 0)
                             {
                                 System.Windows.Forms.MessageBox.Show("The selected file is empty", this.Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                                 throw new Exception("The selected file is empty");
@@ -783,7 +783,7 @@ namespace JobCardImport
                             // fields. Header values on its later rows are ignored, and all its
                             // rows are picked up as lines further down.
                             ArrayList ProcesedJobs = new ArrayList();
-                            foreach (DataRow drJob in InvDT.Rows)
+                            foreach (DataRow drJob in dtJobCards.Rows)
                             {
                                 //Check if the job has been created, if so update instead of inserting new
                                 string JobCode = drJob["JobCode"].ToString();
@@ -1130,7 +1130,7 @@ namespace JobCardImport
                                     // apostrophe still match in the filter expression. This
                                     // returns every row for the job, the header row included,
                                     // because each row is also a line.
-                                    DataRow[] drLines = InvDT.Select("JobCode = '" + JobCode.Replace("'", "''") + "'");
+                                    DataRow[] drLines = dtJobCards.Select("JobCode = '" + JobCode.Replace("'", "''") + "'");
                                     foreach (DataRow dr in drLines)
                                     {
                                         Log.NewLine();
