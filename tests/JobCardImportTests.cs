@@ -15,7 +15,7 @@ using Evo = RenmeRix.Evolution.DatabaseContext;
 
 namespace Tests
 {
-    /// <summary>Job Card Import (005): startup through the database picker, the CSV loader and the import.</summary>
+    /// <summary>Job Card Import: startup through the database picker, the CSV loader and the import.</summary>
     [Collection("SqlServer")]
     public class JobCardImportTests
     {
@@ -94,7 +94,7 @@ namespace Tests
         private static string Rows(string sql) =>
             string.Join("; ", Evo.ExecuteCommandDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)));
 
-        // JI-1: startup lists the registered stand-in database in the picker, Select connects, the backup prompt names the database.
+        // Startup lists the registered stand-in database in the picker, Select connects, the backup prompt names the database.
         [Fact]
         public void Startup_ConnectsThroughThePickerAndNamesTheDatabaseInTheBackupPrompt()
         {
@@ -129,7 +129,7 @@ namespace Tests
             }
         }
 
-        // JI-3: two jobs (one with a sales and a payables line) are written in one run; a row with an unknown customer rolls its whole run back and logs red.
+        // Two jobs (one with a sales and a payables line) are written in one run; a row with an unknown customer rolls its whole run back and logs red.
         [Fact]
         public void Import_WritesJobsWithTheirLines_AndAnUnknownCustomerRollsTheRunBack()
         {
