@@ -667,13 +667,13 @@ namespace JobCardImport
                         // description or address adds a field and moves every later value one
                         // column along. If a line has more fields than there are columns, the
                         // ItemArray assignment below throws.
-                        string[] Rows = currentLine.Split(new char[] { ',' });
+                        string[] Fields = currentLine.Split(new char[] { ',' });
                         DataRow dr = dtJobCardInfo.NewRow();
                         try
                         {
                             // If a line has fewer fields than columns, the trailing columns keep
                             // their defaults, so they are not empty strings.
-                            dr.ItemArray = Rows;
+                            dr.ItemArray = Fields;
                             dtJobCardInfo.Rows.Add(dr);
                         }
                         catch (Exception ex)
@@ -750,9 +750,9 @@ namespace JobCardImport
             }
             else
             {
-                DialogResult txtCancel;
-                txtCancel = System.Windows.Forms.MessageBox.Show("Are you sure you would like to import the selected files job cards?", this.Text, MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
-                if (txtCancel == System.Windows.Forms.DialogResult.No)
+                DialogResult Answer;
+                Answer = System.Windows.Forms.MessageBox.Show("Are you sure you would like to import the selected files job cards?", this.Text, MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
+                if (Answer == System.Windows.Forms.DialogResult.No)
                     return;
 
                 if (!(txtFileName.Text.Trim().Equals("")))
@@ -767,13 +767,13 @@ namespace JobCardImport
                             Cursor.Current = Cursors.WaitCursor;
 
                             FileInfo f = new FileInfo(txtFileName.Text);
-                            DataTable InvDT = dtLoadJobCardInfo(f);
+                            DataTable dtJobCards = dtLoadJobCardInfo(f);
                             // Both early stops go through the catch below, so the transaction is
                             // rolled back and the log says nothing was imported.
-                            if (InvDT == null)
+                            if (dtJobCards == null)
                                 throw new Exception("The selected file has lines that could not be loaded");
 
-                            if (InvDT.Rows.Count == 0)
+                            if (dtJobCards.Rows.Count == 0)
                             {
                                 System.Windows.Forms.MessageBox.Show("The selected file is empty", this.Text, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                                 throw new Exception("The selected file is empty");
@@ -783,7 +783,7 @@ namespace JobCardImport
                             // fields. Header values on its later rows are ignored, and all its
                             // rows are picked up as lines further down.
                             ArrayList ProcesedJobs = new ArrayList();
-                            foreach (DataRow drJob in InvDT.Rows)
+                            foreach (DataRow drJob in dtJobCards.Rows)
                             {
                                 //Check if the job has been created, if so update instead of inserting new
                                 string JobCode = drJob["JobCode"].ToString();
@@ -1130,7 +1130,7 @@ namespace JobCardImport
                                     // apostrophe still match in the filter expression. This
                                     // returns every row for the job, the header row included,
                                     // because each row is also a line.
-                                    DataRow[] drLines = InvDT.Select("JobCode = '" + JobCode.Replace("'", "''") + "'");
+                                    DataRow[] drLines = dtJobCards.Select("JobCode = '" + JobCode.Replace("'", "''") + "'");
                                     foreach (DataRow dr in drLines)
                                     {
                                         Log.NewLine();
