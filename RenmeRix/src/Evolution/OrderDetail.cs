@@ -223,7 +223,7 @@ namespace RenmeRix.Evolution
             }
             // Uses the local unit cost rounded to 2 places. Math.Round rounds halves to even, so
             // 2.125 becomes 2.12.
-            this.SetField("fUnitCostForeign", System.Math.Round(this.UnitCostPrice, 2));
+            this.SetField("fUnitCostForeign", System.Math.Round(this.UnitCostPrice, Defaults.CURRENCY_PRECISION));
             SaveToDB("_btblInvoiceLines", "idInvoiceLines");
         }
 

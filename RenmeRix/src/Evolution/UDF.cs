@@ -706,7 +706,7 @@ namespace RenmeRix.Evolution
                                 }
                                 catch { }
                             }
-                            if (fieldType == 1) // INT
+                            if (fieldType == (int)UDFValueTypes.Int) // INT
                             {
                                 gridUDFs.Rows.Add(GetTextRow());
                                 try
@@ -717,7 +717,7 @@ namespace RenmeRix.Evolution
                                 }
                                 catch { }
                             }
-                            if (fieldType == 2) // DOUBLE
+                            if (fieldType == (int)UDFValueTypes.Double) // DOUBLE
                             {
                                 gridUDFs.Rows.Add(GetTextRow());
                                 try
@@ -726,7 +726,7 @@ namespace RenmeRix.Evolution
                                 }
                                 catch { }
                             }
-                            if (fieldType == 3) // DATE
+                            if (fieldType == (int)UDFValueTypes.Date) // DATE
                             {
                                 // The calendar cell first receives the parsed date, then is
                                 // overwritten with a yyyy/MM/dd string; NULL or unparseable values
@@ -742,13 +742,13 @@ namespace RenmeRix.Evolution
                                     gridUDFs[2, i].Value = "";
                                 }
                             }
-                            if (fieldType == 4) // BOOL
+                            if (fieldType == (int)UDFValueTypes.Boolean) // BOOL
                             {
                                 // A NULL bit value shows as an unticked box, so the row is still
                                 // added and later rows stay aligned.
                                 gridUDFs.Rows.Add(GetCheckBoxRow(dr2[i] is bool ticked && ticked));
                             }
-                            if (fieldType == 5) // LOOKUP
+                            if (fieldType == (int)UDFValueTypes.Lookup) // LOOKUP
                             {
                                 SQL = "SELECT cLookupOptions FROM _rtblUserDict WHERE cFieldName = '" + dt.Rows[i][0] + "' ";
                                 // cLookupOptions holds semicolon-separated choices, so
