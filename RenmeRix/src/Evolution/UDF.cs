@@ -31,37 +31,37 @@ namespace RenmeRix.Evolution
         /// </summary>
         public static void CreateUDFUserHist(string TableName, string FieldName, string FieldDescription, string LookupOptions, bool ForceValue, string FieldType, int FieldSize, SqlConnection sqlConnection, string PageName = null)
         {
-            string table = "";
+            string sql = "";
             // Matches on field name alone, across all tables; dtC is kept and checked again at the
             // end to decide whether views are refreshed.
-            table = "SELECT cFieldDescription FROM _rtblUserDict WHERE cFieldName = '" + FieldName + "'";
-            DataTable dtC = DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+            sql = "SELECT cFieldDescription FROM _rtblUserDict WHERE cFieldName = '" + FieldName + "'";
+            DataTable dtC = DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
             // Zero or several matching rows skip the update and go straight to the create path.
             if (dtC.Rows.Count == 1)
             {
                 //UPDATE THE FIELD DESCRIPTION
-                table = @"UPDATE _rtblUserDict 
+                sql = @"UPDATE _rtblUserDict 
                          SET cFieldDescription = '" + FieldDescription + @"', 
                              bForceValue = '" + (ForceValue ? "1" : "0") + @"' ";
 
                 // A null PageName leaves the stored page as it is.
                 if (PageName != null)
                 {
-                    table += ", cPageName = '" + PageName + "' ";
+                    sql += ", cPageName = '" + PageName + "' ";
                 }
 
-                table += "WHERE cFieldName = '" + FieldName + "' ";
+                sql += "WHERE cFieldName = '" + FieldName + "' ";
 
-                DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
 
                 //CHECK IF THE FIELD EXISTS AS WELL
-                table = @"SELECT 1
+                sql = @"SELECT 1
                          FROM sys.tables T INNER JOIN sys.columns C
                          						  ON T.object_id = C.object_id
                          WHERE T.name = '" + TableName + @"'
                            AND C.name = '" + FieldName + @"' ";
 
-                DataTable dtD = DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                DataTable dtD = DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
 
                 // Dictionary row and column both present means there is nothing to create. If the
                 // column is missing, control falls through to the create path, whose IF NOT EXISTS
@@ -106,24 +106,24 @@ namespace RenmeRix.Evolution
 
                 // The {0} and {5} placeholders are filled by the string.Format below, so the
                 // existence test and the insert refer to the same table and field.
-                table = @"IF NOT EXISTS (SELECT 1 FROM _rtblUserDict T WHERE T.cTableName = '{5}' AND T.cFieldName = '{0}') ";
+                sql = @"IF NOT EXISTS (SELECT 1 FROM _rtblUserDict T WHERE T.cTableName = '{5}' AND T.cFieldName = '{0}') ";
                 if (PageName == null)
                 {
-                    table += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex, cPageName, iFieldDecimals, bIsUserHist) 
+                    sql += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex, cPageName, iFieldDecimals, bIsUserHist) 
                              VALUES                    ('{0}'     , '{1}'            , {2}       , {3}       , {4}        , '{5}'     , '{6}'         , {7}        , '{8}'        , {9}       , '{10}', {11}              , {12}) ";
                     // Fixed values written: iFieldIndex 1, empty default, iPageIndex 0, page SCM,
                     // two decimals and bIsUserHist 1.
-                    table = string.Format(table, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, "SCM", 2, 1);
+                    sql = string.Format(sql, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, "SCM", 2, 1);
                 }
                 else
                 {
-                    table += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex,  cPageName  , iFieldDecimals, bIsUserHist) 
+                    sql += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex,  cPageName  , iFieldDecimals, bIsUserHist) 
                               VALUES                    ('{0}'     , '{1}'            , {2}       , {3}       , {4}        , '{5}'     , '{6}'         , {7}        , '{8}'        , {9}        , '{10}' , {11}             , {12}) ";
                     // Same insert as above, but with the caller's page name in place of SCM.
-                    table = string.Format(table, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, PageName, 2, 1);
+                    sql = string.Format(sql, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, PageName, 2, 1);
                 }
 
-                DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
 
                 //2. CREATE THE UDF FIELD IN THE TABLE
                 if ((FieldName.Contains("IDSOrdTx")) || (FieldName.Contains("IDInvTx")) ||
@@ -132,17 +132,17 @@ namespace RenmeRix.Evolution
                     // Fields whose names contain IDSOrdTx, IDInvTx, IDCrnTx or IDPOrdTx also get a
                     // nullable column in PostST and PostGL. The IF NOT EXISTS guard makes a rerun
                     // skip each ALTER.
-                    table = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
+                    sql = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
                             ALTER TABLE {0} ADD {1} {2} NULL ";
-                    table = string.Format(table, "PostST", FieldName, FieldType);
+                    sql = string.Format(sql, "PostST", FieldName, FieldType);
 
-                    DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
 
-                    table = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
+                    sql = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
                             ALTER TABLE {0} ADD {1} {2} NULL ";
-                    table = string.Format(table, "PostGL", FieldName, FieldType);
+                    sql = string.Format(sql, "PostGL", FieldName, FieldType);
 
-                    DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
                 }
 
                 //UPDATE THE iModuleOptions Field
@@ -152,41 +152,41 @@ namespace RenmeRix.Evolution
                     // Marker fields get 3 first, and the IDPOrdTx update below then overwrites it
                     // with 2, so the order of these updates decides the final value. For example,
                     // a name containing IDPOrdTx ends at 2.
-                    table = @"UPDATE _rtblUserDict
+                    sql = @"UPDATE _rtblUserDict
                                 SET iModuleOptions = 3
                                 WHERE cFieldName IN ('" + FieldName + @"') ";
-                    DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                 }
                 if ((FieldName.Contains("IDPOrdTx")))
                 {
-                    table = @"UPDATE _rtblUserDict
+                    sql = @"UPDATE _rtblUserDict
                                 SET iModuleOptions = 2
                                 WHERE cFieldName IN ('" + FieldName + @"') ";
-                    DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                 }
                 // Names containing IDPOrd but not IDPOrdTx get 0; names matching none of the
                 // markers keep whatever iModuleOptions the insert left.
                 if ((FieldName.Contains("IDPOrd")) && (!FieldName.Contains("IDPOrdTx")))
                 {
-                    table = @"UPDATE _rtblUserDict
+                    sql = @"UPDATE _rtblUserDict
                                 SET iModuleOptions = 0                                    
                                 WHERE cFieldName IN ('" + FieldName + @"') ";
-                    DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                 }
 
                 //Set iBranchID to single instance mode.
-                table = @"UPDATE _rtblUserDict
+                sql = @"UPDATE _rtblUserDict
                             SET _rtblUserDict_iBranchID = 0
                             WHERE cFieldName IN ('" + FieldName + @"') ";
                 // Applies to every dictionary row with this field name, whatever its table.
-                DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
 
                 // Views are refreshed only when the field was absent from the dictionary at the
                 // start. A missing column on an existing entry is added without a refresh.
                 if (dtC.Rows.Count == 0)
                 {
                     //3. REFRESH ALL VIEWS TO THE NEW SCHEMA    
-                    table = @"DECLARE C CURSOR FOR
+                    sql = @"DECLARE C CURSOR FOR
                         SELECT name FROM dbo.sysobjects WHERE Type = 'v' and Uid = 1
                         OPEN C
                         DECLARE @ViewName varchar(500)
@@ -207,7 +207,7 @@ namespace RenmeRix.Evolution
                     // Walks every view with Uid 1 and runs sp_refreshview on each so their column
                     // metadata picks up the new column. The per-view TRY/CATCH keeps one failing
                     // view from stopping the rest, and failures are only PRINTed.
-                    DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
 
                     Log.Write("Successfully created UDF and refreshed views [" + FieldName + "] on table [" + TableName + "]", Color.Green, "CreateUDFUserHist", "", false);
                     Log.Write("Done.", Color.Green, "CreateUDFUserHist", "", false);
@@ -266,36 +266,36 @@ namespace RenmeRix.Evolution
                     break;
             }
 
-            string table = "";
+            string sql = "";
             // Lookup is by name only, so a field with the same name on another table counts as
             // existing.
-            table = "SELECT cFieldDescription FROM _rtblUserDict WHERE cFieldName = '" + FieldName + "'";
-            DataTable dtC = DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+            sql = "SELECT cFieldDescription FROM _rtblUserDict WHERE cFieldName = '" + FieldName + "'";
+            DataTable dtC = DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
             // Zero or several rows fall through to the create path.
             if (dtC.Rows.Count == 1)
             {
                 //UPDATE THE FIELD DESCRIPTION
                 if (logDetails) { Log.Write("Updating cFieldDescription and bForceValue...", "CreateUDF", ""); }
-                table = @"UPDATE _rtblUserDict 
+                sql = @"UPDATE _rtblUserDict 
                          SET cFieldDescription = '" + FieldDescription + @"', 
                              bForceValue = '" + (ForceValue ? "1" : "0") + @"' ";
 
                 if (PageName != null)
                 {
-                    table += ", cPageName = '" + PageName + "' ";
+                    sql += ", cPageName = '" + PageName + "' ";
                 }
 
-                table += "WHERE cFieldName = '" + FieldName + "' ";
+                sql += "WHERE cFieldName = '" + FieldName + "' ";
 
-                DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
 
                 //CHECK IF THE FIELD EXISTS AS WELL
-                table = @"SELECT 1
+                sql = @"SELECT 1
                          FROM sys.tables T INNER JOIN sys.columns C
                          						  ON T.object_id = C.object_id
                          WHERE T.name = '" + TableName + @"'
                            AND C.name = '" + FieldName + @"' ";
-                DataTable dtD = DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                DataTable dtD = DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
                 // On this early-return path iModuleOptions is set to 3, or 2 for IDPOrdTx as the
                 // create path leaves it. The IDPOrd value 0 and the branch id reset are applied
                 // only when the create path runs.
@@ -305,16 +305,16 @@ namespace RenmeRix.Evolution
                         (FieldName.Contains("IDCrnTx")) || (FieldName.Contains("IDPOrdTx")))
                     {
                         if (logDetails) { Log.Write("Adding column [" + FieldName + "] to PostST if it does not exist...", "CreateUDF", ""); }
-                        table = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
+                        sql = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
                             ALTER TABLE {0} ADD {1} {2} NULL ";
-                        table = string.Format(table, "PostST", FieldName, FieldType);
-                        DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                        sql = string.Format(sql, "PostST", FieldName, FieldType);
+                        DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
 
                         if (logDetails) { Log.Write("Adding column [" + FieldName + "] to PostGL if it does not exist...", "CreateUDF", ""); }
-                        table = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
+                        sql = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
                             ALTER TABLE {0} ADD {1} {2} NULL ";
-                        table = string.Format(table, "PostGL", FieldName, FieldType);
-                        DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                        sql = string.Format(sql, "PostGL", FieldName, FieldType);
+                        DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
                     }
 
 
@@ -325,10 +325,10 @@ namespace RenmeRix.Evolution
                             (FieldName.Contains("IDCrnTx")) || (FieldName.Contains("IDPOrdTx")))
                         {
                             if (logDetails) { Log.Write("Updating iModuleOptions in _rtblUserDict", "CreateUDF", ""); }
-                            table = @"UPDATE _rtblUserDict
+                            sql = @"UPDATE _rtblUserDict
                                      SET iModuleOptions = " + (FieldName.Contains("IDPOrdTx") ? 2 : 3) + @"
                                      WHERE cFieldName IN ('" + FieldName + @"') ";
-                            DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                            DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                         }
                     }
                     catch { }
@@ -341,48 +341,48 @@ namespace RenmeRix.Evolution
             try
             {
                 //1. CREATE THE UDF DESCRIPTION IN DICTIONARY
-                table = @"IF NOT EXISTS (SELECT 1 FROM _rtblUserDict WHERE cFieldName = '{0}') ";
+                sql = @"IF NOT EXISTS (SELECT 1 FROM _rtblUserDict WHERE cFieldName = '{0}') ";
                 // The existence test checks the field name alone. A name already registered for
                 // another table therefore gets no new dictionary row, but still gets its column on
                 // TableName below.
                 if (PageName == null)
                 {
-                    table += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex, cPageName, iFieldDecimals) 
+                    sql += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex, cPageName, iFieldDecimals) 
                              VALUES                    ('{0}'     , '{1}'            , {2}       , {3}       , {4}        , '{5}'     , '{6}'         , {7}        , '{8}'        , {9}       , 'SCM', {10}) ";
                     // cPageName is SCM when no page is given; this insert does not set
                     // bIsUserHist.
-                    table = string.Format(table, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, 2);
+                    sql = string.Format(sql, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, 2);
                 }
                 else
                 {
-                    table += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex,  cPageName  , iFieldDecimals) 
+                    sql += @"INSERT INTO _rtblUserDict (cFieldName, cFieldDescription, iFieldType, iFieldSize, iFieldIndex, cTableName, cLookupOptions, bForceValue, cDefaultValue, iPageIndex,  cPageName  , iFieldDecimals) 
                               VALUES                    ('{0}'  , '{1}'          , {2}    , {3}    , {4}     , '{5}'  , '{6}'        , {7}     , '{8}'      , {9}       , '" + PageName + @"', {10})";
                     // PageName is concatenated into the format text rather than passed as an
                     // argument, which is why the argument list stops at index 10.
-                    table = string.Format(table, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, 2);
+                    sql = string.Format(sql, FieldName, FieldDescription, intFieldType, FieldSize, 1, TableName, LookupOptions, (ForceValue ? 1 : 0), "", 0, 2);
                 }
-                DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
 
                 //2. CREATE THE UDF FIELD IN THE TABLE
-               table = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}') 
+               sql = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}') 
                         ALTER TABLE {0} ADD {1} {2} NULL";
                 // Adds the nullable column to the caller's table, guarded so an existing column is
                 // left alone.
-                table = string.Format(table, TableName, FieldName, FieldType);
-                DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                sql = string.Format(sql, TableName, FieldName, FieldType);
+                DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
 
                 if ((FieldName.Contains("IDSOrdTx")) || (FieldName.Contains("IDInvTx")) ||
                     (FieldName.Contains("IDCrnTx")) || (FieldName.Contains("IDPOrdTx")))
                 {
-                    table = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
+                    sql = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
                             ALTER TABLE {0} ADD {1} {2} NULL ";
-                    table = string.Format(table, "PostST", FieldName, FieldType);
-                    DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                    sql = string.Format(sql, "PostST", FieldName, FieldType);
+                    DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
 
-                    table = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
+                    sql = @"IF NOT EXISTS(SELECT 1 FROM sys.tables T INNER JOIN sys.columns C ON T.object_id = C.object_id WHERE T.name = '{0}' AND C.name = '{1}')                            
                             ALTER TABLE {0} ADD {1} {2} NULL ";
-                    table = string.Format(table, "PostGL", FieldName, FieldType);
-                    DatabaseContext.ExecuteCommandDataTable(table, sqlConnection);
+                    sql = string.Format(sql, "PostGL", FieldName, FieldType);
+                    DatabaseContext.ExecuteCommandDataTable(sql, sqlConnection);
                 }
 
                 //UPDATE THE iModuleOptions Field
@@ -394,10 +394,10 @@ namespace RenmeRix.Evolution
                     if ((FieldName.Contains("IDSOrdTx")) || (FieldName.Contains("IDInvTx")) ||
                         (FieldName.Contains("IDCrnTx")) || (FieldName.Contains("IDPOrdTx")))
                     {
-                        table = @"UPDATE _rtblUserDict
+                        sql = @"UPDATE _rtblUserDict
                                  SET iModuleOptions = 3
                                  WHERE cFieldName IN ('" + FieldName + @"') ";
-                        DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                        DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                     }
                 }
                 catch { }
@@ -405,10 +405,10 @@ namespace RenmeRix.Evolution
                 {
                     if ((FieldName.Contains("IDPOrdTx")))
                     {
-                        table = @"UPDATE _rtblUserDict
+                        sql = @"UPDATE _rtblUserDict
                                  SET iModuleOptions = 2
                                  WHERE cFieldName IN ('" + FieldName + @"') ";
-                        DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                        DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                     }
                 }
                 catch { }
@@ -418,10 +418,10 @@ namespace RenmeRix.Evolution
                     // gets 0.
                     if ((FieldName.Contains("IDPOrd")) && (!FieldName.Contains("IDPOrdTx")))
                     {
-                        table = @"UPDATE _rtblUserDict
+                        sql = @"UPDATE _rtblUserDict
                                  SET iModuleOptions = 0                                    
                                  WHERE cFieldName IN ('" + FieldName + @"') ";
-                        DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                        DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                     }
                 }
                 catch { }
@@ -429,10 +429,10 @@ namespace RenmeRix.Evolution
                 //Set iBranchID to single instance mode.
                 try
                 {
-                    table = @"UPDATE _rtblUserDict
+                    sql = @"UPDATE _rtblUserDict
                                 SET _rtblUserDict_iBranchID = 0
                                 WHERE cFieldName IN ('" + FieldName + @"') ";
-                    DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
                 }
                 catch { }
 
@@ -441,7 +441,7 @@ namespace RenmeRix.Evolution
                 if (dtC.Rows.Count == 0)
                 {
                     //3. REFRESH ALL VIEWS TO THE NEW SCHEMA    
-                    table = @"DECLARE C CURSOR FOR
+                    sql = @"DECLARE C CURSOR FOR
                         SELECT name FROM dbo.sysobjects WHERE Type = 'v' and Uid = 1
                         OPEN C
                         DECLARE @ViewName varchar(500)
@@ -459,7 +459,7 @@ namespace RenmeRix.Evolution
                         END
                         CLOSE C
                         DEALLOCATE C ";
-                    DatabaseContext.ExecuteCommandNonQuery(table, sqlConnection);
+                    DatabaseContext.ExecuteCommandNonQuery(sql, sqlConnection);
 
                     Log.Write("Successfully created UDF and refreshed views [" + FieldName + "] on table [" + TableName + "]", Color.Green, "CreateUDF", "", false);
                     Log.Write("Done.", Color.Green, "CreateUDF", "", false);
@@ -641,7 +641,7 @@ namespace RenmeRix.Evolution
             //Add UDF's
                 //// GET ALL UDFs
 
-                string number = "InvNum";
+                string tableName = "InvNum";
                 string IDPOrd = "IDPOrd";                
                 string OrderNum = "OrderNum";
                 string sqlSelect = "";
@@ -654,7 +654,7 @@ namespace RenmeRix.Evolution
                 // and is picked up. A name starting ucIDPOrdTx also matches, because only the
                 // first 8 characters are compared.
                 int length = IDPOrd.Length + 2;
-                string SQL = "SELECT cFieldName, cFieldDescription FROM _rtblUserDict WHERE cTableName = '" + number + "' AND LEFT(cFieldName, " + length + ") IN (" + inString + ")  ";
+                string SQL = "SELECT cFieldName, cFieldDescription FROM _rtblUserDict WHERE cTableName = '" + tableName + "' AND LEFT(cFieldName, " + length + ") IN (" + inString + ")  ";
                 DataTable dt = DatabaseContext.ExecuteCommandDataTable(SQL);
                 ////Build SQL Select String
                 
@@ -679,7 +679,7 @@ namespace RenmeRix.Evolution
                 try
                 {
                     // TOP 1 reads a single document row, with documentId inserted as a number.
-                    SQL = "SELECT TOP 1 " + sqlSelect + " FROM " + number + " WHERE AutoIndex = " + documentId;
+                    SQL = "SELECT TOP 1 " + sqlSelect + " FROM " + tableName + " WHERE AutoIndex = " + documentId;
                     DataRow dr2 = DatabaseContext.ExecuteCommandSingleRow(SQL);
                     // Grid row i, dt row i and dr2 column i stay aligned only because each type
                     // branch adds exactly one row. A type code outside 0 to 5 leaves the grid one
@@ -765,7 +765,7 @@ namespace RenmeRix.Evolution
                             }
                             // Hidden columns keep the table name, the OrderNum column name, the
                             // field name and the type code with each row.
-                            gridUDFs[3, i].Value = number;
+                            gridUDFs[3, i].Value = tableName;
                             gridUDFs[4, i].Value = OrderNum;
                             gridUDFs[0, i].Value = dt.Rows[i][0].ToString();
                             gridUDFs[5, i].Value = fieldType;                    
