@@ -69,9 +69,9 @@ namespace RenmeRix.Evolution
         /// <summary>
         /// Delegates to the code constructor, so the parameter is matched against CostCode.
         /// </summary>
-        public static CostCentre GetByCode(string assetTypeCode)
+        public static CostCentre GetByCode(string code)
         {
-            return new CostCentre(assetTypeCode);
+            return new CostCentre(code);
         }
 
         public static int FastFindIdByCode(string code)

@@ -183,12 +183,12 @@ namespace RenmeRix.Evolution
 
         private static String Read(string keyName, string subKey)
         {
-            var openRsubkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subKey);
-            if (openRsubkey == null)
+            var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(subKey);
+            if (key == null)
                 return null;
             try
             {
-                return openRsubkey.GetValue(keyName.ToUpper()).ToString() ?? string.Empty;
+                return key.GetValue(keyName.ToUpper()).ToString() ?? string.Empty;
             }
             catch (Exception)
             {
@@ -457,30 +457,30 @@ namespace RenmeRix.Evolution
                 if (statusStrip != null)
                 {
                     statusStrip.RightToLeft = RightToLeft.Yes;
-                    ToolStripStatusLabel tssDate = new ToolStripStatusLabel(DateTime.Now.ToString("yyyy/MM/dd"));
-                    tssDate.BorderSides = ToolStripStatusLabelBorderSides.All;
-                    tssDate.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold);
-                    tssDate.Image = ByteArrayImages.Calendar_16x16;
-                    tssDate.RightToLeft = RightToLeft.No;
-                    tssDate.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
-                    tssDate.BorderStyle = Border3DStyle.RaisedInner;
-                    statusStrip.Items.Add(tssDate);
-                    tssDate = new ToolStripStatusLabel(CurrentAgentName);
-                    tssDate.BorderSides = ToolStripStatusLabelBorderSides.All;
-                    tssDate.RightToLeft = RightToLeft.No;
-                    tssDate.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold);
-                    tssDate.Image = ByteArrayImages.Agent_16x16;
-                    tssDate.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
-                    tssDate.BorderStyle = Border3DStyle.RaisedInner;
-                    statusStrip.Items.Add(tssDate);
-                    tssDate = new ToolStripStatusLabel(DBConnection.DataSource + "\\" + DBConnection.Database);
-                    tssDate.BorderSides = ToolStripStatusLabelBorderSides.All;
-                    tssDate.RightToLeft = RightToLeft.No;
-                    tssDate.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold);
-                    tssDate.Image = ByteArrayImages.Database_16x16;
-                    tssDate.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
-                    tssDate.BorderStyle = Border3DStyle.RaisedInner;
-                    statusStrip.Items.Add(tssDate);
+                    ToolStripStatusLabel tssLabel = new ToolStripStatusLabel(DateTime.Now.ToString("yyyy/MM/dd"));
+                    tssLabel.BorderSides = ToolStripStatusLabelBorderSides.All;
+                    tssLabel.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold);
+                    tssLabel.Image = ByteArrayImages.Calendar_16x16;
+                    tssLabel.RightToLeft = RightToLeft.No;
+                    tssLabel.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
+                    tssLabel.BorderStyle = Border3DStyle.RaisedInner;
+                    statusStrip.Items.Add(tssLabel);
+                    tssLabel = new ToolStripStatusLabel(CurrentAgentName);
+                    tssLabel.BorderSides = ToolStripStatusLabelBorderSides.All;
+                    tssLabel.RightToLeft = RightToLeft.No;
+                    tssLabel.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold);
+                    tssLabel.Image = ByteArrayImages.Agent_16x16;
+                    tssLabel.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
+                    tssLabel.BorderStyle = Border3DStyle.RaisedInner;
+                    statusStrip.Items.Add(tssLabel);
+                    tssLabel = new ToolStripStatusLabel(DBConnection.DataSource + "\\" + DBConnection.Database);
+                    tssLabel.BorderSides = ToolStripStatusLabelBorderSides.All;
+                    tssLabel.RightToLeft = RightToLeft.No;
+                    tssLabel.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold);
+                    tssLabel.Image = ByteArrayImages.Database_16x16;
+                    tssLabel.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
+                    tssLabel.BorderStyle = Border3DStyle.RaisedInner;
+                    statusStrip.Items.Add(tssLabel);
                 }
             }
         }

@@ -14,11 +14,11 @@ namespace RenmeRix.Evolution
         // Link to existing error code.
         public ErrorCode(int id)
         {
-            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblErrorCodes WHERE AutoIdx = '" + id.ToString() + "' ");
+            var dt = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblErrorCodes WHERE AutoIdx = '" + id.ToString() + "' ");
 
-            if (empData != null && empData.Rows.Count == 1)
+            if (dt != null && dt.Rows.Count == 1)
             {
-                RawFieldData = empData.Rows[0];
+                RawFieldData = dt.Rows[0];
             }
 
             else
@@ -27,11 +27,11 @@ namespace RenmeRix.Evolution
         // Link to existing error code based on code.
         public ErrorCode(string code)
         {
-            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblErrorCodes WHERE cCode = '" + EscapeSql(code) + "' ");
+            var dt = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblErrorCodes WHERE cCode = '" + EscapeSql(code) + "' ");
 
-            if (empData != null && empData.Rows.Count == 1)
+            if (dt != null && dt.Rows.Count == 1)
             {
-                RawFieldData = empData.Rows[0];
+                RawFieldData = dt.Rows[0];
             }
 
             else

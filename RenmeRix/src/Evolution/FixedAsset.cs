@@ -64,11 +64,11 @@ namespace RenmeRix.Evolution {
                             _btblFAAsset_iModifiedBranchID, _btblFAAsset_iCreatedAgentID, _btblFAAsset_iModifiedAgentID, _btblFAAsset_iChangeSetID
                      FROM _btblFAAsset
                      WHERE idAssetNo = '" + id.ToString() + @"' ";
-            DataTable odbcResults = DatabaseContext.ExecuteCommandDataTable(_sql);
+            DataTable results = DatabaseContext.ExecuteCommandDataTable(_sql);
             // Exactly one row is required. Both zero rows and a null table end in the exception
             // below.
-            if (odbcResults != null && odbcResults.Rows.Count == 1) {
-                RawFieldData = odbcResults.Rows[0];
+            if (results != null && results.Rows.Count == 1) {
+                RawFieldData = results.Rows[0];
                 _sql = @"SELECT idSerialNo 
                          FROM _btblFAAssetSerialNo 
                          WHERE cAssetCode = '" + EscapeSql(AssetCode) + @"' ";
@@ -109,9 +109,9 @@ namespace RenmeRix.Evolution {
                             _btblFAAsset_iModifiedBranchID, _btblFAAsset_iCreatedAgentID, _btblFAAsset_iModifiedAgentID, _btblFAAsset_iChangeSetID
                      FROM _btblFAAsset
                      WHERE cAssetCode = '" + EscapeSql(assetCode) + @"' ";
-            DataTable odbcResults = DatabaseContext.ExecuteCommandDataTable(_sql);
-            if (odbcResults != null && odbcResults.Rows.Count == 1) {
-                RawFieldData = odbcResults.Rows[0];
+            DataTable results = DatabaseContext.ExecuteCommandDataTable(_sql);
+            if (results != null && results.Rows.Count == 1) {
+                RawFieldData = results.Rows[0];
                 // Uses the caller's assetCode parameter directly, since it already matched the
                 // row.
                 _sql = @"SELECT idSerialNo 
@@ -389,11 +389,11 @@ namespace RenmeRix.Evolution {
                                             FROM _btblFAAsset 
                                             WHERE cAssetCode LIKE '" + EscapeSql(newAutoNumber) + @"%'
                                               AND REPLACE(cAssetCode, '" + EscapeSql(newAutoNumber) + @"', '') NOT LIKE '%[^0-9]%'), 0) ";
-                    int lastAutoNumber = DatabaseContext.ExecuteCommand<int>(_sql) + 1;
+                    int nextAutoNumber = DatabaseContext.ExecuteCommand<int>(_sql) + 1;
                     // The counter is left-padded with zeros to fill Length minus AlphaLength
                     // characters. Example: Length 8, AlphaLength 4, counter 8 gives 8-4-1 = 3
                     // zeros, so the code is "OFFI0008".
-                    newAutoNumber = newAutoNumber + new String('0', Defaults.FixedAsset.AutoNumber.Length - Defaults.FixedAsset.AutoNumber.AlphaLength - lastAutoNumber.ToString().Length) + lastAutoNumber.ToString();
+                    newAutoNumber = newAutoNumber + new String('0', Defaults.FixedAsset.AutoNumber.Length - Defaults.FixedAsset.AutoNumber.AlphaLength - nextAutoNumber.ToString().Length) + nextAutoNumber.ToString();
                 } catch (Exception ex) {
                     // Reached if the query throws, or if the zero count above is negative (the
                     // counter has outgrown the code length), because the String constructor then

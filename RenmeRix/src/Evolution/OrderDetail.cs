@@ -51,10 +51,10 @@ namespace RenmeRix.Evolution
         {
             get
             {
-                int itemId = GetField<int>("iWarehouseID");
+                int warehouseId = GetField<int>("iWarehouseID");
                 // A warehouse id of 0 is treated as no warehouse, which Save checks against the
                 // item's IsWhseItem.
-                if (itemId == 0) return null; else return new Warehouse(itemId);
+                if (warehouseId == 0) return null; else return new Warehouse(warehouseId);
             }
             set { SetField("iWarehouseID", value.Id); }
         }

@@ -14,11 +14,11 @@ namespace RenmeRix.Evolution
         // Link to existing request type.
         public RequestType(int id)
         {
-            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblRequestType WHERE AutoIdx = '" + id.ToString() + "' ");
+            var dt = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblRequestType WHERE AutoIdx = '" + id.ToString() + "' ");
 
-            if (empData != null && empData.Rows.Count == 1)
+            if (dt != null && dt.Rows.Count == 1)
             {
-                RawFieldData = empData.Rows[0];
+                RawFieldData = dt.Rows[0];
             }
 
             else
@@ -28,11 +28,11 @@ namespace RenmeRix.Evolution
         // Link to existing request type based on code.
         public RequestType(string code)
         {
-            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblRequestType WHERE cCode = '" + EscapeSql(code) + "' ");
+            var dt = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblRequestType WHERE cCode = '" + EscapeSql(code) + "' ");
 
-            if (empData != null && empData.Rows.Count == 1)
+            if (dt != null && dt.Rows.Count == 1)
             {
-                RawFieldData = empData.Rows[0];
+                RawFieldData = dt.Rows[0];
             }
 
             else

@@ -77,7 +77,7 @@ namespace RenmeRix.Evolution {
         /// constructors depend on this to fill their serial-number lists.
         /// </summary>
         public SerialNumber(int id) {
-            DataTable odbcResults = DatabaseContext.ExecuteCommandDataTable(@"SELECT idSerialNo, cAssetCode, iUnitNo, cSerialNo, cBarcode, iLocationNo,
+            DataTable results = DatabaseContext.ExecuteCommandDataTable(@"SELECT idSerialNo, cAssetCode, iUnitNo, cSerialNo, cBarcode, iLocationNo,
                                                                                      _btblFAAssetSerialNo_iBranchID, _btblFAAssetSerialNo_dCreatedDate, _btblFAAssetSerialNo_dModifiedDate,
                                                                                      _btblFAAssetSerialNo_iCreatedBranchID, _btblFAAssetSerialNo_iModifiedBranchID, _btblFAAssetSerialNo_iCreatedAgentID, 
                                                                                      _btblFAAssetSerialNo_iModifiedAgentID, _btblFAAssetSerialNo_iChangeSetID
@@ -85,8 +85,8 @@ namespace RenmeRix.Evolution {
                                                                               WHERE idSerialNo = '" + id.ToString() + @"' ");
             // Exactly one row is required. Otherwise the constructor throws and no object is
             // created.
-            if (odbcResults != null && odbcResults.Rows.Count == 1) {
-                RawFieldData = odbcResults.Rows[0];
+            if (results != null && results.Rows.Count == 1) {
+                RawFieldData = results.Rows[0];
             } else {
                 throw new Exception("Unable to find asset type with id '" + id.ToString() + "'");
             }

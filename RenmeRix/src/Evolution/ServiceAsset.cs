@@ -16,11 +16,11 @@ namespace RenmeRix.Evolution
         // Link to existing service asset.
         public ServiceAsset(int id)
         {
-            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblServiceAsset WHERE AutoIdx = '" + id.ToString() + "' ");
+            var dt = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblServiceAsset WHERE AutoIdx = '" + id.ToString() + "' ");
 
-            if (empData != null && empData.Rows.Count == 1)
+            if (dt != null && dt.Rows.Count == 1)
             {
-                RawFieldData = empData.Rows[0];
+                RawFieldData = dt.Rows[0];
             }
 
             else
@@ -30,11 +30,11 @@ namespace RenmeRix.Evolution
         // Link to existing service asset based on code.
         public ServiceAsset(string code)
         {
-            var empData = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblServiceAsset WHERE cCode = '" + EscapeSql(code) + "' ");
+            var dt = DatabaseContext.ExecuteCommandDataTable("SELECT * FROM _smtblServiceAsset WHERE cCode = '" + EscapeSql(code) + "' ");
 
-            if (empData != null && empData.Rows.Count == 1)
+            if (dt != null && dt.Rows.Count == 1)
             {
-                RawFieldData = empData.Rows[0];
+                RawFieldData = dt.Rows[0];
             }
 
             else

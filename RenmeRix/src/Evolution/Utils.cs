@@ -52,16 +52,16 @@ namespace RenmeRix.Evolution
                 throw new Exception(string.Format("'{0}' is outside the acceptable range for {1}, which accepts values: {2} - {3}.", value, valueDescription, minValue, maxValue));
         }
 
-        internal static double CalcTaxFromExcl(double amount, double rateInt)
+        internal static double CalcTaxFromExcl(double amount, double ratePercent)
         {
-            // rateInt is a percentage: 200 at 15 gives 30.
-            return (amount * rateInt) / 100;
+            // ratePercent is a percentage: 200 at 15 gives 30.
+            return (amount * ratePercent) / 100;
         }
-        internal static double CalcTaxFromIncl(double amount, double rateInt)
+        internal static double CalcTaxFromIncl(double amount, double ratePercent)
         {
             // Takes the tax out of a tax-inclusive amount: 115 at 15 gives 115 - 100 = 15. A rate
             // of exactly -100, which would divide by zero, returns the whole amount.
-            return (rateInt != -100) ? amount - (amount / (1 + (rateInt / 100))) : amount;
+            return (ratePercent != -100) ? amount - (amount / (1 + (ratePercent / 100))) : amount;
         }
         internal static double ToCurrency(double value, double exchangeRate)
         {            
