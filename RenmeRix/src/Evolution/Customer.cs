@@ -117,13 +117,12 @@ namespace RenmeRix.Evolution
         /// </summary>
         public static int FastFindIdByCode(string code)
         {
-            int id =
+            return
                 DatabaseContext.ExecuteCommand<int>(
                     @"SELECT IsNull((SELECT DCLink 
                                           FROM Client 
                                           WHERE Account = '" + (code ?? string.Empty).Replace("'", "''") + @"'), -1) "
                 );
-            return id;
         }
     }
 }

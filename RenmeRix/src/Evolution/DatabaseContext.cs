@@ -239,9 +239,9 @@ namespace RenmeRix.Evolution
             internal set
             {
                 //valid contexts are the global branch or the company branch. All other values will throw an error.
-                if (!CompanyBranch.IsGlobal && ((object)value != (object)CompanyBranch))
+                if (!CompanyBranch.IsGlobal && (value != CompanyBranch))
                     throw new Exception("Branch context can only bet set when processing in a head-office database.");
-                if ((object)contextBranch != (object)value)
+                if (contextBranch != value)
                 {
                     contextBranch = value;
                     BranchContextActive = false;

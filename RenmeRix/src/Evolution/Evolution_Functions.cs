@@ -436,12 +436,10 @@ namespace RenmeRix.Evolution
         {
             // IsNull turns "no matching row" into −1, so a missing code never throws here; if
             // several rows match, the server rejects the subquery.
-            var accountId = DatabaseContext.ExecuteCommand<int>(
+            return DatabaseContext.ExecuteCommand<int>(
                 @"SELECT IsNull((SELECT idLocationNo 
                                           FROM _btblFALocation 
                                           WHERE cLocationCode = '" + SqlQuote(code) + @"'), -1) ");
-
-            return accountId;
         }
 
         /// <summary>

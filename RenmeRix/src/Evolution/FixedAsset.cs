@@ -80,8 +80,7 @@ namespace RenmeRix.Evolution {
                         // Only the id is taken from this query. Each SerialNumber constructor runs
                         // its own query to fetch the full row, so N serial numbers cost N+1 round
                         // trips.
-                        SerialNumber objSerialNumber = new SerialNumber(drSerialNumber.Field<int>("idSerialNo"));
-                        SerialNumbers.Add(objSerialNumber);
+                        SerialNumbers.Add(new SerialNumber(drSerialNumber.Field<int>("idSerialNo")));
                     }
                 }
             } else {
@@ -120,8 +119,7 @@ namespace RenmeRix.Evolution {
                 DataTable dtSerialNumbers = DatabaseContext.ExecuteCommandDataTable(_sql);
                 if (dtSerialNumbers != null && dtSerialNumbers.Rows.Count >= 1) {
                     foreach (DataRow drSerialNumber in dtSerialNumbers.Rows) {
-                        SerialNumber objSerialNumber = new SerialNumber(drSerialNumber.Field<int>("idSerialNo"));
-                        SerialNumbers.Add(objSerialNumber);
+                        SerialNumbers.Add(new SerialNumber(drSerialNumber.Field<int>("idSerialNo")));
                     }
                 }
             } else {

@@ -66,8 +66,7 @@ namespace RenmeRix.Evolution
                 {
                     // Each line is loaded by its own id, so an order with n lines costs n further
                     // queries.
-                    OrderDetail order = new OrderDetail(Convert.ToInt64(line["idInvoiceLines"]));
-                    Detail.Add(order);
+                    Detail.Add(new OrderDetail(Convert.ToInt64(line["idInvoiceLines"])));
                 }
             }
             else

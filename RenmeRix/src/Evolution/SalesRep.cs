@@ -83,13 +83,12 @@ namespace RenmeRix.Evolution
         /// </summary>
         public static int FastFindIdByCode(string code)
         {
-            int id =
+            return
                 DatabaseContext.ExecuteCommand<int>(
                     @"SELECT IsNull((SELECT idSalesRep 
                                           FROM SalesRep 
                                           WHERE Code = '" + (code ?? string.Empty).Replace("'", "''") + @"'), -1) "
                 );
-            return id;
         }
     }
 }

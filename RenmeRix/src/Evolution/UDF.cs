@@ -488,7 +488,6 @@ namespace RenmeRix.Evolution
         private static DataGridViewRow GetTextRow()
         {
             DataGridViewRow row = new DataGridViewRow();
-            DataGridViewCell[] cells = new DataGridViewCell[6];
 
             DataGridViewTextBoxCell countTextCell = new DataGridViewTextBoxCell();
             DataGridViewTextBoxCell idTextCell = new DataGridViewTextBoxCell();
@@ -514,7 +513,6 @@ namespace RenmeRix.Evolution
         private static DataGridViewRow GetCheckBoxRow(bool value)
         {
             DataGridViewRow row = new DataGridViewRow();
-            DataGridViewCell[] cells = new DataGridViewCell[6];
 
             DataGridViewTextBoxCell countTextCell = new DataGridViewTextBoxCell();
 
@@ -544,7 +542,6 @@ namespace RenmeRix.Evolution
         private static DataGridViewRow GetDateRow(string value)
         {
             DataGridViewRow row = new DataGridViewRow();
-            DataGridViewCell[] cells = new DataGridViewCell[6];
 
             DataGridViewTextBoxCell select = new DataGridViewTextBoxCell();
 
@@ -578,7 +575,6 @@ namespace RenmeRix.Evolution
         {
 
             DataGridViewRow row = new DataGridViewRow();
-            DataGridViewCell[] cells = new DataGridViewCell[6];
 
             DataGridViewTextBoxCell countTextCell = new DataGridViewTextBoxCell();
 
