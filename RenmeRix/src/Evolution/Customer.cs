@@ -95,7 +95,7 @@ namespace RenmeRix.Evolution
             set { SetField("Tax_Number", value); }
         }
 
-        public bool IsForeignCurrenyAccount
+        public bool IsForeignCurrencyAccount
         {
             get { return GetField<Boolean>("bForCurAcc"); }
             set { SetField("bForCurAcc", value); }

@@ -217,7 +217,7 @@ namespace RenmeRix.Evolution
                 this.UnitCostPrice = this.InventoryItem.AveUCst;
             }
 
-            if (Parent.Customer.IsForeignCurrenyAccount)
+            if (Parent.Customer.IsForeignCurrencyAccount)
             {
                 throw new Exception("Foreign Currency Customers not yet supported");
             }

@@ -72,7 +72,7 @@ namespace RenmeRix.Evolution {
                 SetField("On_Hold", value);
             }
         }
-        public bool IsForeignCurrenyAccount {
+        public bool IsForeignCurrencyAccount {
             get {
                 return GetField<bool>("bForCurAcc");
             }
