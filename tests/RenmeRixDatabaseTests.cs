@@ -78,7 +78,7 @@ namespace Tests
         private static void SetLogField(string name, object value) =>
             typeof(Log).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 
-        // RX-1: the table is made with its ten columns, a write adds a row, and rows older than six months go only in the 09 hour.
+        // The table is made with its ten columns, a write adds a row, and rows older than six months go only in the 09 hour.
         [Fact]
         public void Log_CreatesTableInsertsRowsAndPurgesOldOnesOnlyInThe09Hour()
         {
@@ -107,7 +107,7 @@ namespace Tests
             }
         }
 
-        // RX-2: the key row of _idife gives the days to its expiry date, negative once past; no row gives 0.
+        // The key row of _idife gives the days to its expiry date, negative once past; no row gives 0.
         [Fact]
         public void DaysLeft_ReadsTheKeyRowOfTheIdifeTable()
         {
@@ -124,7 +124,7 @@ namespace Tests
             Assert.Equal(-3, Registration.DaysLeft("ZE", cs, false));
         }
 
-        // RX-2: the registration dialog stores the typed key protected in License.db beside the program, or as the _idife row,
+        // The registration dialog stores the typed key protected in License.db beside the program, or as the _idife row,
         // where DaysLeft then reads it; a key that has run out is stored but answered as not valid.
         [Fact]
         public void Register_StoresTheTypedKeyWhereDaysLeftReadsIt()
@@ -156,7 +156,7 @@ namespace Tests
             Assert.Equal(-5, Registration.DaysLeft("ZR", cs, false));
         }
 
-        // RX-4: registered databases that the server really holds are listed, the last pick is reselected, Select opens and saves it.
+        // Registered databases that the server really holds are listed, the last pick is reselected, Select opens and saves it.
         [Fact]
         public void SelectEvoDB_ListsRegisteredDatabasesThatExistAndOpensThePick()
         {
@@ -205,7 +205,7 @@ namespace Tests
             }
         }
 
-        // RX-4: the locate dialog saves both connections only once they open.
+        // The locate dialog saves both connections only once they open.
         [Fact]
         public void LocateEvoDB_SavesTheConnectionsOnlyWhenTheyOpen()
         {
@@ -233,7 +233,7 @@ namespace Tests
             Assert.Equal(db, new SqlConnectionStringBuilder(config.GetEvolutionConnectionString("")).InitialCatalog);
         }
 
-        // RX-5: the FTP dialog loads saved settings (port above 100 included), tests them against an FTP server and saves.
+        // The FTP dialog loads saved settings (port above 100 included), tests them against an FTP server and saves.
         [Fact]
         public void SetupFTP_TestsAgainstAnFtpServerAndSaves()
         {
@@ -261,7 +261,7 @@ namespace Tests
             Assert.Equal("pass", Encryption.UnprotectPassword(config.ReadValue("FTP", "Password")));
         }
 
-        // RX-5: with SFTP and a key file the dialog tests against a local OpenSSH server (openssh-server) and saves.
+        // With SFTP and a key file the dialog tests against a local OpenSSH server (openssh-server) and saves.
         [Fact]
         public void SetupFTP_TestsAgainstAnSftpServerWithAKeyFileAndSaves()
         {
@@ -292,7 +292,7 @@ namespace Tests
             Assert.Equal(("/archive", "Key File"), (config.ReadValue("FTP", "DefaultRemoteArchiveDir"), config.ReadValue("FTP", "LogonType")));
         }
 
-        // RX-14: connect with a status strip, one counter number per read, a pending transaction kept off other connections,
+        // Connect with a status strip, one counter number per read, a pending transaction kept off other connections,
         // backup (and its failure), branch context.
         [Fact]
         public void DatabaseContext_ConnectsWithStripTakesOneNumberPerReadBacksUpAndSetsBranch()
@@ -339,7 +339,7 @@ namespace Tests
             }
         }
 
-        // RX-15: a sales order saves its header and numbered lines, loads back, and only new orders take a number.
+        // A sales order saves its header and numbered lines, loads back, and only new orders take a number.
         [Fact]
         public void SalesOrder_SavesLinesAndTakesOneNumberPerNewOrder()
         {
@@ -366,7 +366,7 @@ namespace Tests
             Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _btblInvoiceLines")));
         }
 
-        // RX-15: a non-warehouse item saves, and its default price list is inserted once, then updated, with VAT,
+        // A non-warehouse item saves, and its default price list is inserted once, then updated, with VAT,
         // beside its one warehouse price, which neither touches.
         [Fact]
         public void InventoryItem_SavesAndKeepsOnePriceListRow()
@@ -390,7 +390,7 @@ namespace Tests
             Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _etblPriceListPrices")));
         }
 
-        // RX-15: new assets get the next automatic code and their id, and keep their serial numbers; a counter too long for the code fails the save.
+        // New assets get the next automatic code and their id, and keep their serial numbers; a counter too long for the code fails the save.
         [Fact]
         public void FixedAsset_TakesTheNextAutoCodeAndSavesSerials()
         {
@@ -415,7 +415,7 @@ namespace Tests
             Assert.Equal(3, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM _btblFAAsset")));
         }
 
-        // RX-15: a service request takes the next request number and makes its task, a re-save updates that task (and fails,
+        // A service request takes the next request number and makes its task, a re-save updates that task (and fails,
         // making no second task, when the update is refused); a service make is saved with the link to its class and gives
         // the class it was linked to last; a model needs a class; a new status is found by code, an asset keeps its class and usage.
         [Fact]
@@ -468,7 +468,7 @@ namespace Tests
             Assert.Equal((pumps.Id, 12.5), (ServiceAsset.GetByCode("PUMP1").ClassId, ServiceAsset.GetByCode("PUMP1").Usage));
         }
 
-        // RX-15: a lot saves and sums its quantities; customer, supplier, warehouse, branch, cost centre and asset type load by code;
+        // A lot saves and sums its quantities; customer, supplier, warehouse, branch, cost centre and asset type load by code;
         // a new warehouse item keeps its bin location and its warehouse row points at it.
         [Fact]
         public void Lot_SavesAndOtherRecordsLoadByCode()
@@ -502,7 +502,7 @@ namespace Tests
             Assert.Equal(item.Id, Convert.ToInt32(Scalar("SELECT WHStockLink FROM WhseStk")));
         }
 
-        // RX-16: CreateUDF adds the dictionary row and the column; LoadPO_UDFs shows the order's values in a grid, an empty tick box unticked.
+        // CreateUDF adds the dictionary row and the column; LoadPO_UDFs shows the order's values in a grid, an empty tick box unticked.
         [Fact]
         public void UDF_CreatesDefinitionAndColumnAndFillsPoGrid()
         {
@@ -519,7 +519,7 @@ namespace Tests
             Assert.Equal(("Paid", (object)false), ((string)grid.Rows[1].Cells[1].Value, grid.Rows[1].Cells[2].Value));
         }
 
-        // RX-17: the registration row of the common database is read into RegistrationUtil.
+        // The registration row of the common database is read into RegistrationUtil.
         [Fact]
         public void RegistrationUtil_ReadsTheRegistrationRow()
         {
@@ -532,7 +532,7 @@ namespace Tests
                 RegistrationUtil.ServerLoginDate, RegistrationUtil.CommonDatabaseName));
         }
 
-        // RX-18: the CustomEmail setup dialog saves the SMTP settings and mails a test; SendThymeMail (settings in Data\Settings.ini)
+        // The CustomEmail setup dialog saves the SMTP settings and mails a test; SendThymeMail (settings in Data\Settings.ini)
         // and CustomEmail.SendMail deliver to the SMTP server.
         [Fact]
         public void Email_SetupSendThymeMailAndCustomEmailReachTheSmtpServer()
