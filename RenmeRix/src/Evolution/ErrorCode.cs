@@ -2,7 +2,7 @@ using System;
 
 namespace RenmeRix.Evolution
 {
-    // Purpose: this is the error code entity enum.
+    // Purpose: this is the error code entity class.
     public class ErrorCode : FieldData
     {
         // Link to new error code.

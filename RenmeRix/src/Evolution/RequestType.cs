@@ -2,7 +2,7 @@ using System;
 
 namespace RenmeRix.Evolution
 {
-    // Purpose: this is the request type entity enum.
+    // Purpose: this is the request type entity class.
     public class RequestType : FieldData
     {
         // Link to new request type

@@ -2,7 +2,7 @@ using System;
 
 namespace RenmeRix.Evolution
 {
-    // Purpose: this is the asset entity enum. 
+    // Purpose: this is the asset entity class. 
     public class ServiceAsset : FieldData
     {
         // Link to new service asset.

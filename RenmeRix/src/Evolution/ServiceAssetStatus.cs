@@ -1,6 +1,6 @@
 namespace RenmeRix.Evolution
 {
-    // Purpose: this is the asset status entity enum. 
+    // Purpose: this is the asset status entity class. 
     public class ServiceAssetStatus : ServiceCode
     {
         // Link to new service asset status
@@ -18,7 +18,7 @@ namespace RenmeRix.Evolution
         }
 
     }
-    // Purpose: this is the asset units entity enum. 
+    // Purpose: this is the asset units entity class. 
     public class ServiceUnits : ServiceCode
     {
         // Link to new service asset units
@@ -35,7 +35,7 @@ namespace RenmeRix.Evolution
             return new ServiceUnits(code);
         }
     }
-    // Purpose: this is the asset business unit entity enum.
+    // Purpose: this is the asset business unit entity class.
     public class BusinessUnit : ServiceCode
     {
         // Link to new service business unit.
