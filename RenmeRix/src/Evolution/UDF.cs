@@ -489,20 +489,20 @@ namespace RenmeRix.Evolution
         {
             DataGridViewRow row = new DataGridViewRow();
 
-            DataGridViewTextBoxCell countTextCell = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell2 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell3 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell4 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell5 = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell descriptionCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell valueCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell tableCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell orderNumCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell typeCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell nameCell = new DataGridViewTextBoxCell();
             
             //Add cells to row
-            row.Cells.Add(idTextCell5);
-            row.Cells.Add(countTextCell);
-            row.Cells.Add(idTextCell);
-            row.Cells.Add(idTextCell2);
-            row.Cells.Add(idTextCell3);
-            row.Cells.Add(idTextCell4);
+            row.Cells.Add(nameCell);
+            row.Cells.Add(descriptionCell);
+            row.Cells.Add(valueCell);
+            row.Cells.Add(tableCell);
+            row.Cells.Add(orderNumCell);
+            row.Cells.Add(typeCell);
             return row;
         }
 
@@ -514,23 +514,23 @@ namespace RenmeRix.Evolution
         {
             DataGridViewRow row = new DataGridViewRow();
 
-            DataGridViewTextBoxCell countTextCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell descriptionCell = new DataGridViewTextBoxCell();
 
-            DataGridViewCheckBoxCell checkTextCell = new DataGridViewCheckBoxCell();
-            checkTextCell.Value = value;
+            DataGridViewCheckBoxCell checkBoxCell = new DataGridViewCheckBoxCell();
+            checkBoxCell.Value = value;
 
-            DataGridViewTextBoxCell idTextCell = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell2 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell3 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell4 = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell nameCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell tableCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell orderNumCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell typeCell = new DataGridViewTextBoxCell();
 
             //Add cells to row
-            row.Cells.Add(idTextCell);
-            row.Cells.Add(countTextCell);
-            row.Cells.Add(checkTextCell);
-            row.Cells.Add(idTextCell2);
-            row.Cells.Add(idTextCell3);
-            row.Cells.Add(idTextCell4);
+            row.Cells.Add(nameCell);
+            row.Cells.Add(descriptionCell);
+            row.Cells.Add(checkBoxCell);
+            row.Cells.Add(tableCell);
+            row.Cells.Add(orderNumCell);
+            row.Cells.Add(typeCell);
             return row;
         }
 
@@ -543,27 +543,27 @@ namespace RenmeRix.Evolution
         {
             DataGridViewRow row = new DataGridViewRow();
 
-            DataGridViewTextBoxCell select = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell nameCell = new DataGridViewTextBoxCell();
 
-            CalendarCell startDateCell = new CalendarCell();
+            CalendarCell dateCell = new CalendarCell();
             try
             {
-                startDateCell.Value = DateTime.Parse(value);
+                dateCell.Value = DateTime.Parse(value);
             }
             catch { }
 
-            DataGridViewTextBoxCell endDateCell = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell numberCell = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell zero2 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell zero4 = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell descriptionCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell tableCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell orderNumCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell typeCell = new DataGridViewTextBoxCell();
 
             //Add cells to row
-            row.Cells.Add(select);
-            row.Cells.Add(endDateCell);
-            row.Cells.Add(startDateCell);
-            row.Cells.Add(numberCell);
-            row.Cells.Add(zero2);
-            row.Cells.Add(zero4);
+            row.Cells.Add(nameCell);
+            row.Cells.Add(descriptionCell);
+            row.Cells.Add(dateCell);
+            row.Cells.Add(tableCell);
+            row.Cells.Add(orderNumCell);
+            row.Cells.Add(typeCell);
             return row;
         }
 
@@ -576,7 +576,7 @@ namespace RenmeRix.Evolution
 
             DataGridViewRow row = new DataGridViewRow();
 
-            DataGridViewTextBoxCell countTextCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell nameCell = new DataGridViewTextBoxCell();
 
             DataGridViewComboBoxCell comboBoxCell = new DataGridViewComboBoxCell();
 
@@ -586,18 +586,18 @@ namespace RenmeRix.Evolution
 
             #endregion
 
-            DataGridViewTextBoxCell idTextCell = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell2 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell3 = new DataGridViewTextBoxCell();
-            DataGridViewTextBoxCell idTextCell4 = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell tableCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell descriptionCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell orderNumCell = new DataGridViewTextBoxCell();
+            DataGridViewTextBoxCell typeCell = new DataGridViewTextBoxCell();
 
             //Add cells to row
-            row.Cells.Add(countTextCell);
-            row.Cells.Add(idTextCell2);
+            row.Cells.Add(nameCell);
+            row.Cells.Add(descriptionCell);
             row.Cells.Add(comboBoxCell);
-            row.Cells.Add(idTextCell);        
-            row.Cells.Add(idTextCell3);
-            row.Cells.Add(idTextCell4);
+            row.Cells.Add(tableCell);        
+            row.Cells.Add(orderNumCell);
+            row.Cells.Add(typeCell);
 
             comboBoxCell.Value = defaultValueToSelect;
 
