@@ -95,7 +95,7 @@ namespace RenmeRix.Evolution
             set { SetField("Tax_Number", value); }
         }
 
-        public bool IsForeignCurrenyAccount
+        public bool IsForeignCurrencyAccount
         {
             get { return GetField<Boolean>("bForCurAcc"); }
             set { SetField("bForCurAcc", value); }
@@ -117,13 +117,12 @@ namespace RenmeRix.Evolution
         /// </summary>
         public static int FastFindIdByCode(string code)
         {
-            int id =
+            return
                 DatabaseContext.ExecuteCommand<int>(
                     @"SELECT IsNull((SELECT DCLink 
                                           FROM Client 
                                           WHERE Account = '" + (code ?? string.Empty).Replace("'", "''") + @"'), -1) "
                 );
-            return id;
         }
     }
 }

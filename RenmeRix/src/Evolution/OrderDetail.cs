@@ -51,10 +51,10 @@ namespace RenmeRix.Evolution
         {
             get
             {
-                int itemId = GetField<int>("iWarehouseID");
+                int warehouseId = GetField<int>("iWarehouseID");
                 // A warehouse id of 0 is treated as no warehouse, which Save checks against the
                 // item's IsWhseItem.
-                if (itemId == 0) return null; else return new Warehouse(itemId);
+                if (warehouseId == 0) return null; else return new Warehouse(warehouseId);
             }
             set { SetField("iWarehouseID", value.Id); }
         }
@@ -217,13 +217,13 @@ namespace RenmeRix.Evolution
                 this.UnitCostPrice = this.InventoryItem.AveUCst;
             }
 
-            if (Parent.Customer.IsForeignCurrenyAccount)
+            if (Parent.Customer.IsForeignCurrencyAccount)
             {
                 throw new Exception("Foreign Currency Customers not yet supported");
             }
             // Uses the local unit cost rounded to 2 places. Math.Round rounds halves to even, so
             // 2.125 becomes 2.12.
-            this.SetField("fUnitCostForeign", System.Math.Round(this.UnitCostPrice, 2));
+            this.SetField("fUnitCostForeign", System.Math.Round(this.UnitCostPrice, Defaults.CURRENCY_PRECISION));
             SaveToDB("_btblInvoiceLines", "idInvoiceLines");
         }
 
